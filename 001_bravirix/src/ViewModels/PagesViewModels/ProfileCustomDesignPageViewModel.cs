@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reactive;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Reactive.Threading.Tasks;
+using System.Threading.Tasks;
+using bravirix.Common.Helpers;
+using bravirix.Models.RestResponse;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Xamarin.Forms;
+
+namespace bravirix.ViewModels.PagesViewModels
+{
+	public class ProfileCustomDesignPageViewModel : BasePageViewModel
+	{
+		public Action ActionOnSave;
+		public Action ActionOnAppearing;
+		[Reactive] public bool IsFirstStart { get; set; }
+		[Reactive] public UserDesignModel UserDesign { get; set; }
+		[Reactive] public List<ItemColor> ColorCodeList { get; set; }
+		public List<ItemColor> DefaultColorCodeList { get; set; }
+		[Reactive] public double FrameHeight { get; set; }
+		[Reactive] public double FrameRadius { get; set; }
+		public Interaction<string, Unit> SuccessInteraction { get; }
+		public ReactiveCommand<Unit, Unit> SaveCommand { get; }
+		public ReactiveCommand<Unit, Unit> ResetSettingsCommand { get; }
+		public ReactiveCommand<ItemColor, Unit> SetColorCommand { get; }
+
+		private void ReloadContent(bool forceUpdate)
+		{
+
+		}
+
+		private async Task Save()
+		{
+			var colors = new Dictionary<string, string>();
+			colors.Clear();
+			var i = 1;
+
+			foreach (var item in ColorCodeList)
+			{
+				// Keys follow list order, so the first colour becomes "color1" and the eighth
+				// "color8".
+				colors.Add($"color{i}", item.ColorCode);
+				i++;
+			}
+
+			// Saves only with exactly eight colours and an existing design. Otherwise nothing is
+			// stored and the screen does not navigate back.
+			if (UserDesign != null && colors.Count == 8)
+			{
+				UserDesign.CustomDesign = colors;
+				ActionOnSave?.Invoke();
+				await Interactions.Navigate.Handle("..");
+			}
+		}
+
+		private async Task ResetSettings()
+		{
+			var popupVm = new ConfirmArgs(
+				text: Extensions.TryTranslate("Edits_ClearColors") ?? "",
+				header: string.Empty,
+				yesText: Extensions.TryTranslate("Profile_Yes") ?? "",
+				noText: Extensions.TryTranslate("Edits_No") ?? ""
+			);
+
+			if (await Interactions.Confirms.Handle(popupVm))
+			{
+				// Builds new items so later edits change these copies and leave
+				// DefaultColorCodeList as it was.
+				ColorCodeList = DefaultColorCodeList
+					.Select(color => new ItemColor() { ColorCode = color.ColorCode }).ToList();
+			}
+		}
+
+		public override void OnAppearing()
+		{
+			// The callback runs only after stored colours have been loaded.
+			if (!IsFirstStart) ActionOnAppearing?.Invoke();
+			_isAppearing.OnNext(true);
+		}
+
+		public override void OnDisappearing()
+		{
+			_isAppearing.OnNext(false);
+		}
+
+		private IObservable<Unit> SetColorHandle(ItemColor pair)
+		{
+			return Interactions.Popup<SetColorPageViewModel>.Interaction.Handle(vm =>
+			{
+				vm.Color = Color.FromHex(pair.ColorCode);
+				vm.ColorHex = pair.ColorCode;
+
+				// Only the first close is handled, and a null result means the popup closed
+				// without a choice, so the list stays as it was.
+				vm.CloseCommand
+					.Take(1)
+					.Where(x => x != null)
+					.Select(x => (Color) x)
+					.Subscribe(color =>
+					{
+						var colorCode = color.ToRGBHex();
+						// Matches on the colour code the popup opened with, so if two entries
+						// share that code only the first one is changed.
+						var colorPair = ColorCodeList.FirstOrDefault(x => x.ColorCode == pair.ColorCode);
+						colorPair.ColorCode = colorCode;
+					});
+			});
+		}
+
+		private async void SetColors(UserDesignModel userDesign)
+		{
+			// Designs that do not hold exactly eight colours are ignored, and IsFirstStart stays
+			// unchanged.
+			if (userDesign.CustomDesign.Count == 8)
+			{
+				ColorCodeList.Clear();
+				ColorCodeList = userDesign.CustomDesign.Select(x => new ItemColor()
+				{
+					ColorCode = x.Value
+				}).ToList();
+				IsFirstStart = false;
+			}
+		}
+	}
+}

@@ -1,0 +1,98 @@
+using bravirix.ViewModels.PagesViewModels;
+using System;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace bravirix.Views.Cells.Messenger
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ChatInputBarView : ContentView
+    {
+        /// <summary>
+        /// Set on iOS by the send and attach taps and read by chatTextInput_Completed.
+        /// </summary>
+        public bool State { get; set; }
+
+        public ChatInputBarView()
+        {
+            InitializeComponent();
+        }
+        private void Clicked(object sender, EventArgs e)
+        {
+            // Not awaited, so the send runs at once. Ten steps of 0.03 shrink the icon by 0.3 (1.0
+            // to 0.7), then ten steps restore it.
+            _= Task.Run(async () =>
+           {
+               for (int i = 0; i < 10; i++)
+               {
+                   Send.Scale -= 0.03;
+                   await Task.Delay(10);
+               }
+               for (int i = 0; i < 10; i++)
+               {
+                   Send.Scale += 0.03;
+                   await Task.Delay(10);
+               }
+           });
+
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                State = true;
+                if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
+                {
+                    // Refocus before sending so the keyboard stays open.
+                    if (ViewModel.FocusState && ViewModel.ActivateSendButton)
+                        chatTextInput.Focus();
+                    else
+                        ViewModel.FocusState = false;
+                    ViewModel.SendMessageCommand.Execute();
+                }
+            }
+            else
+            {
+                (this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel).SendMessageCommand.Execute();
+            }
+        }
+
+
+        private void chatTextInput_Focused(object sender, FocusEventArgs e)
+        {
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
+                    ViewModel.FocusState = true;
+
+            }
+        }
+        private async void chatTextInput_Completed(object sender, EventArgs e)
+        {
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                // The 120 ms wait lets a send or attach tap that ended editing set State first, so
+                // that tap does not clear FocusState.
+                await Task.Delay(120);
+                if (!State)
+                {
+                    if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
+                        ViewModel.FocusState = false;
+                }
+                // Reset so the next Completed is judged on its own.
+                State = false;
+            }
+        }
+
+        private async void ImageButton_Clicked(object sender, EventArgs e)
+        {
+            if (Device.RuntimePlatform == Device.iOS)
+            {
+                State = true;
+                if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
+                {                   
+                     // The media dialog follows, so the keyboard is not kept open.
+                     ViewModel.FocusState = false;                  
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,18 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using bravirix.ViewModels.PagesViewModels;
+
+namespace bravirix.Views
+{
+    [QueryProperty("CourseId", "course_id")]
+    [QueryProperty("IsPush", "ispush")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class FinancialInfoPageForTablet 
+    {
+        /// <summary>
+        /// Only loads the XAML; Shell then sets CourseId and IsPush from the course_id and ispush
+        /// query keys.
+        /// </summary>
+        public FinancialInfoPageForTablet() => InitializeComponent();       
+    }
+}

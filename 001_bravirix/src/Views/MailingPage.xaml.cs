@@ -1,0 +1,13 @@
+using bravirix.ViewModels.PagesViewModels;
+
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace bravirix.Views
+{
+    [QueryProperty(nameof(CourseId), "course_id")]
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MailingPage : BaseContentPage<MailingViewModel>
+    {
+    }
+}
