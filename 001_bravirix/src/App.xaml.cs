@@ -60,6 +60,16 @@ namespace bravirix
         {
             InitializeComponent();
 
+            // Font families are read as plain strings by the views built in code, so each
+            // OnPlatform<string> resource is replaced by this platform's value.
+            foreach (var key in new System.Collections.Generic.List<string>(Resources.Keys))
+            {
+                if (Resources[key] is OnPlatform<string> fontFamily)
+                {
+                    Resources[key] = (string)fontFamily;
+                }
+            }
+
             DLToolkit.Forms.Controls.FlowListView.Init();
 
             JsonSettings = new JsonSerializerOptions() { IgnoreNullValues = true, PropertyNameCaseInsensitive = true };

@@ -1,6 +1,6 @@
 using System;
 using System.Reactive;
-using bravirix.Common.Helpers.Interactions;
+using static bravirix.Common.Helpers.Interactions;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Threading.Tasks;

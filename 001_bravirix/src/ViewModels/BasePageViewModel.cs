@@ -9,8 +9,7 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Acr.UserDialogs;
 using bravirix.Common.Helpers;
-using bravirix.Common.Helpers.Interactions;
-using bravirix.Helpers;
+using static bravirix.Common.Helpers.Interactions;
 
 namespace bravirix.ViewModels
 {

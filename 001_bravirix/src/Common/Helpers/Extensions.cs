@@ -18,6 +18,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using bravirix.ViewModels.PagesViewModels;
+using Application = Xamarin.Forms.Application;
 
 namespace bravirix.Common.Helpers
 {
@@ -230,7 +231,7 @@ namespace bravirix.Common.Helpers
             return value.Length <= maxLength ? value : value.Substring(0, maxLength) + symbol;
         }
 
-        public static DateTime UnixTimestampToDateTime(Int64 unixTime)
+        public static DateTime UnixTimestampToDateTime(this Int64 unixTime)
         {
             var epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
             // Seconds to ticks at 10,000,000 ticks per second; 86400 gives 1970-01-02 00:00 UTC.
@@ -254,7 +255,7 @@ namespace bravirix.Common.Helpers
         /// Any exception from the lookup returns the key itself, so an untranslated key shows as
         /// its own text.
         /// </summary>
-        public static string TryTranslate(string value)
+        public static string TryTranslate(this string value)
         {
             try
             {
@@ -414,7 +415,7 @@ namespace bravirix.Common.Helpers
         /// design must be a JSON object of string values; null or malformed input throws before any
         /// resource is changed.
         /// </summary>
-        public static void SetCustomColor(string design)
+        public static void SetCustomColor(this string design)
         {
             var defaultDesign = "{\"color1\":\"#D9E3E3\",\"color2\":\"#000000\",\"color3\":\"#32E388\",\"color4\":\"#FFFFFF\",\"color5\":\"#A9A9A8\",\"color6\":\"#6B32E3\",\"color7\":\"#F2512D\",\"color8\":\"#FFC632\"}";
             // Only the values are kept, so slot order follows the dictionary's enumeration of the

@@ -21,6 +21,7 @@ namespace bravirix.Common.Helpers
         public static readonly string CurrentUserCustomDesignDefault = "";
         public static readonly bool PrioritySystemThemeDefault = false;
         public static readonly string CurrentUserAppIconDefault = "appicon_light";
+        public static readonly string ApiBaseAddressDefault = "https://api.learnhub.example";
         #endregion
 
 
@@ -51,6 +52,8 @@ namespace bravirix.Common.Helpers
         /// can still be read.
         /// </summary>
         private const string CurrentUserAppIconKey = "currentuserappiconkey";
+
+        private const string ApiBaseAddressKey = "apibaseaddress";
 
         #endregion
 
@@ -119,6 +122,12 @@ namespace bravirix.Common.Helpers
         {
             get => Preferences.Get(CurrentUserAppIconKey, CurrentUserAppIconDefault);
             set => Preferences.Set(CurrentUserAppIconKey, value);
+        }
+
+        public static string ApiBaseAddress
+        {
+            get => Preferences.Get(ApiBaseAddressKey, ApiBaseAddressDefault);
+            set => Preferences.Set(ApiBaseAddressKey, value);
         }
         #endregion
 

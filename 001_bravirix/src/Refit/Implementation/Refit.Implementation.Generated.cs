@@ -12,7 +12,7 @@ namespace Refit.Implementation {
 	[global::bravirixRefitInternalGenerated.Preserve]
 [global::System.Reflection.Obfuscation(Exclude=true)]
 [System.ComponentModel.EditorBrowsable(System.ComponentModel.EditorBrowsableState.Never)]
-	internal static class Generated
+	internal static class Generatedbravirix
 	{
 		/// <summary>
 		/// Every interface method resolves its request function through the builder at call time. A

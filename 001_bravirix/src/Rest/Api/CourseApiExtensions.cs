@@ -1,4 +1,3 @@
-using bravirix.Rest.Models.Request;
 using System.Threading.Tasks;
 using System.IO;
 using Refit;

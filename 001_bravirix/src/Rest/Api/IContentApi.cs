@@ -1,7 +1,6 @@
 using System.Net.Http;
 using System.Threading.Tasks;
 using Refit;
-using bravirix.Models.Courses;
 using System.Net;
 
 namespace bravirix.Rest.Api

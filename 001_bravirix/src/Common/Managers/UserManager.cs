@@ -1,0 +1,109 @@
+using System;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using bravirix.Common.Helpers;
+using bravirix.Models.RestResponse;
+using bravirix.Rest;
+using bravirix.Rest.Api;
+using ReactiveUI;
+using Splat;
+
+namespace bravirix.Common.Managers
+{
+    /// <summary>
+    /// The signed-in session: the token in Settings, the user's profile, and the push and deep
+    /// link data handed on to the pages.
+    /// </summary>
+    public class UserManager : IEnableLogger
+    {
+        private readonly IAccountApi accountApi;
+        private readonly IApiService apiService;
+
+        private readonly BehaviorSubject<bool> isAuthorised;
+        private readonly BehaviorSubject<User> user = new BehaviorSubject<User>(null);
+        private readonly BehaviorSubject<PushData> pushData = new BehaviorSubject<PushData>(null);
+        private readonly BehaviorSubject<DeeplinkData> deeplinkData = new BehaviorSubject<DeeplinkData>(null);
+
+        public UserManager(IAccountApi accountApi, IApiService apiService)
+        {
+            this.accountApi = accountApi;
+            this.apiService = apiService;
+            isAuthorised = new BehaviorSubject<bool>(!string.IsNullOrEmpty(Settings.AccessToken));
+        }
+
+        /// <summary>
+        /// Replays the current state: true while a token is stored.
+        /// </summary>
+        public IObservable<bool> IsAuthorisedObservable => isAuthorised.DistinctUntilChanged();
+
+        public IObservable<User> UserObservable => user.Where(x => x != null);
+
+        public IObservable<PushData> PushDataObservable => pushData.Where(x => x != null);
+
+        public IObservable<DeeplinkData> DeeplinkDataObservable => deeplinkData.Where(x => x != null);
+
+        public User CurrentUser => user.Value;
+
+        public void Login(string token)
+        {
+            Settings.AccessToken = token;
+            isAuthorised.OnNext(true);
+            if (Settings.NewPushTokenAvailable)
+            {
+                SendPushToken();
+            }
+        }
+
+        public void Logout()
+        {
+            Settings.AccessToken = Settings.AccessTokenDefault;
+            user.OnNext(null);
+            isAuthorised.OnNext(false);
+        }
+
+        public void UpdateUser(User value)
+        {
+            user.OnNext(value);
+        }
+
+        /// <summary>
+        /// Stores the new token; it reaches the server now when signed in, else after sign-in.
+        /// </summary>
+        public void UpdatePushToken(string token)
+        {
+            Settings.PushToken = token;
+            Settings.NewPushTokenAvailable = true;
+            if (!string.IsNullOrEmpty(Settings.AccessToken))
+            {
+                SendPushToken();
+            }
+        }
+
+        public void UpdatePushData(PushData data)
+        {
+            pushData.OnNext(data);
+        }
+
+        public void UpdateDeeplinkData(DeeplinkData data)
+        {
+            deeplinkData.OnNext(data);
+        }
+
+        private async void SendPushToken()
+        {
+            try
+            {
+                var response = await apiService.RequestAsync<object>(() => accountApi.SendPushToken($"{(Xamarin.Forms.Device.RuntimePlatform == Xamarin.Forms.Device.iOS ? "Apple" : "Android")}:{Settings.PushToken}"));
+                if (response.IsSuccess)
+                {
+                    Settings.NewPushTokenAvailable = false;
+                }
+            }
+            catch (Exception ex)
+            {
+                this.Log().Error(ex);
+            }
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace bravirix.Models.RestResponse
+{
+    public class Course
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace bravirix.Models.RestResponse
+{
+    public class LoginResult
+    {
+        public string Token { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace bravirix.Models.RestResponse
+{
+    public class User
+    {
+        public string Language { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+// Part of the app's own control library (UILibrary), written from its callers: a required value.
+namespace Ascetic.Validations
+{
+    /// <summary>
+    /// Passes when the value is set and, for text, is not blank.
+    /// </summary>
+    public class IsNotNullOrEmptyRule<T> : IValidationRule<T>
+    {
+        public bool Check(T value)
+        {
+            return value is string text ? !string.IsNullOrWhiteSpace(text) : value != null;
+        }
+    }
+}
