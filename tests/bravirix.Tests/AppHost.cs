@@ -1,5 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Server;
 using bravirix.Droid;
 using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
@@ -25,6 +29,26 @@ namespace bravirix.Tests
             activity.PerformCreate(null);
             Pump();
             return activity;
+        }
+
+        private static readonly Lazy<WebApplication> server = new Lazy<WebApplication>(() =>
+            ServerHost.StartAsync(Path.Combine(AppContext.BaseDirectory, "seed.json")).GetAwaiter().GetResult());
+
+        /// <summary>
+        /// The server stand-in, started once in this process on a free loopback port.
+        /// </summary>
+        public static WebApplication Server => server.Value;
+
+        public static ServerState ServerState => Server.Services.GetRequiredService<ServerState>();
+
+        /// <summary>
+        /// Starts the app pointed at the server stand-in.
+        /// </summary>
+        public static MainActivity StartWithServer(params (string Key, string Value)[] preferences)
+        {
+            var all = new List<(string, string)> { ("apibaseaddress", Server.BaseAddress()) };
+            all.AddRange(preferences);
+            return Start(all.ToArray());
         }
 
         public static void Pump()

@@ -38,6 +38,8 @@ namespace Xamarin.Forms
             Device.SetFlags(new List<string>());
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResources>();
             RxApp.MainThreadScheduler = new SynchronizationContextScheduler(MainLooper.Context);
+            global::Xamarin.Essentials.MainThread.Dispatcher = MainLooper.Post;
+            global::Xamarin.Essentials.MainThread.IsMainThreadProbe = () => MainLooper.IsMainThread;
             IsInitialized = true;
         }
 

@@ -1,4 +1,5 @@
-// Stand-in for Xamarin.Forms' Android activity: LoadApplication starts the app.
+// Stand-in for Xamarin.Forms' Android activity: LoadApplication starts the app and plays the part
+// of the renderers (the current page is created and kept live; see Host and Screen).
 using Android.App;
 
 namespace Xamarin.Forms.Platform.Android
@@ -11,7 +12,9 @@ namespace Xamarin.Forms.Platform.Android
         {
             Application = application;
             Application.SetCurrentApplication(application);
+            Host.Start(application);
             application.SendStart();
+            Host.Show();
         }
     }
 }

@@ -1,0 +1,90 @@
+// Stand-in for the app's REST server: the in-memory data, shared by every request.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Security.Cryptography;
+
+namespace Server
+{
+    /// <summary>
+    /// A singleton (registered in the host's services). Every handler runs under Sync, so the
+    /// lists need no further locking there; a test touching them from outside takes Sync too.
+    /// </summary>
+    public class ServerState
+    {
+        public object Sync { get; } = new object();
+        public List<UserRecord> Users { get; }
+        /// <summary>Bearer token → user id.</summary>
+        public Dictionary<string, int> Tokens { get; } = new Dictionary<string, int>(StringComparer.Ordinal);
+
+        public ServerState(Seed seed)
+        {
+            Users = seed.Users ?? new List<UserRecord>();
+        }
+
+        /// <summary>
+        /// One more than the largest id, for new records of any list.
+        /// </summary>
+        public static int NextId<T>(IEnumerable<T> items, Func<T, int> id)
+        {
+            return items.Select(id).DefaultIfEmpty(0).Max() + 1;
+        }
+
+        /// <summary>
+        /// Digits only, with a leading 8 of an 11-digit number read as 7: "+7(916)123-45-67",
+        /// "89161234567" and "79161234567" all become "79161234567".
+        /// </summary>
+        public static string NormalizePhone(string phone)
+        {
+            var digits = new string((phone ?? "").Where(char.IsDigit).ToArray());
+            if (digits.Length == 11 && digits[0] == '8')
+            {
+                digits = "7" + digits.Substring(1);
+            }
+            return digits;
+        }
+
+        /// <summary>
+        /// The user whose e-mail (when login holds "@") or phone matches login, or null.
+        /// </summary>
+        public UserRecord FindByLogin(string login)
+        {
+            login = (login ?? "").Trim();
+            if (login.Length == 0)
+            {
+                return null;
+            }
+            if (login.Contains('@'))
+            {
+                return Users.FirstOrDefault(u => string.Equals(u.Email?.Trim(), login, StringComparison.OrdinalIgnoreCase));
+            }
+            var phone = NormalizePhone(login);
+            return phone.Length == 0 ? null : Users.FirstOrDefault(u => NormalizePhone(u.Phone) == phone);
+        }
+
+        public string IssueToken(UserRecord user)
+        {
+            var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
+            Tokens[token] = user.Id;
+            return token;
+        }
+
+        public UserRecord UserByToken(string token)
+        {
+            int id;
+            if (token != null && Tokens.TryGetValue(token, out id))
+            {
+                return Users.FirstOrDefault(u => u.Id == id);
+            }
+            return null;
+        }
+
+        public void RevokeToken(string token)
+        {
+            if (token != null)
+            {
+                Tokens.Remove(token);
+            }
+        }
+    }
+}
