@@ -1,6 +1,9 @@
 using System;
 using System.Linq;
 using bravirix.Common.Helpers;
+using bravirix.Common.Managers;
+using bravirix.Models.RestResponse;
+using Splat;
 using bravirix.ViewModels.PagesViewModels;
 using Plugin.FirebasePushNotification;
 using Xamarin.Forms.Platform.Android;
@@ -22,10 +25,13 @@ namespace bravirix.Tests
         public void SignInWithPhoneStoresTheToken()
         {
             AppHost.StartWithServer();
+            User user = null;
+            Locator.Current.GetService<UserManager>().UserObservable.Subscribe(u => user = u);
 
             SignIn("89161234567", "teacher123");
 
             Assert.False(string.IsNullOrEmpty(Settings.AccessToken));
+            Assert.Equal("ru", user?.Language);
             lock (AppHost.ServerState.Sync)
             {
                 Assert.Contains(Settings.AccessToken, AppHost.ServerState.Tokens.Keys);

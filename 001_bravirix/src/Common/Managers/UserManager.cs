@@ -30,6 +30,7 @@ namespace bravirix.Common.Managers
             this.accountApi = accountApi;
             this.apiService = apiService;
             isAuthorised = new BehaviorSubject<bool>(!string.IsNullOrEmpty(Settings.AccessToken));
+            isAuthorised.DistinctUntilChanged().Where(x => x).Subscribe(_ => LoadUser());
         }
 
         /// <summary>
@@ -88,6 +89,25 @@ namespace bravirix.Common.Managers
         public void UpdateDeeplinkData(DeeplinkData data)
         {
             deeplinkData.OnNext(data);
+        }
+
+        /// <summary>
+        /// The signed-in user's profile, loaded once a session starts.
+        /// </summary>
+        private async void LoadUser()
+        {
+            try
+            {
+                var response = await apiService.RequestAsync<User>(() => accountApi.Profile());
+                if (response.IsSuccess)
+                {
+                    user.OnNext(response.Result);
+                }
+            }
+            catch (Exception ex)
+            {
+                this.Log().Error(ex);
+            }
         }
 
         private async void SendPushToken()
