@@ -1,7 +1,6 @@
 namespace bravirix.Views
 {
     using System.Reactive;
-    using System.Text.RegularExpressions;
     using System.Windows.Input;
 
     using Ascetic.Validations;
@@ -122,35 +121,14 @@ namespace bravirix.Views
             }
         }
 
-        public static ReactiveCommand<ValidatableObject<string>, Unit> CapitalizeCommand { get; } =
-            ReactiveCommand.Create<ValidatableObject<string>>(Capitalize);
+        // The input commands are BasePlainEditor's: both controls treat text the same way.
+        public static ReactiveCommand<ValidatableObject<string>, Unit> CapitalizeCommand => BasePlainEditor.CapitalizeCommand;
 
-        private static void Capitalize(ValidatableObject<string> validateble)
-        {
-            if (!string.IsNullOrWhiteSpace(validateble.Value))
-            {
-                validateble.Value = validateble.Value.Substring(0, 1).ToUpper() + validateble.Value.Substring(1);
-            }
-        }
+        public static ReactiveCommand<ValidatableObject<string>, Unit> ValidateCommand => BasePlainEditor.ValidateCommand;
 
-        public static ReactiveCommand<ValidatableObject<string>, Unit> ValidateCommand { get; } =
-            ReactiveCommand.Create<ValidatableObject<string>>((v) => v.Validate());
+        public static ReactiveCommand<ValidatableObject<string>, Unit> ResetValidationCommand => BasePlainEditor.ResetValidationCommand;
 
-        public static ReactiveCommand<ValidatableObject<string>, Unit> ResetValidationCommand { get; } =
-            ReactiveCommand.Create<ValidatableObject<string>>((v) => v.Reset());
-
-        public static ReactiveCommand<ValidatableObject<string>, Unit> PatternizePhoneCommand { get; } =
-            ReactiveCommand.Create<ValidatableObject<string>>(PatternizePhone);
-
-        private static void PatternizePhone(ValidatableObject<string> validateble)
-        {
-            if ((validateble.IsValid ?? false) && validateble.Value != null)
-            {
-                validateble.Value = Regex.Replace(
-                    validateble.Value,
-                    $"^{PhoneRuRule<string>.PhonePattern}$", @"+7($2$3$4)$5$6$7-$8$9-$10$11");
-            }
-        }
+        public static ReactiveCommand<ValidatableObject<string>, Unit> PatternizePhoneCommand => BasePlainEditor.PatternizePhoneCommand;
 
         /// <summary>
         /// Typing into a value marked invalid clears the mark until the next validation.
