@@ -15,6 +15,7 @@ namespace bravirix.Tests
 
             Assert.Equal("//LoginPage", Shell.Current.CurrentState.Location.OriginalString);
             Assert.Equal("", Settings.AccessToken);
+            Assert.Equal("Inter-Regular.ttf#Inter-Regular", (string)Application.Current.Resources["Regular"]);
         }
 
         [Fact]
