@@ -137,6 +137,9 @@ namespace bravirix
                         // "ru" maps to "en".
                         LocalizationResourceManager.Current.CurrentCulture = System.Globalization.CultureInfo.GetCultureInfo(Settings.Language == "ru" ? "ru" : "en");
 
+                        // The user's saved design colours the app for the session.
+                        Extensions.SetDefaultColor();
+
                         // A pending push route from a notification opens the messenger instead of
                         // the course start page.
                         if (!CurrentPushData.RouteAvailable)

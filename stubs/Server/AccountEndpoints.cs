@@ -1,9 +1,15 @@
-// Stand-in for the app's REST server: the /account/ methods (sign in and out, profile, push token).
+// Stand-in for the app's REST server: the /account/ methods (sign in and out, profile, push token,
+// phone or e-mail change, photo, account deletion) and the uploaded files.
 using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace Server
 {
@@ -12,13 +18,23 @@ namespace Server
         private static readonly string[] Languages = { "ru", "en" };
         private static readonly string[] DateFormats = { "dd.MM.yyyy", "yyyy-MM-dd", "yyyy-MM-ddTHH:mm:ss", "yyyy-MM-ddTHH:mm:ssZ" };
 
+        /// <summary>
+        /// The address the server listens on, for the URLs of uploaded files.
+        /// </summary>
+        private static Func<string> baseAddress = () => "";
+
         public static void Map(WebApplication app)
         {
+            baseAddress = () => app.BaseAddress();
             Api.Post(app, "/account/login", false, Login);
             Api.Post(app, "/account/profile", true, call => Profile(call.User));
             Api.Post(app, "/account/tokenpush", true, TokenPush);
             Api.Post(app, "/account/logout", true, Logout);
             Api.Post(app, "/account/editprofile", true, EditProfile);
+            Api.Post(app, "/account/editmailphone", true, EditMailPhone);
+            Api.Post(app, "/account/deletephoto", true, DeletePhoto);
+            Api.Post(app, "/account/deleteuser", true, DeleteUser);
+            app.MapGet("/files/{name}", (string name, HttpContext context) => GetFile(name, context));
         }
 
         /// <summary>
@@ -117,6 +133,19 @@ namespace Server
             {
                 design = ParseDesign(call.Param("design"));
             }
+            var photo = call.Form.Files.GetFile("photo");
+            if (call.Has("photo") && photo == null)
+            {
+                throw new ApiException(Messages.BadPhoto);
+            }
+            if (photo != null)
+            {
+                if (photo.Length == 0)
+                {
+                    throw new ApiException(Messages.BadPhoto);
+                }
+                StorePhoto(call.State, user, photo);
+            }
 
             user.Name = name;
             user.BirthDate = birthDate;
@@ -125,6 +154,118 @@ namespace Server
             user.Language = language;
             user.Design = design;
             return Profile(user);
+        }
+
+        /// <summary>
+        /// Keeps the uploaded photo under a new name and drops the user's previous one.
+        /// </summary>
+        private static void StorePhoto(ServerState state, UserRecord user, IFormFile photo)
+        {
+            var content = new MemoryStream();
+            using (var stream = photo.OpenReadStream())
+            {
+                stream.CopyTo(content);
+            }
+            var extension = Path.GetExtension(photo.FileName ?? "");
+            var name = $"photo-{user.Id}-{Convert.ToHexString(RandomNumberGenerator.GetBytes(6)).ToLowerInvariant()}{(extension.Length > 0 ? extension : ".jpg")}";
+            RemovePhoto(state, user);
+            state.Files[name] = new StoredFile { Content = content.ToArray(), ContentType = photo.ContentType ?? "image/jpeg" };
+            user.Photo = $"{baseAddress()}/files/{name}";
+        }
+
+        private static void RemovePhoto(ServerState state, UserRecord user)
+        {
+            var prefix = $"{baseAddress()}/files/";
+            if (user.Photo != null && user.Photo.StartsWith(prefix, StringComparison.Ordinal))
+            {
+                state.Files.Remove(user.Photo.Substring(prefix.Length));
+            }
+            user.Photo = null;
+        }
+
+        private static object DeletePhoto(Call call)
+        {
+            RemovePhoto(call.State, call.User);
+            return Profile(call.User);
+        }
+
+        /// <summary>
+        /// Without a code: checks the new phone or e-mail, keeps a fresh 4-digit code for it and
+        /// "sends" it (writes it to the console). With a code: the code must be the one sent for
+        /// that same phone or e-mail, and then the login changes.
+        /// </summary>
+        private static object EditMailPhone(Call call)
+        {
+            var user = call.User;
+            var login = (call.Param("phone_or_mail") ?? "").Trim();
+            var isMail = login.Contains('@');
+            if (isMail
+                ? login.IndexOf('@') == 0 || login.IndexOf('@') != login.LastIndexOf('@') || !login.Substring(login.IndexOf('@')).Contains('.')
+                : ServerState.NormalizePhone(login).Length != 11)
+            {
+                throw new ApiException(Messages.BadLogin);
+            }
+            var owner = call.State.FindByLogin(login);
+            if (owner != null && owner.Id != user.Id)
+            {
+                throw new ApiException(Messages.LoginTaken);
+            }
+
+            if (!call.Has("code"))
+            {
+                var code = RandomNumberGenerator.GetInt32(1000, 10000).ToString(CultureInfo.InvariantCulture);
+                call.State.LoginChanges[user.Id] = new LoginChange { Login = login, Code = code };
+                Console.WriteLine($"code for {login}: {code}");
+                return new { };
+            }
+
+            LoginChange change;
+            if (!call.State.LoginChanges.TryGetValue(user.Id, out change)
+                || change.Login != login
+                || change.Code != (call.Param("code") ?? "").Trim())
+            {
+                throw new ApiException(Messages.WrongCode);
+            }
+            call.State.LoginChanges.Remove(user.Id);
+            if (isMail)
+            {
+                user.Email = login;
+            }
+            else
+            {
+                user.Phone = "+" + ServerState.NormalizePhone(login);
+            }
+            return Profile(user);
+        }
+
+        /// <summary>
+        /// Removes the user with every session, pending code and photo of theirs.
+        /// </summary>
+        private static object DeleteUser(Call call)
+        {
+            var user = call.User;
+            RemovePhoto(call.State, user);
+            call.State.LoginChanges.Remove(user.Id);
+            foreach (var token in call.State.Tokens.Where(t => t.Value == user.Id).Select(t => t.Key).ToList())
+            {
+                call.State.Tokens.Remove(token);
+            }
+            call.State.Users.Remove(user);
+            return new { };
+        }
+
+        private static IResult GetFile(string name, HttpContext context)
+        {
+            var state = context.RequestServices.GetRequiredService<ServerState>();
+            lock (state.Sync)
+            {
+                StoredFile file;
+                if (state.Files.TryGetValue(name, out file))
+                {
+                    return Results.File(file.Content, file.ContentType);
+                }
+            }
+            return Results.NotFound();
         }
 
         /// <summary>

@@ -21,4 +21,149 @@ namespace Server
         /// <summary>The last push token sent, e.g. "Android:abc".</summary>
         public string PushToken { get; set; }
     }
+
+    /// <summary>
+    /// A file the app uploaded (a profile photo).
+    /// </summary>
+    public class StoredFile
+    {
+        public byte[] Content { get; set; }
+        public string ContentType { get; set; }
+    }
+
+    /// <summary>
+    /// Step 1 of a phone or e-mail change: the new login and the code sent for it.
+    /// </summary>
+    public class LoginChange
+    {
+        public string Login { get; set; }
+        public string Code { get; set; }
+    }
+
+    /// <summary>
+    /// A course. TeacherId is the author shown on the course (0: none of the users).
+    /// Design is the course's colours as the app reads them (a JSON text of 8 colours), or null.
+    /// </summary>
+    public class CourseRecord
+    {
+        public int Id { get; set; }
+        public string Title { get; set; }
+        public string Image { get; set; }
+        public string Description { get; set; }
+        public int TeacherId { get; set; }
+        public string TeacherDescription { get; set; }
+        public string Design { get; set; }
+        /// <summary>1 = checked and confirmed (shown to others as recommended).</summary>
+        public int IsConfirmed { get; set; }
+        public int Access { get; set; }
+        public string Password { get; set; }
+        /// <summary>The price of one period; 0 = free.</summary>
+        public int FullPrice { get; set; }
+        /// <summary>0 weekly, 1 monthly, 2 yearly.</summary>
+        public int FrequencyOfPayment { get; set; }
+        public int Balance { get; set; }
+    }
+
+    /// <summary>
+    /// A user's place in a course: Role 1 owner, 2 admin, 3 partner, 4 student, 5 request.
+    /// </summary>
+    public class MemberRecord
+    {
+        public int CourseId { get; set; }
+        public int UserId { get; set; }
+        public int Role { get; set; }
+        /// <summary>Unix seconds the student has paid until (0: never paid).</summary>
+        public long PaidUntil { get; set; }
+        public int SubscriptionState { get; set; }
+    }
+
+    /// <summary>
+    /// A section of a course; Sort is its place among the course's sections.
+    /// </summary>
+    public class SectionRecord
+    {
+        public int Id { get; set; }
+        public int CourseId { get; set; }
+        public string Title { get; set; }
+        public int Sort { get; set; }
+    }
+
+    /// <summary>
+    /// A lesson of a course; SectionId 0 = in no section; Sort is its place in the section.
+    /// Price &gt; 0: a lesson bought on its own (PaidBy: who bought it).
+    /// </summary>
+    public class LessonRecord
+    {
+        public int Id { get; set; }
+        public int CourseId { get; set; }
+        public int SectionId { get; set; }
+        public string Title { get; set; }
+        public int Sort { get; set; }
+        public int Points { get; set; }
+        public int Stop { get; set; }
+        public int Price { get; set; }
+        public System.Collections.Generic.List<int> ViewedBy { get; set; } = new System.Collections.Generic.List<int>();
+        public System.Collections.Generic.List<int> CompletedBy { get; set; } = new System.Collections.Generic.List<int>();
+        public System.Collections.Generic.List<int> PaidBy { get; set; } = new System.Collections.Generic.List<int>();
+    }
+
+    /// <summary>
+    /// A notification of a user: Type "buy", "buy_page", "mailing" or "new_student"; Date unix seconds.
+    /// </summary>
+    public class NotificationRecord
+    {
+        public int Id { get; set; }
+        public int UserId { get; set; }
+        public int CourseId { get; set; }
+        public string Title { get; set; }
+        public string Text { get; set; }
+        public string Type { get; set; }
+        public long Date { get; set; }
+    }
+
+    /// <summary>
+    /// An automated mailing of a course: Status 1 on, 0 off; Send and Read count the messages.
+    /// </summary>
+    public class MailingRecord
+    {
+        public int Id { get; set; }
+        public int CourseId { get; set; }
+        public string Title { get; set; }
+        public string Topic { get; set; }
+        public string Text { get; set; }
+        public int Trigger { get; set; }
+        public int Delay { get; set; }
+        public int Status { get; set; }
+        public int Send { get; set; }
+        public int Read { get; set; }
+    }
+    /// <summary>
+    /// A chat message of a course's chat with one student. FromStudent: the student wrote it
+    /// (else a teacher of the course did). HiddenFor: users who deleted it for themselves only.
+    /// </summary>
+    public class MessageRecord
+    {
+        public int Id { get; set; }
+        public int CourseId { get; set; }
+        public int StudentId { get; set; }
+        public int SenderId { get; set; }
+        public bool FromStudent { get; set; }
+        public string Text { get; set; }
+        /// <summary>Unix seconds.</summary>
+        public long Date { get; set; }
+        /// <summary>Read by the other side.</summary>
+        public bool IsViewed { get; set; }
+        public System.Collections.Generic.List<MessageFile> Files { get; set; } = new System.Collections.Generic.List<MessageFile>();
+        public System.Collections.Generic.List<int> HiddenFor { get; set; } = new System.Collections.Generic.List<int>();
+    }
+
+    /// <summary>
+    /// A file sent with a message.
+    /// </summary>
+    public class MessageFile
+    {
+        public string Name { get; set; }
+        public string ContentType { get; set; }
+        public byte[] Content { get; set; }
+    }
 }

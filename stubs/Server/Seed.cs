@@ -13,6 +13,20 @@ namespace Server
     {
         public List<UserRecord> Users { get; set; } = new List<UserRecord>();
 
+        public List<CourseRecord> Courses { get; set; } = new List<CourseRecord>();
+
+        public List<MemberRecord> Members { get; set; } = new List<MemberRecord>();
+
+        public List<MessageRecord> Messages { get; set; } = new List<MessageRecord>();
+
+        public List<NotificationRecord> Notifications { get; set; } = new List<NotificationRecord>();
+
+        public List<MailingRecord> Mailings { get; set; } = new List<MailingRecord>();
+
+        public List<SectionRecord> Sections { get; set; } = new List<SectionRecord>();
+
+        public List<LessonRecord> Lessons { get; set; } = new List<LessonRecord>();
+
         public static Seed Load(string path)
         {
             if (!File.Exists(path))

@@ -31,6 +31,8 @@ namespace Server
             var state = new ServerState(Seed.Load(seedPath));
             var builder = WebApplication.CreateBuilder(new WebApplicationOptions
             {
+                // No configuration files are watched: a test run starts many servers.
+                Args = new[] { "--hostBuilder:reloadConfigOnChange=false" },
                 ContentRootPath = AppContext.BaseDirectory,
                 EnvironmentName = "Production"
             });
@@ -41,6 +43,11 @@ namespace Server
             var app = builder.Build();
             app.Use(LogRequest);
             AccountEndpoints.Map(app);
+            NotificationEndpoints.Map(app);
+            CoursesEndpoints.Map(app);
+            MessengerEndpoints.Map(app);
+            ContentEndpoints.Map(app);
+            CourseAdminEndpoints.Map(app);
             app.MapFallback(context => Api.Write(context, StatusCodes.Status404NotFound,
                 Api.Serialize(Api.Failure(Messages.UnknownMethod))));
 

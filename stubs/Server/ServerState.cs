@@ -14,12 +14,32 @@ namespace Server
     {
         public object Sync { get; } = new object();
         public List<UserRecord> Users { get; }
+        public List<CourseRecord> Courses { get; }
+        /// <summary>Who is in which course, with which role.</summary>
+        public List<MemberRecord> Members { get; }
+        /// <summary>The messenger's messages, of every course chat.</summary>
+        public List<MessageRecord> ChatMessages { get; }
+        public List<NotificationRecord> Notifications { get; }
+        public List<MailingRecord> Mailings { get; }
+        public List<SectionRecord> Sections { get; }
+        public List<LessonRecord> Lessons { get; }
         /// <summary>Bearer token → user id.</summary>
         public Dictionary<string, int> Tokens { get; } = new Dictionary<string, int>(StringComparer.Ordinal);
+        /// <summary>Uploaded file name → the file, served at /files/{name}.</summary>
+        public Dictionary<string, StoredFile> Files { get; } = new Dictionary<string, StoredFile>(StringComparer.Ordinal);
+        /// <summary>User id → the phone or e-mail change waiting for its code.</summary>
+        public Dictionary<int, LoginChange> LoginChanges { get; } = new Dictionary<int, LoginChange>();
 
         public ServerState(Seed seed)
         {
             Users = seed.Users ?? new List<UserRecord>();
+            Courses = seed.Courses ?? new List<CourseRecord>();
+            Members = seed.Members ?? new List<MemberRecord>();
+            ChatMessages = seed.Messages ?? new List<MessageRecord>();
+            Notifications = seed.Notifications ?? new List<NotificationRecord>();
+            Mailings = seed.Mailings ?? new List<MailingRecord>();
+            Sections = seed.Sections ?? new List<SectionRecord>();
+            Lessons = seed.Lessons ?? new List<LessonRecord>();
         }
 
         /// <summary>
@@ -67,6 +87,25 @@ namespace Server
             var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(24)).ToLowerInvariant();
             Tokens[token] = user.Id;
             return token;
+        }
+
+        /// <summary>
+        /// The user's unread messenger messages in a course: the students' ones for a teacher
+        /// (roles 1–3), the teachers' ones in their own chat for a student; 0 outside the course.
+        /// </summary>
+        public int UnseenMessages(int courseId, int userId)
+        {
+            var role = Members.FirstOrDefault(m => m.CourseId == courseId && m.UserId == userId)?.Role ?? 0;
+            var chat = ChatMessages.Where(m => m.CourseId == courseId && !m.IsViewed && !m.HiddenFor.Contains(userId));
+            if (role >= 1 && role <= 3)
+            {
+                return chat.Count(m => m.FromStudent);
+            }
+            if (role == 4 || role == 5)
+            {
+                return chat.Count(m => !m.FromStudent && m.StudentId == userId);
+            }
+            return 0;
         }
 
         public UserRecord UserByToken(string token)

@@ -9,6 +9,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms.Platform.Android;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+[assembly: bravirix.Tests.FreshServer]
 
 namespace bravirix.Tests
 {
@@ -31,13 +32,18 @@ namespace bravirix.Tests
             return activity;
         }
 
-        private static readonly Lazy<WebApplication> server = new Lazy<WebApplication>(() =>
-            ServerHost.StartAsync(Path.Combine(AppContext.BaseDirectory, "seed.json")).GetAwaiter().GetResult());
+        private static WebApplication server;
 
         /// <summary>
-        /// The server stand-in, started once in this process on a free loopback port.
+        /// The server stand-in on a free loopback port, started from the seed for each test.
         /// </summary>
-        public static WebApplication Server => server.Value;
+        public static WebApplication Server => server ??= ServerHost.StartAsync(Path.Combine(AppContext.BaseDirectory, "seed.json")).GetAwaiter().GetResult();
+
+        public static void StopServer()
+        {
+            server?.DisposeAsync().AsTask().GetAwaiter().GetResult();
+            server = null;
+        }
 
         public static ServerState ServerState => Server.Services.GetRequiredService<ServerState>();
 
@@ -54,6 +60,18 @@ namespace bravirix.Tests
         public static void Pump()
         {
             MainLooper.RunUntilIdle(TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(10));
+        }
+    }
+
+    /// <summary>
+    /// Each test starts with the server's seed data.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Assembly)]
+    public class FreshServerAttribute : Xunit.Sdk.BeforeAfterTestAttribute
+    {
+        public override void Before(System.Reflection.MethodInfo methodUnderTest)
+        {
+            AppHost.StopServer();
         }
     }
 }

@@ -1,10 +1,11 @@
 using bravirix.ViewModels.ItemsViewModels.Courses;
+using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using System;
 
 namespace bravirix.ViewModels
 {
-    public class Category
+    public class Category : ReactiveObject
     {
         /// <summary>
         /// Unlike Counter and Type, CategoryName and Alias carry no [Reactive], so later changes

@@ -45,6 +45,7 @@ namespace bravirix.Views
 		/// </summary>
 		protected override void OnAppearing()
 		{
+			base.OnAppearing();
 			MainGrid.LayOut(input: new Rectangle(0, 0, .5, 1), flags: AbsoluteLayoutFlags.All);
 			MainGrid.FadeTo(1, 700);
 			CourseFrame.Pulsate();
@@ -53,8 +54,8 @@ namespace bravirix.Views
 			successFrame.LayOut(input: new Rectangle(.5, 0, .5, 1), flags: AbsoluteLayoutFlags.All);
 			// Timers are measured from appearing, not chained: the banner starts at 800 ms and the
 			// final layout lands at 1300 ms, while the 2200 ms scale is still running.
-			Task.Delay(800).ContinueWith(t => StartSuccessAnimation());
-			Task.Delay(1300).ContinueWith(t => FinishAnimation());
+			Task.Delay(800).ContinueWith(t => Device.BeginInvokeOnMainThread(StartSuccessAnimation));
+			Task.Delay(1300).ContinueWith(t => Device.BeginInvokeOnMainThread(FinishAnimation));
 		}
 
 		void StartSuccessAnimation()

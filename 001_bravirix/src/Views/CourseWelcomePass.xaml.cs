@@ -4,15 +4,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace bravirix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [QueryProperty(nameof(CurrentCourseId), "course_id")]
     public partial class CourseWelcomePassPage : BaseContentPage<CourseWelcomePassPageViewModel>
     {
-        public CourseWelcomePassPage()
-        {
-            InitializeComponent();
-        }
-
         protected override void OnSizeAllocated(double width, double height)
         {
             base.OnSizeAllocated(width, height);
@@ -41,6 +35,7 @@ namespace bravirix.Views
         }
 
         public string CurrentCourseId { 
+            get => ViewModel.CurrentCourseId;
             set 
             {
                 // Query values arrive URL-escaped, so they are unescaped before reaching the view

@@ -22,6 +22,7 @@ namespace bravirix.Views
         public CoursesPage()
         {
             InitializeComponent();
+            BindableLayout.SetItemTemplate(PickerList, new DataTemplate(LoadDataTemplate));
 
             this.WhenActivated(d =>
             {
@@ -93,7 +94,7 @@ namespace bravirix.Views
                         PickerGridOne.IsVisible = false;
                         PickerGridTwo.IsVisible = false;
                     }
-                });
+                }).DisposeWith(d);
             });
         }
 

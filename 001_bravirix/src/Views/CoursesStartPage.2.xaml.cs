@@ -162,6 +162,7 @@ namespace bravirix.Views
             Grid.SetRow(courseRefresh, 4);
             courseRefresh.SetDynamicResource(RefreshView.RefreshColorProperty, "ThirdColor");
             courseRefresh.SetBinding(RefreshView.CommandProperty, new Binding("ReloadContentCommand"));
+            courseRefresh.SetBinding(RefreshView.IsRefreshingProperty, new Binding("IsRefreshing"));
             courseRefresh.SetBinding(VisualElement.IsVisibleProperty, new Binding("Ready", converter: (IValueConverter)GetStaticResource("IsNot")));
 
             var coursesView = new CollectionView();

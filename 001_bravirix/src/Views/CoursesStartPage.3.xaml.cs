@@ -7,14 +7,8 @@ using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CoursesStartPage : BaseContentPage<CoursesStartPageViewModel>
     {
-        public CoursesStartPage ()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Looks in the page's own resources first, then falls back to the application's; the
         /// fallback indexer throws if the key is missing in both, so every key used here must exist
@@ -49,7 +43,7 @@ namespace bravirix.Views
         private object CreateCourseView()
         {
             var root = new Grid();
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             NameScope.SetNameScope(root, nameScope);
 
             var courseFrame = new Frame

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class CoursesStartPage : BaseContentPage<CoursesStartPageViewModel>
 	{
 		#region lyfecircle
@@ -74,20 +73,6 @@ namespace bravirix.Views
 			header.Children.Add(emptyRecommendedLabel);
 
 			return header;
-		}
-
-		private static BindingBase Translate(string key)
-		{
-			return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
-		}
-
-		private object FindResource(string key)
-		{
-			// Page resources take precedence; only when the key is absent here does lookup fall
-			// back to application resources, which throw if the key is missing there too.
-			if (Resources != null && Resources.TryGetValue(key, out var value))
-				return value;
-			return Application.Current.Resources[key];
 		}
 	}
 }

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CoursesStartPage : BaseContentPage<CoursesStartPageViewModel>
     {
         public CourseTemplate TemplateSelector { get; set; }

@@ -35,9 +35,9 @@ namespace bravirix.Views
                     .Where (x => x == true)
                     .Subscribe (state => {
                         if (ViewModel.CoursesCollection.Count > 0) {
-                            // If the first group is empty, the flag is still reset, so a later
-                            // request produces a new true value.
-                            if (ViewModel.CoursesCollection [0].Count == 0) {
+                            // If there is no course to scroll to, the flag is still reset, so a
+                            // later request produces a new true value.
+                            if (ViewModel.CoursesCollection [0].Count == 0 && (ViewModel.CoursesCollection.Count < 2 || ViewModel.CoursesCollection [1].Count == 0)) {
                                 ViewModel.ScrollToStart = false;
                                 return;
                             }

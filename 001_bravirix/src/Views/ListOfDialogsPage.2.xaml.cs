@@ -1,3 +1,4 @@
+using System;
 using bravirix.ViewModels.PagesViewModels;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
@@ -8,18 +9,21 @@ namespace bravirix.Views
 	[QueryProperty(nameof(CourseId), "course_id")]
 	[QueryProperty(nameof(IsStudent), "isstudent")]
 	[QueryProperty(nameof(Design), "design")]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ListOfDialogsPage : BaseContentPage<ListOfDialogsPageViewModel>
 	{
 		#region -- Public properties --
 
-		public string CourseId { get; set; }
-		public string Design { get; set; }
-		public bool IsStudent { get; set; }
+		public string CourseId { set => ViewModel.CourseId = Uri.UnescapeDataString(value ?? string.Empty); }
+		public string Design { set => ViewModel.Design = Uri.UnescapeDataString(value ?? string.Empty); }
+		public string IsStudent { set => ViewModel.IsStudent = value == "1" || value == "true"; }
 
 		#endregion
 
 		#region -- Private helpers --
+
+		private object LoadIosDialogTemplate() => CreateDialogItemView();
+
+		private object LoadAndroidDialogTemplate() => CreateDialogItemView();
 
 		private DataTemplate CreateDialogItemTemplate()
 		{

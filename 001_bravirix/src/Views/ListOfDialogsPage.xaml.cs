@@ -21,6 +21,11 @@ namespace bravirix.Views
         private Grid MainGrid;
         private new Grid Title;
 
+        public ListOfDialogsPage()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Builds the page without XAML; the template resources must exist before the selector and
         /// list read them.
@@ -152,6 +157,7 @@ namespace bravirix.Views
             Grid.SetRow(refreshView, 3);
             refreshView.SetDynamicResource(RefreshView.RefreshColorProperty, "ThirdColor");
             refreshView.SetBinding(RefreshView.CommandProperty, "ReloadContentCommand");
+            refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing");
 
             var dialoguesView = new CollectionView
             {

@@ -13,7 +13,6 @@ namespace bravirix.Views
     [QueryProperty("Name", "name")]
     [QueryProperty("IsStudentsPage", "isstudentspage")]
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListOfMessagesPage : BaseContentPage<bravirix.ViewModels.PagesViewModels.ListOfMessagesPageViewModel>
     {
         private DataTemplate CreateFileMessageTemplate()
@@ -47,7 +46,7 @@ namespace bravirix.Views
                     VerticalOptions = LayoutOptions.FillAndExpand
                 };
                 image.SetBinding(Image.SourceProperty, "Link");
-                image.GestureRecognizers.Add(CreateOpenFileGesture());
+                image.GestureRecognizers.Add(CreateFileTapGesture());
                 imageFrame.Content = image;
 
                 var fileFrame = new Frame
@@ -115,7 +114,7 @@ namespace bravirix.Views
                     Children = { fileRow }
                 };
                 // The tap is on the grid, so tapping either the icon or the name opens the file.
-                fileGrid.GestureRecognizers.Add(CreateOpenFileGesture());
+                fileGrid.GestureRecognizers.Add(CreateFileTapGesture());
                 fileFrame.Content = fileGrid;
 
                 // Both frames share the grid's single cell. They overlap, and the triggers decide
@@ -131,7 +130,7 @@ namespace bravirix.Views
         {
             var trigger = new DataTrigger(typeof(Frame))
             {
-                Binding = new Binding("Name", converter: FindConverter("IsImage")),
+                Binding = new Binding("Name", converter: FindPageConverter("IsImage")),
                 Value = value
             };
             trigger.Setters.Add(new Setter { Property = Frame.IsVisibleProperty, Value = false });
@@ -141,7 +140,7 @@ namespace bravirix.Views
         /// <summary>
         /// Every call builds a new recognizer, so the image and the file row each get their own.
         /// </summary>
-        private TapGestureRecognizer CreateOpenFileGesture()
+        private TapGestureRecognizer CreateFileTapGesture()
         {
             var tap = new TapGestureRecognizer();
             // The template's BindingContext is the file item, so the command is taken from the
@@ -159,7 +158,7 @@ namespace bravirix.Views
         /// missing or the resource isn't an IValueConverter, and the trigger binding then gets Name
         /// unconverted.
         /// </summary>
-        private IValueConverter FindConverter(string key)
+        private IValueConverter FindPageConverter(string key)
         {
             if (Resources != null && Resources.TryGetValue(key, out var value))
                 return value as IValueConverter;

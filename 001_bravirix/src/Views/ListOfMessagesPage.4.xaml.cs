@@ -1,7 +1,4 @@
 using System;
-using bravirix.Services;
-using bravirix.Services.Interfaces;
-using bravirix.ViewModels.BaseViewModels;
 using bravirix.ViewModels.PagesViewModels;
 using ReactiveUI;
 using Xamarin.CommunityToolkit.Effects;
@@ -18,21 +15,14 @@ namespace bravirix.Views
     [QueryProperty(nameof(Design), "design")]
     [QueryProperty(nameof(Name), "name")]
     [QueryProperty(nameof(IsStudentsPage), "isstudentspage")]
-    
-    [XamlCompilation(XamlCompilationOptions.Compile)]
+
     public partial class ListOfMessagesPage : BaseContentPage<ListOfMessagesPageViewModel>
     {
         /// <summary>
-        /// Page constructor: builds its own view model and wires page-level handlers; the
-        /// cached-message load, the delete callback and the server subscription are all set up
-        /// here, so each new page instance adds another subscription.
+        /// Wires the page-level handlers: the chat loads again each time the page appears.
         /// </summary>
-        public ListOfMessagesPage()
+        private void SubscribePageEvents()
         {
-            InitializeComponent();
-
-            ViewModel = new ListOfMessagesPageViewModel();
-
             Appearing += (sender, args) =>
             {
                 // Runs on every Appearing, not only the first, so returning to the page reloads
@@ -44,41 +34,14 @@ namespace bravirix.Views
                 if (Device.RuntimePlatform == Device.Android)
                     ScrollToLastItem();
             };
-
-             // The message is removed from the list before the server delete is awaited, so it
-             // disappears at once and is not put back if the delete call fails.
-             GotBuffToUnDo = async m =>
-             {
-                 ViewModel.MessagesList.Remove(m);
-                 
-                 // Casts the shared instance to DefaultMessengerClientService; any other
-                 // implementation behind GetInstance throws InvalidCastException here.
-                 await ((DefaultMessengerClientService)MessengerClientService.GetInstance).DeleteMessageByGuidAsync(m.Guid);
-             };
-            
-             #region Observables
-            
-            
-            // Each successful send from the server appends the new message part, then scrolls on
-            // Android the same way as on Appearing.
-            MessengerClientService.SendingSuccessfull
-                .Subscribe(async obj =>
-                {
-                   await ViewModel.AddNewMessagePartFromServer(obj);
-                   
-                   if (Device.RuntimePlatform == Device.Android)
-                       ScrollToLastItem();
-                });
-
-            #endregion
         }
 
         private void ScrollToLastItem()
         {
-            // The null-conditional check skips scrolling when the list is null or empty, so the
-            // Count - 1 index is never taken on an empty list.
-            if (ViewModel.MessagesList?.Count > 0)
-                listOfMessages.ScrollTo(ViewModel.MessagesList[ViewModel.MessagesList.Count - 1], ScrollToPosition.End, false);
+            // The newest message is the list's first item; the null-conditional check skips
+            // scrolling when the list is null or empty.
+            if (ViewModel.MessagesCollection?.Count > 0)
+                MessagesCollectionView.ScrollTo(ViewModel.MessagesCollection[0], ScrollToPosition.End, false);
         }
 
         /// <summary>
@@ -229,7 +192,7 @@ namespace bravirix.Views
                 // rotation is not mirrored by right-to-left settings.
                 var layout = new Grid
                 {
-                    Rotation = 180,
+                    Rotation = Device.RuntimePlatform == Device.iOS ? 180 : 0,
                     FlowDirection = FlowDirection.LeftToRight,
                     Children = { messageGrid, sendDate }
                 };

@@ -5,7 +5,6 @@ using bravirix.ViewModels.PagesViewModels;
 
 namespace bravirix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [QueryProperty("CourseId", "course_id")]
     [QueryProperty("UserId", "user_id")]
     [QueryProperty("IsStudent", "isstudent")]
@@ -14,9 +13,7 @@ namespace bravirix.Views
     [QueryProperty("IsStudentsPage", "isstudentspage")]
     public partial class ListOfMessagesPage : BaseContentPage<ListOfMessagesPageViewModel>
     {
-        public ListOfMessagesPage() => InitializeComponent();
-
-        private View CreateFileAttachmentView()
+        private View CreateAttachmentView()
         {
             // The converter is fetched once and shared by both triggers, so preview and tile
             // always decide from the same rule.
@@ -152,7 +149,7 @@ namespace bravirix.Views
             // command is therefore taken from the nearest ListOfMessagesPage ancestor's binding
             // context.
             tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand",
-                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ListOfMessagesPage))));
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ListOfMessagesPage))));
             // The tapped attachment item is passed as the command parameter.
             tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
             return tap;

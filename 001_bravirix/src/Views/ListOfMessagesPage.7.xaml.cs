@@ -1,4 +1,3 @@
-using bravirix.Controls.AnnouncementsControl;
 using bravirix.ViewModels.PagesViewModels;
 using Plugin.Badge;
 using System;
@@ -16,31 +15,16 @@ namespace bravirix.Views
     [QueryProperty("Design", "design")]
     [QueryProperty("Name", "name")]
     [QueryProperty("IsStudentsPage", "isstudentspage")]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListOfMessagesPage : BaseContentPage<ListOfMessagesPageViewModel>
     {
         /// <summary>
-        /// Page for a conversation's attachments; the six query properties are filled by Shell from
-        /// the route's query string after construction.
+        /// One attachment row; reads the "IsImage" converter from the page Resources made by the
+        /// XAML.
         /// </summary>
-        public ListOfMessagesPage()
-        {
-            // BindingContext is set before InitializeComponent so XAML bindings resolve against
-            // this view model from the first pass.
-            BindingContext = new ListOfMessagesPageViewModel();
-
-            InitializeComponent();
-
-            // Runs after InitializeComponent because the template reads the "IsImage" converter
-            // from Resources and targets the "myasd" layout, both created by the XAML.
-            LoadDataTemplate();
-        }
-
-        private void LoadDataTemplate()
+        private object LoadAttachmentTemplate()
         {
             // Each item gets two stacked views, an image preview and a file row; exactly one is
             // visible, decided by the "IsImage" converter on the item's Name.
-            BindableLayout.SetItemTemplate(myasd, new DataTemplate(() =>
             {
                 Frame AttachesReceiverFrame = new Frame
                 {
@@ -81,7 +65,7 @@ namespace bravirix.Views
                
                 // Items have their own binding context, so the command is found on the page's view
                 // model by walking up to the ListOfMessagesPage ancestor.
-                AttachesReceiverImageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ListOfMessagesPage))));
+                AttachesReceiverImageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ListOfMessagesPage))));
                 // Path "." passes the whole attachment item to OpenFileCommand, not just its name
                 // or link.
                 AttachesReceiverImageTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding() { Path = "."  });
@@ -120,7 +104,7 @@ namespace bravirix.Views
 
                 // Same command and parameter as the image tap, so one handler opens both kinds of
                 // attachment.
-                fileFrameTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ListOfMessagesPage))));
+                fileFrameTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ListOfMessagesPage))));
                 fileFrameTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding() { Path = "." });
 
 
@@ -192,7 +176,7 @@ namespace bravirix.Views
                 };
 
                 return grid;
-            }));
+            }
         }
     }
 }

@@ -31,16 +31,8 @@ namespace bravirix.Views
 		"IsStudentsPage",
 		"isstudentspage"
 	)]
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ListOfMessagesPage : BaseContentPage<ListOfMessagesPageViewModel>
     {
-        public ListOfMessagesPage ()
-		{
-#pragma warning disable CS0618 // Type or member is obsolete
-			InitializeComponent ();
-#pragma warning restore CS0618 // Type or member is obsolete
-		}
-
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
@@ -252,7 +244,7 @@ namespace bravirix.Views
 
 			var rootGrid = new Grid
 			{
-				Rotation = 180,
+				Rotation = Device.RuntimePlatform == Device.iOS ? 180 : 0,
 				FlowDirection = FlowDirection.LeftToRight
 			};
 			rootGrid.Children.Add(messageGrid);

@@ -1,4 +1,3 @@
-using bravirix.Extensions;
 using bravirix.ViewModels.PagesViewModels;
 using Xamarin.CommunityToolkit.Effects;
 using Xamarin.Forms;
@@ -7,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     [QueryProperty("CourseId", "course_id")]
     [QueryProperty("UserId", "user_id")]
     [QueryProperty("IsStudent", "isstudent")]
@@ -16,15 +14,6 @@ namespace bravirix.Views
     [QueryProperty("IsStudentsPage", "isstudentspage")]
     public partial class ListOfMessagesPage : BaseContentPage<ListOfMessagesPageViewModel>
     {
-        public ListOfMessagesPage()
-        {
-            InitializeComponent();
-            Add.Command = new Command(() =>
-            {
-                _ = Shell.Current.GoToAsync($"{nameof(NewMessagePage)}");
-            });
-        }
-
         /// <summary>
         /// Builds one attachment cell holding both an image preview and a file row; the two data
         /// triggers keep exactly one of them visible per attachment.

@@ -1,3 +1,4 @@
+using System;
 using bravirix.ViewModels.PagesViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -22,6 +23,55 @@ namespace bravirix.Views
             // Builds the XAML tree; named elements such as MessagesCollectionView exist only after
             // this call.
             InitializeComponent();
+
+            // The own-message cells and the attachment rows are built in code; the XAML templates
+            // take the attachment rows as the dynamic resource AttachmentTemplate.
+            Resources["AttachmentTemplate"] = CreateAttachmentTemplate();
+            var selector = (MessengerDataTemplateSelector)Resources["MessegerDataTemplateSelector"];
+            selector.MyMessagesType_ios = CreateOwnMessageTemplate();
+            selector.MyMessagesType_android = selector.MyMessagesType_ios;
+            selector.MyMessagesTypeStudent_ios = new DataTemplate(CreateOwnMessageCell);
+            selector.MyMessagesTypeStudent_android = selector.MyMessagesTypeStudent_ios;
+
+            SubscribePageEvents();
+        }
+
+        public string CourseId
+        {
+            set => ViewModel.CourseId = Uri.UnescapeDataString(value ?? string.Empty);
+        }
+
+        public string UserId
+        {
+            set => ViewModel.UserId = Uri.UnescapeDataString(value ?? string.Empty);
+        }
+
+        public string IsStudent
+        {
+            set => ViewModel.IsStudent = value == "1" || value == "true";
+        }
+
+        public string Design
+        {
+            set => ViewModel.Design = Uri.UnescapeDataString(value ?? string.Empty);
+        }
+
+        public string Name
+        {
+            set => ViewModel.Name = Uri.UnescapeDataString(value ?? string.Empty);
+        }
+
+        public string IsStudentsPage
+        {
+            set => ViewModel.IsStudentsPage = value == "1" || value == "true";
+        }
+
+        /// <summary>
+        /// Loads the chat again, through the cache of the server calls.
+        /// </summary>
+        private void GetCachedMessagesToListView()
+        {
+            ViewModel.ReloadContentCommand.Execute(false).Subscribe();
         }
     }
 }

@@ -1,8 +1,4 @@
-using bravirix.Extensions;
-using bravirix.Services.Interfaces;
-using bravirix.ViewModels.Base;
 using bravirix.ViewModels.PagesViewModels;
-using bravirix.ViewModels.PopupsViewModels;
 using bravirix.Views.Effects;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
@@ -119,6 +115,7 @@ namespace bravirix.Views
                 // holds.
                 var menu = new LightGrid
                 {
+                    AutomationId = "mailingMenu",
                     WidthRequest = 43,
                     HeightRequest = 50
                 };

@@ -1,3 +1,4 @@
+using System;
 using bravirix.ViewModels.PagesViewModels;
 
 using Xamarin.Forms;
@@ -9,5 +10,15 @@ namespace bravirix.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MailingPage : BaseContentPage<MailingViewModel>
     {
+        public MailingPage()
+        {
+            InitializeComponent();
+            MailingCollection.ItemTemplate = new DataTemplate(new MailingTemplate().LoadDataTemplate);
+        }
+
+        public string CourseId
+        {
+            set => ViewModel.CourseId = Uri.UnescapeDataString(value ?? string.Empty);
+        }
     }
 }

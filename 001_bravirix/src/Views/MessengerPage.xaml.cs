@@ -7,6 +7,11 @@ namespace bravirix.Views
 {
     public partial class MessengerPage : BaseContentPage<MessengerViewModel>
     {
+        private MessengerPage RootPage;
+        private Grid MainGrid;
+        private new Grid Title;
+        private CollectionView CoursesCollection;
+
         /// <summary>
         /// Builds the messenger layout in code instead of XAML; the order of children matters in
         /// rootGrid.
@@ -89,6 +94,7 @@ namespace bravirix.Views
             Grid.SetRow(refreshView, 2);
             refreshView.SetDynamicResource(RefreshView.RefreshColorProperty, "ThirdColor");
             refreshView.SetBinding(RefreshView.CommandProperty, "ReloadContentCommand");
+            refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing");
 
             coursesCollection.SetBinding(ItemsView.ItemsSourceProperty, "CoursesCollection");
             coursesCollection.ItemSizingStrategy = ItemSizingStrategy.MeasureAllItems;

@@ -47,7 +47,7 @@ namespace bravirix.Views
             // passed as the parameter.
             tapGesture.SetBinding(TapGestureRecognizer.CommandProperty,
                 new Binding("ViewModel.NavigateFromNotificationCommand",
-                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ContentPage))));
+                    source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage))));
             tapGesture.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
             itemGrid.GestureRecognizers.Add(tapGesture);
 

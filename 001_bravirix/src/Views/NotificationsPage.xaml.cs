@@ -98,6 +98,7 @@ namespace bravirix.Views {
             var refreshView = new RefreshView();
             refreshView.SetDynamicResource(RefreshView.RefreshColorProperty, "ThirdColor");
             refreshView.SetBinding(RefreshView.CommandProperty, "ReloadContentCommand");
+            refreshView.SetBinding(RefreshView.IsRefreshingProperty, "IsRefreshing");
 
             var notificationsCollection = new CollectionView();
             notificationsCollection.SetBinding(ItemsView.ItemsSourceProperty, "NotificationsCollection");

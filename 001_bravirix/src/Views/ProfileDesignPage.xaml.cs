@@ -1,6 +1,10 @@
+using System.Reactive;
+using System.Reactive.Disposables;
 using System.Runtime.Serialization;
+using System.Threading.Tasks;
 using bravirix.Views.Cells;
 using bravirix.Views.Effects;
+using ReactiveUI;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -11,6 +15,61 @@ namespace bravirix.Views
     [DataContract]
     public partial class ProfileDesignPage : BaseContentPage<ViewModels.PagesViewModels.ProfileDesignPageViewModel>
     {
+        private LightGrid MainGrid;
+        private SuccessFrame successFrame;
+        private WarningFrame warningFrame;
+        private ErrorsFrame errorsFrame;
+
+        public ProfileDesignPage()
+        {
+            InitializeComponent();
+
+            this.WhenActivated(d =>
+            {
+                ViewModel.SuccessInteraction.RegisterHandler(async interaction =>
+                {
+                    successFrame.LabelText = interaction.Input;
+                    successFrame.IsVisible = true;
+                    await Task.Delay(2500);
+                    successFrame.IsVisible = false;
+                    interaction.SetOutput(Unit.Default);
+                }).DisposeWith(d);
+            });
+        }
+
+        /// <summary>
+        /// One app icon: its image, framed while it is the selected one; a tap runs the page's
+        /// SelectAppIconCommand with it.
+        /// </summary>
+        private object LoadAppIconTemplate()
+        {
+            var icon = new LightGrid
+            {
+                WidthRequest = 66,
+                HeightRequest = 66
+            };
+
+            var selection = new BoxView { CornerRadius = 14 };
+            selection.SetDynamicResource(BackgroundColorProperty, "ThirdColor");
+            selection.SetBinding(IsVisibleProperty, "IsSelected");
+            icon.Children.Add(selection);
+
+            var image = new Image
+            {
+                Aspect = Aspect.AspectFit,
+                Margin = new Thickness(3)
+            };
+            image.SetBinding(Image.SourceProperty, "Resource");
+            icon.Children.Add(image);
+
+            var tap = new TapGestureRecognizer();
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ViewModel.SelectAppIconCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage))));
+            tap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+            icon.GestureRecognizers.Add(tap);
+
+            return icon;
+        }
+
         /// <summary>
         /// Builds the page in code: a background image under the header and scrollable settings,
         /// with the busy indicator and the success, warning and error frames added after mainGrid

@@ -1,6 +1,10 @@
+using System.Reactive;
+using System.Reactive.Disposables;
+using System.Threading.Tasks;
 using bravirix.ViewModels.PagesViewModels;
 using bravirix.Views.Cells;
 using bravirix.Views.Effects;
+using ReactiveUI;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -19,6 +23,18 @@ namespace bravirix.Views
         public ProfilePage()
         {
             InitializeComponent();
+
+            this.WhenActivated(d =>
+            {
+                ViewModel.SuccessInteraction.RegisterHandler(async interaction =>
+                {
+                    successFrame.LabelText = interaction.Input;
+                    successFrame.IsVisible = true;
+                    await Task.Delay(2500);
+                    successFrame.IsVisible = false;
+                    interaction.SetOutput(Unit.Default);
+                }).DisposeWith(d);
+            });
         }
 
         private void InitializeComponent()

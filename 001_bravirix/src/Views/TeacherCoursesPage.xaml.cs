@@ -1,5 +1,5 @@
 using bravirix.ViewModels.PagesViewModels;
-using bravirix.Services.Interfaces;
+using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -19,6 +19,32 @@ namespace bravirix.Views
             // Builds the XAML tree; named elements such as CoursesCollection are null until this
             // runs.
             InitializeComponent();
+        }
+
+        public string TeacherId
+        {
+            set => ViewModel.TeacherId = Uri.UnescapeDataString(value);
+        }
+
+        public string TeacherName
+        {
+            set => ViewModel.TeacherName = Uri.UnescapeDataString(value);
+        }
+
+        public string TeacherPhoto
+        {
+            set => ViewModel.TeacherPhoto = Uri.UnescapeDataString(value);
+        }
+
+        protected override void OnSizeAllocated(double width, double height)
+        {
+            base.OnSizeAllocated(width, height);
+
+            // The cards keep the start page's cover ratio across the list's width.
+            if (width > 0 && height > 0)
+            {
+                ViewModel.CourseFrameHeight = (width - 50) / 2.2887;
+            }
         }
     }
 }

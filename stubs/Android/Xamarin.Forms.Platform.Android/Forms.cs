@@ -32,6 +32,7 @@ namespace Xamarin.Forms
         public static void Init(Context activity, Bundle bundle)
         {
             MainLooper.Attach();
+            Network.Watch();
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(HostIdiom);
@@ -145,7 +146,9 @@ namespace Xamarin.Forms
 
             public IIsolatedStorageFile GetUserStoreForApplication()
             {
-                throw new NotSupportedException("No isolated storage on the stand-in host.");
+                // The app's own store (Forms keeps its image cache there): a folder of the temp
+                // directory.
+                return new FolderStorage(Path.Combine(Path.GetTempPath(), "bravirix-isolated-storage"));
             }
 
             public void OpenUriAction(Uri uri)
@@ -174,6 +177,38 @@ namespace Xamarin.Forms
                 // No layout drawing here: every native view measures as a small box.
                 return new SizeRequest(new Size(Math.Min(100, widthConstraint), Math.Min(20, heightConstraint)));
             }
+        }
+
+        /// <summary>
+        /// An isolated store kept in a folder.
+        /// </summary>
+        class FolderStorage : IIsolatedStorageFile
+        {
+            private readonly string root;
+
+            public FolderStorage(string root)
+            {
+                this.root = root;
+                Directory.CreateDirectory(root);
+            }
+
+            private string Full(string path) => Path.Combine(root, path ?? string.Empty);
+
+            public Task CreateDirectoryAsync(string path)
+            {
+                Directory.CreateDirectory(Full(path));
+                return Task.CompletedTask;
+            }
+
+            public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+
+            public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+
+            public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(Full(path))));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access));
+
+            public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(new FileStream(Full(path), mode, access, share));
         }
     }
 }

@@ -81,6 +81,11 @@ namespace Xamarin.Forms.Platform.Android
                     Run(action);
                     idle.Restart();
                 }
+                else if (Network.InFlight > 0)
+                {
+                    // A request on the wire is work in progress: its answer comes back here.
+                    idle.Restart();
+                }
             }
         }
 

@@ -2,6 +2,24 @@ namespace bravirix.Models.RestResponse
 {
     public class User
     {
+        public string Name { get; set; }
+
+        public string Phone { get; set; }
+
+        public string Email { get; set; }
+
+        /// <summary>
+        /// Unix seconds, or null when not given.
+        /// </summary>
+        public long? BirthDate { get; set; }
+
+        /// <summary>
+        /// 0 not given, 1 male, 2 female.
+        /// </summary>
+        public int Sex { get; set; }
+
+        public string Photo { get; set; }
+
         public string Language { get; set; }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reactive;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
 using System.Reactive.Threading.Tasks;
@@ -28,6 +29,30 @@ namespace bravirix.ViewModels.PagesViewModels
 		public ReactiveCommand<Unit, Unit> SaveCommand { get; }
 		public ReactiveCommand<Unit, Unit> ResetSettingsCommand { get; }
 		public ReactiveCommand<ItemColor, Unit> SetColorCommand { get; }
+
+		public ProfileCustomDesignPageViewModel()
+		{
+			// The app's default colours, in slot order (the same as Extensions.SetCustomColor's
+			// default design).
+			DefaultColorCodeList = new[] { "#D9E3E3", "#000000", "#32E388", "#FFFFFF", "#A9A9A8", "#6B32E3", "#F2512D", "#FFC632" }
+				.Select(color => new ItemColor() { ColorCode = color }).ToList();
+			ColorCodeList = DefaultColorCodeList
+				.Select(color => new ItemColor() { ColorCode = color.ColorCode }).ToList();
+			IsFirstStart = true;
+
+			SuccessInteraction = new Interaction<string, Unit>();
+			SaveCommand = ReactiveCommand.CreateFromTask(Save);
+			ResetSettingsCommand = ReactiveCommand.CreateFromTask(ResetSettings);
+			SetColorCommand = ReactiveCommand.CreateFromObservable<ItemColor, Unit>(SetColorHandle);
+			ReloadContentCommand = ReactiveCommand.Create<bool>(ReloadContent);
+
+			this.WhenAnyValue(vm => vm.UserDesign)
+				.Where(design => design?.CustomDesign != null)
+				.Subscribe(SetColors)
+				.DisposeWith(SubscriptionDisposables);
+
+			SetupErrors();
+		}
 
 		private void ReloadContent(bool forceUpdate)
 		{
@@ -61,10 +86,10 @@ namespace bravirix.ViewModels.PagesViewModels
 		private async Task ResetSettings()
 		{
 			var popupVm = new ConfirmArgs(
-				text: Extensions.TryTranslate("Edits_ClearColors") ?? "",
-				header: string.Empty,
-				yesText: Extensions.TryTranslate("Profile_Yes") ?? "",
-				noText: Extensions.TryTranslate("Edits_No") ?? ""
+				body: Extensions.TryTranslate("Edits_ClearColors") ?? "",
+				title: string.Empty,
+				okText: Extensions.TryTranslate("Profile_Yes") ?? "",
+				cancelText: Extensions.TryTranslate("Edits_No") ?? ""
 			);
 
 			if (await Interactions.Confirms.Handle(popupVm))

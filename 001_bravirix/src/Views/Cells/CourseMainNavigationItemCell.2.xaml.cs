@@ -5,14 +5,8 @@ using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views.Cells
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CourseMainNavigationItemCell : ContentView
     {
-        public CourseMainNavigationItemCell()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Looks in this view's own resources first, then falls back to the application's; the
         /// fallback indexer throws if the key exists in neither.

@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Windows.Input;
 using bravirix.Views.Effects;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
@@ -11,9 +12,25 @@ namespace bravirix.Views.Cells
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CourseMainNavigationItemCell : ContentView
     {
+        public static readonly BindableProperty OpenLessonPageCommandProperty =
+            BindableProperty.Create(nameof(OpenLessonPageCommand), typeof(ICommand), typeof(CourseMainNavigationItemCell));
+
+        private CourseMainNavigationItemCell @this;
+
+        private Label SectionTitleLayout;
+
         public CourseMainNavigationItemCell()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// Run with the lesson when a lesson row is tapped; the host page supplies it.
+        /// </summary>
+        public ICommand OpenLessonPageCommand
+        {
+            get => (ICommand)GetValue(OpenLessonPageCommandProperty);
+            set => SetValue(OpenLessonPageCommandProperty, value);
         }
 
         /// <summary>
@@ -248,7 +265,7 @@ namespace bravirix.Views.Cells
             lessonsLayout.SetBinding(VisualElement.IsVisibleProperty, new Binding("LessonCollection.Count", converter: GetConverter("IsNotZero")));
             lessonsLayout.Spacing = 0;
             lessonsLayout.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("NavigationLessonCollection"));
-            BindableLayout.SetItemTemplate(lessonsLayout, new DataTemplate(LoadLessonTemplate));
+            BindableLayout.SetItemTemplate(lessonsLayout, new DataTemplate(CreateLessonItemView));
             lessonsGrid.Children.Add(lessonsLayout);
 
             sectionLayout.Children.Add(lessonsGrid);

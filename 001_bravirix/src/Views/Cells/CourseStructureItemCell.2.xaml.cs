@@ -311,12 +311,12 @@ namespace bravirix.Views.Cells
             }
 
             /// <summary>
-            /// Binds to the nearest ancestor ContentPage's BindingContext because the row's own
-            /// context is the lesson item, not the page view model.
+            /// Binds to the nearest ancestor ContentPage, whose ViewModel the paths start at, because
+            /// the row's own context is the lesson item, not the page view model.
             /// </summary>
             private static Binding PageBinding(string path)
             {
-                return new Binding(path, source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ContentPage)));
+                return new Binding(path, source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage)));
             }
 
             /// <summary>

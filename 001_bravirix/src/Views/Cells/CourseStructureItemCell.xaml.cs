@@ -1,7 +1,6 @@
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static bravirix.Views.Cells.ExpandableCell;
 
 namespace bravirix.Views.Cells
 {
@@ -12,6 +11,21 @@ namespace bravirix.Views.Cells
         {
             // Builds the view from its compiled XAML; named elements are null before this.
             InitializeComponent();
+        }
+
+        private CourseStructureItemCell @this;
+
+        private LightGrid SectionTitleLayout;
+
+        private StackLayout SectionControlLayout;
+
+        private StackLayout LessonsCollectionLayout;
+
+        private sealed partial class LessonItemTemplate
+        {
+            internal object[] parentValues;
+
+            internal CourseStructureItemCell root;
         }
     }
 }

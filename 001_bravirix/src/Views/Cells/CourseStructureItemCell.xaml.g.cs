@@ -291,7 +291,7 @@ namespace bravirix.Views.Cells {
             lessonsCollectionLayout.Spacing = 0;
 
             var lessonTemplate = new DataTemplate();
-            var lessonTemplateLoader = new LessonItemTemplateLoader();
+            var lessonTemplateLoader = new LessonItemTemplate();
             lessonTemplateLoader.parentValues = new object[] {
                 lessonTemplate,
                 lessonsCollectionLayout,
@@ -316,7 +316,7 @@ namespace bravirix.Views.Cells {
         }
 
         private static Binding PageBinding(string path) {
-            return new Binding(path, source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(ContentPage)));
+            return new Binding(path, source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage)));
         }
 
         private object GetStaticResource(string key) {

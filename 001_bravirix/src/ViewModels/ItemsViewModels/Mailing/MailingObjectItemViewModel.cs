@@ -28,9 +28,21 @@ namespace bravirix.ViewModels.ItemsViewModels.Mailing
             Id = _model.MailingId;
             Title = _model.MailingTitle;
             Send = _model.Send;
-            Status = _model.Status;
-            // Only Status 1 means on, and any other value is off. IconColor, IsChecked and State
-            // must change together to stay consistent.
+            Read = _model.Read;
+            SetStatus(_model.Status);
+            Delay = _model.Delay;
+            Topic = _model.TopicMailing;
+            Text = _model.MailingText;
+            Trigger = _model.MailingTrigger;
+        }
+
+        /// <summary>
+        /// Only Status 1 means on, and any other value is off. IconColor, IsChecked and State
+        /// change together with it to stay consistent.
+        /// </summary>
+        public void SetStatus(int status)
+        {
+            Status = status;
             if (Status == 1)
             {
                 IconColor = (Color)Application.Current.Resources["ThirdColor"];
@@ -43,10 +55,6 @@ namespace bravirix.ViewModels.ItemsViewModels.Mailing
                 IsChecked = false;
                 State = "Mailing_TurnedOffTab".TryTranslate();
             }
-            Delay = _model.Delay;
-            Topic = _model.TopicMailing;
-            Text = _model.MailingText;
-            Trigger = _model.MailingTrigger;
         }
         [Reactive]
         public int Id { get; set; }

@@ -46,12 +46,12 @@ namespace bravirix.Views.Cells.Messenger
                         chatTextInput.Focus();
                     else
                         ViewModel.FocusState = false;
-                    ViewModel.SendMessageCommand.Execute();
+                    ViewModel.SendMessageCommand.Execute().Subscribe();
                 }
             }
             else
             {
-                (this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel).SendMessageCommand.Execute();
+                (this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel).SendMessageCommand.Execute().Subscribe();
             }
         }
 

@@ -1,0 +1,160 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using bravirix.Common.Enums;
+using bravirix.Common.Helpers;
+using bravirix.Models.RestResponse;
+using bravirix.Models.RestResponse.Notifications;
+using bravirix.Rest.Api;
+using bravirix.ViewModels.ItemsViewModels.Mailing;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using Splat;
+using Xamarin.Forms;
+
+namespace bravirix.ViewModels.PagesViewModels
+{
+    /// <summary>
+    /// The automated mailings of a course: the list, a new one, and each one's actions popup.
+    /// </summary>
+    public class MailingViewModel : BasePageViewModel
+    {
+        private readonly INotificationApi notificationApi;
+
+        private readonly ICoursesApi coursesApi;
+
+        private Course course = new Course();
+
+        [Reactive] public string CourseId { get; set; }
+
+        [Reactive] public bool CanControl { get; set; }
+
+        [Reactive] public bool IsEmptyView { get; set; }
+
+        [Reactive] public bool IsRefreshing { get; set; }
+
+        public ObservableCollection<MailingObjectItemViewModel> MailingsCollection { get; } = new ObservableCollection<MailingObjectItemViewModel>();
+
+        public ReactiveCommand<Unit, Unit> NavigateToCourseNavigationPageCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> ControlCourseCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> CreateMailingCommand { get; }
+
+        public ReactiveCommand<MailingObjectItemViewModel, Unit> ContextMenuCommand { get; }
+
+        public MailingViewModel()
+        {
+            notificationApi = Locator.Current.GetService<INotificationApi>();
+            coursesApi = Locator.Current.GetService<ICoursesApi>();
+
+            ReloadContentCommand = ReactiveCommand.CreateFromTask<bool>(async _ =>
+            {
+                await Load();
+                IsRefreshing = false;
+            });
+            NavigateToCourseNavigationPageCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                await Interactions.Navigate.Handle($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
+            });
+            ControlCourseCommand = ReactiveCommand.CreateFromTask(ControlCourse, this.WhenAnyValue(vm => vm.CanControl));
+            CreateMailingCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var settings = await Interactions.Navigate.Handle(Routes.SETTING_MAILING_PAGE) as MailingSettingsPageViewModel;
+                if (settings != null)
+                {
+                    settings.CourseId = CourseId;
+                }
+            });
+            ContextMenuCommand = ReactiveCommand.CreateFromTask<MailingObjectItemViewModel>(async item =>
+            {
+                await Interactions.Popup<MailingPopupViewModel>.Interaction.Handle(popup =>
+                {
+                    popup.CourseId = CourseId;
+                    popup.CurrentMailing = item;
+                    popup.MailingsCollection = MailingsCollection;
+                    popup.HasFullAccess = CanControl;
+                });
+            });
+
+            // Reloaded each time the page appears, so a mailing made or edited on the settings
+            // page shows.
+            IsAppearingObservable
+                .Where(appearing => appearing)
+                .Select(_ => this.WhenAnyValue(vm => vm.CourseId).Where(id => !string.IsNullOrEmpty(id)).Take(1))
+                .Switch()
+                .SelectMany(_ => Observable.FromAsync(Load))
+                .Subscribe()
+                .DisposeWith(SubscriptionDisposables);
+
+            MailingsCollection.CollectionChanged += (sender, args) => IsEmptyView = MailingsCollection.Count == 0;
+
+            SetupErrors();
+        }
+
+        private async Task Load()
+        {
+            IsBusy = true;
+            // The course gives the user's role in it, which opens the course control menu.
+            var courseResponse = await RequestApi<Course>(() => coursesApi.View(CourseId));
+            if (courseResponse.IsSuccess)
+            {
+                course = courseResponse.Result ?? new Course();
+                CanControl = course.Role == (int)UserInCourseRole.Owner || course.Role == (int)UserInCourseRole.Admin || course.Role == (int)UserInCourseRole.Partner;
+            }
+
+            var response = await RequestApi<List<MailingObject>>(() => notificationApi.MailingList(CourseId));
+            IsBusy = false;
+            if (!response.IsSuccess)
+            {
+                return;
+            }
+
+            MailingsCollection.Clear();
+            foreach (var mailing in response.Result ?? new List<MailingObject>())
+            {
+                MailingsCollection.Add(new MailingObjectItemViewModel(mailing));
+            }
+        }
+
+        /// <summary>
+        /// The course control menu, as on the course contents page.
+        /// </summary>
+        private async Task ControlCourse()
+        {
+            var people = "CourseDetails_People".TryTranslate();
+            var structure = "CourseDetails_Structure".TryTranslate();
+            var mailings = "CourseDetails_Mailings".TryTranslate();
+            var finances = "CourseDetails_Finances".TryTranslate();
+            var choice = await Interactions.Actions.Handle(new ActionSheetArgs(course.Title, new[] { people, structure, mailings, finances }, "CourseDetails_Cancel".TryTranslate()));
+
+            string route = null;
+            if (choice == people)
+            {
+                route = $"{Routes.COURSES_PAGE}?course_id={CourseId}&role={course.Role}";
+            }
+            else if (choice == structure)
+            {
+                route = $"{Routes.EDITCOURSE_PAGE}?course_id={CourseId}";
+            }
+            else if (choice == mailings)
+            {
+                route = $"{Routes.MAILING_PAGE}?course_id={CourseId}";
+            }
+            else if (choice == finances)
+            {
+                var page = Device.Idiom == TargetIdiom.Tablet ? Routes.FINANCIAL_INFO_PAGE_TABLET : Routes.FINANCIAL_INFO_PAGE_PHONE;
+                route = $"{page}?course_id={CourseId}";
+            }
+
+            if (route != null)
+            {
+                await Interactions.Navigate.Handle(route);
+            }
+        }
+    }
+}

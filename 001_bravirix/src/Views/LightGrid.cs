@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace bravirix.Views
+{
+    /// <summary>
+    /// The app's plain layout grid.
+    /// </summary>
+    public class LightGrid : Grid
+    {
+    }
+}
