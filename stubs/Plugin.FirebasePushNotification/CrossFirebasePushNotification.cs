@@ -3,6 +3,14 @@ namespace Plugin.FirebasePushNotification
 {
     public static class CrossFirebasePushNotification
     {
-        public static FirebasePushNotificationManager Current { get; } = new FirebasePushNotificationManager();
+        public static FirebasePushNotificationManager Current { get; private set; } = new FirebasePushNotificationManager();
+
+        /// <summary>
+        /// Host hook: a newly started app process gets a plugin with no subscribers.
+        /// </summary>
+        public static void Reset()
+        {
+            Current = new FirebasePushNotificationManager();
+        }
     }
 }

@@ -152,6 +152,7 @@ namespace Xamarin.Forms.Platform.Android
             }
 
             dialogs.Clear();
+            Plugin.FirebasePushNotification.CrossFirebasePushNotification.Reset();
             Screen.Reset();
             HookDialogs();
             HookPopups(application);
