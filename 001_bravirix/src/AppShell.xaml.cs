@@ -36,6 +36,8 @@ namespace bravirix
             InitializeComponent();
 
             Routing.RegisterRoute(Routes.COURSE_DETAILS_PAGE, typeof(CourseDetailsPage));
+            Routing.RegisterRoute(Routes.LESSONPAGE, typeof(LessonPage));
+            RegisterPopup<ImageZoomPopupViewModel, ImageZoomPopup>(page => page.ViewModel);
             Routing.RegisterRoute(Routes.DIALOGS_PAGE, typeof(ListOfDialogsPage));
             Routing.RegisterRoute(Routes.MESSAGES_PAGE, typeof(ListOfMessagesPage));
             Routing.RegisterRoute(Routes.EDITCOURSE_PAGE, typeof(EditCoursePage));
@@ -49,6 +51,12 @@ namespace bravirix
             Routing.RegisterRoute(Routes.MAILING_PAGE, typeof(MailingPage));
             Routing.RegisterRoute(Routes.SETTING_MAILING_PAGE, typeof(MailingSettingsPage));
             RegisterPopup<MailingPopupViewModel, MailingPopup>(page => page.ViewModel);
+
+            Routing.RegisterRoute(Routes.FINANCIAL_INFO_PAGE_PHONE, typeof(FinancialInfoPageForPhone));
+            Routing.RegisterRoute(Routes.FINANCIAL_INFO_PAGE_TABLET, typeof(FinancialInfoPageForTablet));
+            Routing.RegisterRoute(Routes.WEBPAYMENT, typeof(WebViewForPayment));
+            Routing.RegisterRoute(PaymentNavigation.COURSE_PAYMENT_PAGE, typeof(CoursePaymentPage));
+            RegisterPopup<CoursePaymentPopupViewModel, CoursePaymentPopup>(page => page.ViewModel);
 
             Routing.RegisterRoute(Routes.CREATECOURSE_PAGE, typeof(CreateCoursePage));
             Routing.RegisterRoute(Routes.PHOTOEDITOR_PAGE_RECT, typeof(PhotoEditorCoursesPage));

@@ -18,6 +18,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
+using ImageButton = Android.Widget.ImageButton;
 
 [assembly: ExportRenderer(typeof(NativeCellSecond), typeof(NativeAndroidCellMeMessageCourseRenderer))]
 
@@ -177,12 +178,13 @@ namespace bravirix.Droid.Renderers
     }
 
     /// <summary>
-    /// The renderer keeps the last row it produced in a single field. Property changes are applied
-    /// to that row, whichever model raised them.
+    /// Keeps the row bound to each model, so a property change updates the row of the model that
+    /// raised it.
     /// </summary>
     public class NativeAndroidCellMeMessageCourseRenderer : ViewCellRenderer
     {
         NativeAndroidCellMeMessageCourse cell;
+        readonly Dictionary<NativeCellSecond, NativeAndroidCellMeMessageCourse> rows = new Dictionary<NativeCellSecond, NativeAndroidCellMeMessageCourse>();
 
 
         protected override AView GetCellCore(Cell item, AView convertView, ViewGroup parent, Context context)
@@ -201,11 +203,13 @@ namespace bravirix.Droid.Renderers
                 // Detaches from the model the recycled row was bound to, before it is rebound, so
                 // old models stop updating this row.
                 cell.NativeCell.PropertyChanged -= OnNativeCellPropertyChanged;
+                rows.Remove(cell.NativeCell);
                 // Removes before adding, so the deleter never ends up with two ClickDeleter
                 // subscriptions.
                 cell.SwipeLayout.FindViewById(Resource.Id.deleter).Click -= cell.ClickDeleter;
             }
 
+            rows[nativeCell] = cell;
             nativeCell.PropertyChanged += OnNativeCellPropertyChanged;
             cell.SwipeLayout.FindViewById(Resource.Id.deleter).Click += cell.ClickDeleter;
             // UpdateCell runs last, so NativeCell already points at the new model when
@@ -217,17 +221,17 @@ namespace bravirix.Droid.Renderers
         void OnNativeCellPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var cell = (NativeCellSecond)sender;
+            if (!rows.TryGetValue(cell, out var row))
+                return;
+
             if (e.PropertyName == NativeCellSecond.MessageTextProperty.PropertyName)
-                this.cell.MessageTextView.Text = cell.MessageText;
+                row.MessageTextView.Text = cell.MessageText;
 
             if (e.PropertyName == NativeCellSecond.TimeProperty.PropertyName)
-                this.cell.TimeView.Text = cell.Time;
+                row.TimeView.Text = "Messenger_SendDate".TryTranslate() + cell.Time;
 
             if (e.PropertyName == NativeCellSecond.AttachmentProperty.PropertyName)
-                this.cell.SetAttach(cell.Attachment);
-
-            if (e.PropertyName == NativeCellSecond.FullCellProperty.PropertyName)
-                this.cell.NativeCell.FullCell = cell.FullCell;
+                row.SetAttach(cell.Attachment);
         }
 
     }

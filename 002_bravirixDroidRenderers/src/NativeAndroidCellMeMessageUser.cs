@@ -18,6 +18,7 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using AView = Android.Views.View;
+using ImageButton = Android.Widget.ImageButton;
 
 [assembly: ExportRenderer(typeof(NativeCellThird), typeof(NativeAndroidCellMeMessageUserRenderer))]
 
@@ -236,12 +237,13 @@ namespace bravirix.Droid.Renderers
     }
 
     /// <summary>
-    /// Holds only the most recently produced row, and every subscribed model's changes are written
-    /// to that row.
+    /// Keeps the row bound to each model, so a property change updates the row of the model that
+    /// raised it.
     /// </summary>
     public class NativeAndroidCellMeMessageUserRenderer : ViewCellRenderer
     {
         NativeAndroidCellMeMessageUser cell;
+        readonly Dictionary<NativeCellThird, NativeAndroidCellMeMessageUser> rows = new Dictionary<NativeCellThird, NativeAndroidCellMeMessageUser>();
 
 
         protected override AView GetCellCore(Cell item, AView convertView, ViewGroup parent, Context context)
@@ -259,10 +261,12 @@ namespace bravirix.Droid.Renderers
             {
                 // Detaches from the previous model first, so it no longer drives this row.
                 cell.NativeCell.PropertyChanged -= OnNativeCellPropertyChanged;
+                rows.Remove(cell.NativeCell);
                 // Remove-then-add keeps exactly one deleter subscription per row.
                 cell.SwipeLayout.FindViewById(Resource.Id.deleter).Click -= cell.ClickDeleter;
             }
 
+            rows[nativeCell] = cell;
             nativeCell.PropertyChanged += OnNativeCellPropertyChanged;
             cell.SwipeLayout.FindViewById(Resource.Id.deleter).Click += cell.ClickDeleter;
             cell.UpdateCell(nativeCell);
@@ -272,17 +276,17 @@ namespace bravirix.Droid.Renderers
         void OnNativeCellPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             var cell = (NativeCellThird)sender;
+            if (!rows.TryGetValue(cell, out var row))
+                return;
+
             if (e.PropertyName == NativeCellThird.MessageTextProperty.PropertyName)
-                this.cell.MessageTextView.Text = cell.MessageText;
+                row.MessageTextView.Text = cell.MessageText;
 
             if (e.PropertyName == NativeCellThird.TimeProperty.PropertyName)
-                this.cell.TimeView.Text = cell.Time;
+                row.TimeView.Text = "Messenger_SendDate".TryTranslate() + cell.Time;
 
             if (e.PropertyName == NativeCellThird.AttachmentProperty.PropertyName)
-                this.cell.SetAttach(cell.Attachment);
-
-            if (e.PropertyName == NativeCellThird.FullCellProperty.PropertyName)
-                this.cell.NativeCell.FullCell = cell.FullCell;
+                row.SetAttach(cell.Attachment);
         }
     }
 }

@@ -62,6 +62,8 @@ namespace Server
         /// <summary>0 weekly, 1 monthly, 2 yearly.</summary>
         public int FrequencyOfPayment { get; set; }
         public int Balance { get; set; }
+        /// <summary>The payout card, 16 digits, or null.</summary>
+        public string Card { get; set; }
     }
 
     /// <summary>
@@ -86,6 +88,23 @@ namespace Server
         public int CourseId { get; set; }
         public string Title { get; set; }
         public int Sort { get; set; }
+    }
+
+    /// <summary>
+    /// A widget of a lesson: Content as the app reads it; Answers: the users' test answers.
+    /// </summary>
+    public class WidgetRecord
+    {
+        public int Id { get; set; }
+        public int LessonId { get; set; }
+        public int Sort { get; set; }
+        public int Points { get; set; }
+        /// <summary>"text", "image", "onlinevideo", "onlinemusic", "table", "test" or "file".</summary>
+        public string Type { get; set; }
+        /// <summary>The content JSON, keyed by the app's content class property names.</summary>
+        public JsonNode Content { get; set; }
+        /// <summary>A test's answers: user id → the checked ids ("1,3") or the open text.</summary>
+        public System.Collections.Generic.Dictionary<int, string> Answers { get; set; } = new System.Collections.Generic.Dictionary<int, string>();
     }
 
     /// <summary>
@@ -165,5 +184,34 @@ namespace Server
         public string Name { get; set; }
         public string ContentType { get; set; }
         public byte[] Content { get; set; }
+    }
+
+    /// <summary>
+    /// A row of a course's payment history: Type as the app's FinanceModel (0 course bought,
+    /// 1 lesson bought, 2 top-up, 3 debit, 4 withdrawal, 5 withdrawal request, 6 request
+    /// rejected); Price negative for money leaving the course; Date unix seconds.
+    /// </summary>
+    public class PaymentRecord
+    {
+        public int Id { get; set; }
+        public int CourseId { get; set; }
+        public string Name { get; set; }
+        public int Type { get; set; }
+        public int Price { get; set; }
+        public long Date { get; set; }
+    }
+
+    /// <summary>
+    /// A pay link handed out by /courses/pay: what it is for (a course with a period, a lesson,
+    /// or a top-up sum) and who asked.
+    /// </summary>
+    public class InvoiceRecord
+    {
+        public string Id { get; set; }
+        public int UserId { get; set; }
+        public int CourseId { get; set; }
+        public int LessonId { get; set; }
+        public int Period { get; set; }
+        public double Sum { get; set; }
     }
 }

@@ -27,6 +27,10 @@ namespace Server
 
         public List<LessonRecord> Lessons { get; set; } = new List<LessonRecord>();
 
+        public List<PaymentRecord> Payments { get; set; } = new List<PaymentRecord>();
+
+        public List<WidgetRecord> Widgets { get; set; } = new List<WidgetRecord>();
+
         public static Seed Load(string path)
         {
             if (!File.Exists(path))

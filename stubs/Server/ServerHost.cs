@@ -47,7 +47,9 @@ namespace Server
             CoursesEndpoints.Map(app);
             MessengerEndpoints.Map(app);
             ContentEndpoints.Map(app);
+            LessonEndpoints.Map(app);
             CourseAdminEndpoints.Map(app);
+            PaymentEndpoints.Map(app);
             app.MapFallback(context => Api.Write(context, StatusCodes.Status404NotFound,
                 Api.Serialize(Api.Failure(Messages.UnknownMethod))));
 

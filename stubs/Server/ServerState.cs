@@ -23,6 +23,11 @@ namespace Server
         public List<MailingRecord> Mailings { get; }
         public List<SectionRecord> Sections { get; }
         public List<LessonRecord> Lessons { get; }
+        /// <summary>The courses' payment histories.</summary>
+        public List<PaymentRecord> Payments { get; }
+        /// <summary>The pay links handed out, none of them paid.</summary>
+        public List<InvoiceRecord> Invoices { get; } = new List<InvoiceRecord>();
+        public List<WidgetRecord> Widgets { get; }
         /// <summary>Bearer token → user id.</summary>
         public Dictionary<string, int> Tokens { get; } = new Dictionary<string, int>(StringComparer.Ordinal);
         /// <summary>Uploaded file name → the file, served at /files/{name}.</summary>
@@ -40,6 +45,8 @@ namespace Server
             Mailings = seed.Mailings ?? new List<MailingRecord>();
             Sections = seed.Sections ?? new List<SectionRecord>();
             Lessons = seed.Lessons ?? new List<LessonRecord>();
+            Payments = seed.Payments ?? new List<PaymentRecord>();
+            Widgets = seed.Widgets ?? new List<WidgetRecord>();
         }
 
         /// <summary>

@@ -326,10 +326,11 @@ namespace bravirix.Views
                     }
                 }
             }
-            else
+            else if (FirstPlaceholder != null)
             {
                 // Only the first group shows its placeholder again when emptied by typing; the
-                // other groups rely on their backspace handlers.
+                // other groups rely on their backspace handlers. The first empty text arrives
+                // while the XAML is still loading, before the placeholder field is set.
                 FirstPlaceholder.IsVisible = true;
             }
         }

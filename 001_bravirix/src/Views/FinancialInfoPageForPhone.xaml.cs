@@ -1,5 +1,7 @@
+using System;
 using bravirix.ViewModels.PagesViewModels;
 
+using bravirix.Common.Helpers;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
@@ -14,6 +16,57 @@ namespace bravirix.Views
         public FinancialInfoPageForPhone()
         {
             InitializeComponent();
+        }
+
+        public string CourseId
+        {
+            set => ViewModel.CourseId = Uri.UnescapeDataString(value ?? string.Empty);
+        }
+
+        public string IsPush
+        {
+            set => ViewModel.IsPush = value == "1";
+        }
+
+        /// <summary>
+        /// The page built in code: the balance, the payout card, the sum with payout and top-up,
+        /// and the payment history.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            var back = new Label { Text = "Common_BACK".TryTranslate(), AutomationId = "back" };
+            back.GestureRecognizers.Add(new TapGestureRecognizer { Command = ViewModel.BackCommand });
+
+            var title = new Label { Text = "Finance_Title".TryTranslate(), FontSize = 24, FontFamily = (string)GetResource("Bold") };
+
+            var balance = new Label { AutomationId = "balance" };
+            balance.SetBinding(Label.TextProperty, new Binding(nameof(FinancialInfoPageViewModel.Balance), stringFormat: "Finance_Balance".TryTranslate() + ": {0}"));
+
+            var card = new CardNumberEntry();
+            card.SetBinding(CardNumberEntry.CardNumberProperty, nameof(FinancialInfoPageViewModel.CardNumber));
+
+            var sum = new Entry { Placeholder = "Finance_Sum".TryTranslate(), Keyboard = Keyboard.Numeric, AutomationId = "sum" };
+            sum.SetBinding(Entry.TextProperty, nameof(FinancialInfoPageViewModel.Sum));
+
+            var payout = new Button { Text = "Finance_Payout".TryTranslate(), AutomationId = "payout", Command = ViewModel.PayoutCommand };
+            var topUp = new Button { Text = "Finance_TopUp".TryTranslate(), AutomationId = "topup", Command = ViewModel.TopUpCommand };
+
+            var errors = new ErrorsFrame();
+            errors.SetBinding(ErrorsFrame.ErrorsCollectionProperty, nameof(FinancialInfoPageViewModel.Errors));
+
+            var payments = new CollectionView
+            {
+                ItemsSource = ViewModel.PaymentsCollection,
+                ItemTemplate = CreateFinancialItemTemplate(),
+                EmptyView = "Finance_Empty".TryTranslate()
+            };
+
+            Content = new StackLayout
+            {
+                Margin = new Thickness(20, 10),
+                Spacing = 12,
+                Children = { back, title, balance, card, sum, new StackLayout { Orientation = StackOrientation.Horizontal, Children = { payout, topUp } }, errors, payments }
+            };
         }
 
         private static object GetResource(string key)

@@ -14,5 +14,15 @@ namespace bravirix.Views
         /// query keys.
         /// </summary>
         public FinancialInfoPageForTablet() => InitializeComponent();       
+
+        public string CourseId
+        {
+            set => ViewModel.CourseId = System.Uri.UnescapeDataString(value ?? string.Empty);
+        }
+
+        public string IsPush
+        {
+            set => ViewModel.IsPush = value == "1";
+        }
     }
 }

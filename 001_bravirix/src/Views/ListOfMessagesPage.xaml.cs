@@ -24,14 +24,13 @@ namespace bravirix.Views
             // this call.
             InitializeComponent();
 
-            // The own-message cells and the attachment rows are built in code; the XAML templates
-            // take the attachment rows as the dynamic resource AttachmentTemplate.
+            // The own-message cells (iOS) and the attachment rows are built in code; the XAML
+            // templates take the attachment rows as the dynamic resource AttachmentTemplate. On
+            // Android the XAML's native cells show the messages.
             Resources["AttachmentTemplate"] = CreateAttachmentTemplate();
             var selector = (MessengerDataTemplateSelector)Resources["MessegerDataTemplateSelector"];
             selector.MyMessagesType_ios = CreateOwnMessageTemplate();
-            selector.MyMessagesType_android = selector.MyMessagesType_ios;
             selector.MyMessagesTypeStudent_ios = new DataTemplate(CreateOwnMessageCell);
-            selector.MyMessagesTypeStudent_android = selector.MyMessagesTypeStudent_ios;
 
             SubscribePageEvents();
         }

@@ -35,6 +35,11 @@ namespace Android.App
 
     public class Activity : ContextWrapper
     {
+        public Android.Views.LayoutInflater LayoutInflater
+        {
+            get { return new Android.Views.LayoutInflater(this); }
+        }
+
         /// <summary>
         /// The host creates the activity as the OS would: OnCreate runs once.
         /// </summary>

@@ -29,8 +29,14 @@ namespace Xamarin.Forms
 
         public static bool IsInitialized { get; private set; }
 
+        /// <summary>
+        /// The activity Init was called with (the context the native cells are made in).
+        /// </summary>
+        public static Context Context { get; private set; }
+
         public static void Init(Context activity, Bundle bundle)
         {
+            Context = activity;
             MainLooper.Attach();
             Network.Watch();
             Device.PlatformServices = new AndroidPlatformServices();

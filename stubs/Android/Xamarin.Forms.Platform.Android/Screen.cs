@@ -426,6 +426,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             focused = null;
             ScreenTree.Reset();
+            NativeCells.Reset();
         }
 
         // ---- printing -------------------------------------------------------------------------
@@ -502,6 +503,8 @@ namespace Xamarin.Forms.Platform.Android
                     return $"[toolbar{Id(element)} {Quote(toolbar.Text ?? ImageName(toolbar.IconImageSource))}]{(toolbar.IsEnabled ? " (tap)" : " (disabled)")}";
                 case NodeKind.SwipeItem:
                     return $"[swipe item{Id(element)}{(element is MenuItem menu ? " " + Quote(menu.Text) : string.Empty)}] (tap)";
+                case NodeKind.Native:
+                    return NativeViews.Describe(node.Native);
             }
 
             var line = DescribeElement(node, inputs, consumed, tap);
@@ -994,6 +997,9 @@ namespace Xamarin.Forms.Platform.Android
                     }
 
                     yield break;
+                case NodeKind.Native:
+                    yield return (NativeViews.TextOf(node.Native), null, false);
+                    yield break;
             }
 
             switch (element)
@@ -1281,6 +1287,9 @@ namespace Xamarin.Forms.Platform.Android
                             owner.Close(false);
                         }
                     };
+                case NodeKind.Native:
+                    var native = node.Native;
+                    return native.HasOnClickListeners ? () => native.PerformClick() : (Action)null;
             }
 
             switch (element)
@@ -1395,6 +1404,11 @@ namespace Xamarin.Forms.Platform.Android
         private static Action SwipeAction(Node node, SwipeDirection direction)
         {
             var element = node.Element;
+            if (node.Kind == NodeKind.Native)
+            {
+                return NativeViews.SwipeAction(node.Native, direction);
+            }
+
             if (element is View view)
             {
                 var recognizers = view.GestureRecognizers.OfType<SwipeGestureRecognizer>().Where(r => (r.Direction & direction) == direction).ToList();

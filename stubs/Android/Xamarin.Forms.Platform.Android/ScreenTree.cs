@@ -13,7 +13,8 @@ namespace Xamarin.Forms.Platform.Android
         Element,
         Tab,
         Toolbar,
-        SwipeItem
+        SwipeItem,
+        Native
     }
 
     /// <summary>
@@ -40,6 +41,7 @@ namespace Xamarin.Forms.Platform.Android
         public int Order;
         public ItemInfo Item;
         public SwipeView SwipeOwner;
+        public global::Android.Views.View Native;
 
         public IEnumerable<Node> Ancestors()
         {
@@ -191,6 +193,13 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
 
+            if (node.Kind == NodeKind.Element && node.Element is Cell cell && NativeCells.RowOf(cell, node.Item?.Owner) is global::Android.Views.View row)
+            {
+                // A cell with a renderer shows the native row the renderer made.
+                AddNative(node, row);
+                return;
+            }
+
             foreach (var (child, kind) in ChildrenOf(node.Element))
             {
                 if (child is VisualElement visual && !visual.IsVisible)
@@ -205,6 +214,25 @@ namespace Xamarin.Forms.Platform.Android
                 }
 
                 AddChildren(added);
+            }
+        }
+
+        private void AddNative(Node parent, global::Android.Views.View view)
+        {
+            if (view.Visibility != global::Android.Views.ViewStates.Visible)
+            {
+                return;
+            }
+
+            var node = Add(parent, parent.Element, NodeKind.Native, null);
+            node.Item = null;
+            node.Native = view;
+            if (view is global::Android.Views.ViewGroup group)
+            {
+                for (var i = NativeViews.FirstShownChild(group); i < group.ChildCount; i++)
+                {
+                    AddNative(node, group.GetChildAt(i));
+                }
             }
         }
 

@@ -22,6 +22,7 @@ namespace bravirix.Common.Helpers
         public static readonly bool PrioritySystemThemeDefault = false;
         public static readonly string CurrentUserAppIconDefault = "appicon_light";
         public static readonly string ApiBaseAddressDefault = "https://api.learnhub.example";
+        public static readonly string OEmbedBaseAddressDefault = "https://soundcloud.com";
         #endregion
 
 
@@ -54,6 +55,8 @@ namespace bravirix.Common.Helpers
         private const string CurrentUserAppIconKey = "currentuserappiconkey";
 
         private const string ApiBaseAddressKey = "apibaseaddress";
+
+        private const string OEmbedBaseAddressKey = "oembedbaseaddress";
 
         #endregion
 
@@ -128,6 +131,15 @@ namespace bravirix.Common.Helpers
         {
             get => Preferences.Get(ApiBaseAddressKey, ApiBaseAddressDefault);
             set => Preferences.Set(ApiBaseAddressKey, value);
+        }
+
+        /// <summary>
+        /// Where the audio widgets' oEmbed snippets are asked for.
+        /// </summary>
+        public static string OEmbedBaseAddress
+        {
+            get => Preferences.Get(OEmbedBaseAddressKey, OEmbedBaseAddressDefault);
+            set => Preferences.Set(OEmbedBaseAddressKey, value);
         }
         #endregion
 

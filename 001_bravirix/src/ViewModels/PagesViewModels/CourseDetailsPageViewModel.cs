@@ -113,8 +113,8 @@ namespace bravirix.ViewModels.PagesViewModels
         {
             if (lesson.IsNotAvailableLesson)
             {
-                // A lesson that is not paid for opens the lesson payment popup of the payments
-                // issue; until it comes the lesson stays closed.
+                // A lesson that is not paid for opens the lesson payment.
+                await PaymentNavigation.OpenLessonPayment(lesson.LessonId, lesson.Title, lesson.Lesson.Price);
                 return;
             }
 

@@ -105,7 +105,7 @@ namespace bravirix.ViewModels.PagesViewModels
             // on and "0" for off. On failure it is flipped back, so the switch shows the server
             // state again.
             SubscriptionState = !SubscriptionState;
-            var result = await RequestApi<Course>(() => CoursesApi.SubscriptionPayment(CurrentCourseId,
+            var result = await RequestApi<Course>(() => CoursesApi.SubscriptionPayment(CourseId,
                 SubscriptionState ? "1" : "0"));
             
             if(result.IsSuccess)

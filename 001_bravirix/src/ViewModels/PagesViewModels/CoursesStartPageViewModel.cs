@@ -132,7 +132,7 @@ namespace bravirix.ViewModels.PagesViewModels
 
         /// <summary>
         /// A teacher role opens the course's dialogs, a student the chat with the course; an unpaid
-        /// student course stays closed until it is paid.
+        /// student course opens its payment.
         /// </summary>
         private async Task OpenCourse(CourseItemViewModel course)
         {
@@ -153,6 +153,10 @@ namespace bravirix.ViewModels.PagesViewModels
             {
                 App.SetColorCourse();
                 await Interactions.Navigate.Handle($"{Routes.MESSAGES_PAGE}?course_id={course.CourseId}&user_id={course.TeacherId}&isstudent=1&design={Uri.EscapeDataString(course.Design ?? string.Empty)}&name={Uri.EscapeDataString(course.Title ?? string.Empty)}");
+            }
+            else
+            {
+                await PaymentNavigation.OpenCoursePayment(course.CourseId, course.Title, course.FullPrice, course.Period, course.Design, course.SubscriptionState);
             }
         }
 

@@ -10,6 +10,7 @@ using bravirix.Common.Helpers;
 using bravirix.Common.Managers;
 using bravirix.Models.RestResponse;
 using bravirix.Rest.Api;
+using bravirix.ViewModels.ItemsViewModels.Courses;
 using bravirix.ViewModels.ItemsViewModels.Messenger;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -90,7 +91,12 @@ namespace bravirix.ViewModels.PagesViewModels
 
             var item = new CourseItemViewModelForMessenger(course);
             var design = Uri.EscapeDataString(course.DisignOfCourse ?? string.Empty);
-            if (item.IsStudent)
+            var card = new CourseItemViewModel(course);
+            if (!card.Paid)
+            {
+                await PaymentNavigation.OpenCoursePayment(card.CourseId, card.Title, card.FullPrice, card.Period, card.Design, card.SubscriptionState);
+            }
+            else if (item.IsStudent)
             {
                 await Navigate.Handle($"{Routes.MESSAGES_PAGE}?course_id={course.Id}&user_id={course.TeacherId}&isstudent=1&design={design}&name={Uri.EscapeDataString(course.Title ?? string.Empty)}");
             }

@@ -109,17 +109,10 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         }
 
                         var anotherwidget = JsonSerializer.Deserialize<OtherTestWidget>(_model.WidgetContent.ToString());
-                        // The user's selected ids are joined with no separator, so the later
-                        // Contains checks are substring tests. With ten or more answers, a
-                        // selected "10" also marks "1" as checked.
-                        string checkusransw = string.Empty;
-                        if (anotherwidget.UserAnswer.Length > 0)
-                        {
-                            for (int i = 0; i < anotherwidget.UserAnswer.Length; i++)
-                            {
-                                checkusransw += anotherwidget.UserAnswer[i];
-                            }
-                        }
+                        // The user's selected ids and the right ids are compared as whole ids,
+                        // so with ten or more answers a selected "10" does not mark "1".
+                        var checkusransw = anotherwidget.UserAnswer ?? new string[0];
+                        var rightansw = (anotherwidget.RightAnswers ?? string.Empty).Split(',').Select(x => x.Trim()).ToArray();
                         string truere = string.Empty;
 
                         // Answers are looked up by the keys "1".."n" in order. A gap in the keys
@@ -133,13 +126,13 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                                 OtherTestAnswer.Add(new AnswerItem() {
                                     Id = $"{i + 1}",
                                     Answer = anotherwidget.Answers?[$"{i + 1}"],
-                                    IsChecked = anotherwidget.RightAnswers == null ? false : anotherwidget.RightAnswers.Contains($"{i + 1}"),
+                                    IsChecked = rightansw.Contains($"{i + 1}"),
                                     Sort = i
                                 });
 
                                 if(OtherTestAnswer[i].IsChecked)
                                 {
-                                    truere += OtherTestAnswer[i].Id;
+                                    truere += (truere == string.Empty ? string.Empty : ",") + OtherTestAnswer[i].Id;
                                 }
                             }
                             else
@@ -148,14 +141,14 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                                 {
                                     Id = $"{i + 1}",
                                     Answer = anotherwidget.Answers?[$"{i + 1}"],
-                                    IsRightAnswer = anotherwidget.RightAnswers == null ? false : anotherwidget.RightAnswers.Contains($"{i + 1}"),
-                                    IsChecked = checkusransw == null ? false : checkusransw.Contains($"{i + 1}"),
+                                    IsRightAnswer = rightansw.Contains($"{i + 1}"),
+                                    IsChecked = checkusransw.Contains($"{i + 1}"),
                                     Sort = i
                                 });
 
                                 if (OtherTestAnswer[i].IsChecked)
                                 {
-                                    truere += OtherTestAnswer[i].Id;
+                                    truere += (truere == string.Empty ? string.Empty : ",") + OtherTestAnswer[i].Id;
                                 }
                             }
                         }
@@ -166,7 +159,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         {
                             NoAnswer = true;                            
                         }
-                        else if(anotherwidget.RightAnswers.Replace(",", string.Empty) == truere)
+                        else if(string.Join(",", rightansw) == truere)
                         {
                             CorrectAnswer = true;
                         }
@@ -443,7 +436,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
             using (var client = new System.Net.WebClient())
             {
                 var json = 
-                    client.DownloadString($"https://soundcloud.com/oembed?format=json&url={Uri.EscapeDataString(url ?? string.Empty)}");
+                    client.DownloadString($"{bravirix.Common.Helpers.Settings.OEmbedBaseAddress}/oembed?format=json&url={Uri.EscapeDataString(url ?? string.Empty)}");
 
                 var str = JsonSerializer.Deserialize<SoundCloudJson>(json);
 

@@ -32,10 +32,10 @@ namespace bravirix.ViewModels.ItemsViewModels.FinancialInfo
             switch (_model.TypeOfPayment)
             {
                 case (int)Common.Enums.FinanceModel.BuyCourse:
-                    TypeName = "Finance_Buying_a_lesson".TryTranslate();
+                    TypeName = "Finance_Buying_the_course".TryTranslate();
                     break;
                 case (int)Common.Enums.FinanceModel.BuyLesson:
-                    TypeName = "Finance_Buying_the_course".TryTranslate();
+                    TypeName = "Finance_Buying_a_lesson".TryTranslate();
                     break;
                 case (int)Common.Enums.FinanceModel.AddSum:
                     TypeName = "Finance_Top_up_of_the_course_balance".TryTranslate();

@@ -26,6 +26,8 @@ namespace bravirix.Views.Cells.LessonWidget.UserView
 
             if (bindable is TableWidgetUser tableWidget)
             {
+                // The cells of a previous source are dropped before the new ones are added.
+                tableWidget.tableGrid.Children.Clear();
                 RowDefinitionCollection rowDefinitions = new RowDefinitionCollection();
                 ColumnDefinitionCollection columnDefinitions = new ColumnDefinitionCollection();
 

@@ -1,0 +1,67 @@
+using System;
+using System.Reactive.Linq;
+using System.Threading.Tasks;
+using bravirix.ViewModels;
+using bravirix.ViewModels.PagesViewModels;
+using Xamarin.Forms;
+
+namespace bravirix.Common.Helpers
+{
+    /// <summary>
+    /// Opens the payment of a course or a lesson: the popup on a phone, the page on a tablet.
+    /// </summary>
+    public static class PaymentNavigation
+    {
+        public const string COURSE_PAYMENT_PAGE = "CoursePaymentPage";
+
+        public static async Task OpenCoursePayment(int courseId, string title, int price, int period, string design, bool subscriptionState)
+        {
+            if (Device.Idiom == TargetIdiom.Tablet)
+            {
+                if (await Interactions.Navigate.Handle(COURSE_PAYMENT_PAGE) is CoursePaymentPageViewModel vm)
+                {
+                    vm.CourseId = courseId.ToString();
+                    vm.Title = title;
+                    vm.Price = price;
+                    vm.Period = period;
+                    vm.SubscriptionState = subscriptionState;
+                    vm.Design = design;
+                    vm.ReloadContentCommand.Execute(false).Subscribe();
+                }
+                return;
+            }
+
+            await Interactions.Popup<CoursePaymentPopupViewModel>.Interaction.Handle(popup =>
+            {
+                popup.CourseId = courseId.ToString();
+                popup.Title = title;
+                popup.Price = price;
+                popup.Period = period;
+                popup.SubscriptionState = subscriptionState;
+                popup.Design = design;
+            });
+        }
+
+        public static async Task OpenLessonPayment(int lessonId, string title, int price)
+        {
+            if (Device.Idiom == TargetIdiom.Tablet)
+            {
+                if (await Interactions.Navigate.Handle(COURSE_PAYMENT_PAGE) is CoursePaymentPageViewModel vm)
+                {
+                    vm.PageId = lessonId.ToString();
+                    vm.Title = title;
+                    vm.Price = price;
+                }
+                return;
+            }
+
+            await Interactions.Popup<CoursePaymentPopupViewModel>.Interaction.Handle(popup =>
+            {
+                popup.PageId = lessonId.ToString();
+                popup.Title = title;
+                popup.Price = price;
+                popup.Period = 1;
+            });
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace bravirix.Models.RestResponse
+{
+    public class TypeTest
+    {
+        public string Type { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace bravirix.ViewModels.ItemsViewModels.Courses
+{
+    public class TableItem
+    {
+        public string Cell { get; set; }
+    }
+}
