@@ -99,6 +99,22 @@ namespace bravirix.Views
             Grid.SetColumn(titleLabel, 1);
             titleLabel.SetBinding(Label.TextProperty, new TranslateExtension { Text = "Messenger_Title" }.ProvideValue(null));
             titleGrid.Children.Add(titleLabel);
+
+            // The course's contents, as the list icon of the mailing page's header.
+            var contentsButton = new ImageButton
+            {
+                Source = "list_icon.png",
+                AutomationId = "contents",
+                BackgroundColor = Color.Transparent,
+                HorizontalOptions = LayoutOptions.End,
+                VerticalOptions = LayoutOptions.Center,
+                WidthRequest = 23,
+                HeightRequest = 18
+            };
+            Grid.SetColumn(contentsButton, 2);
+            contentsButton.SetBinding(ImageButton.CommandProperty, "NavigateToCourseNavigationPageCommand");
+            contentsButton.SetDynamicResource(IconTintColorEffect.TintColorProperty, "SecondColor");
+            titleGrid.Children.Add(contentsButton);
             mainGrid.Children.Add(titleGrid);
 
             var separator = new BoxView

@@ -46,6 +46,8 @@ namespace bravirix.ViewModels.PagesViewModels
 
         public ReactiveCommand<DialogItemViewModel, Unit> NavigateToListOfMessagesCommand { get; }
 
+        public ReactiveCommand<Unit, Unit> NavigateToCourseNavigationPageCommand { get; }
+
         public ListOfDialogsPageViewModel()
         {
             messengerApi = Locator.Current.GetService<IMessengerApi>();
@@ -61,6 +63,11 @@ namespace bravirix.ViewModels.PagesViewModels
             NavigateToListOfMessagesCommand = ReactiveCommand.CreateFromTask<DialogItemViewModel>(async item =>
             {
                 await Navigate.Handle($"{Routes.MESSAGES_PAGE}?course_id={CourseId}&user_id={item.UserId}&isstudent=0&design={Uri.EscapeDataString(Design ?? string.Empty)}&name={Uri.EscapeDataString(item.Name ?? string.Empty)}");
+            });
+
+            NavigateToCourseNavigationPageCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                await Navigate.Handle($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
             });
 
             // Each appearing shows the course's design and the fresh list (counts change as chats

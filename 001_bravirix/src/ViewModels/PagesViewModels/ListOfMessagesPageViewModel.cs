@@ -77,6 +77,8 @@ namespace bravirix.ViewModels.PagesViewModels
 
         public ReactiveCommand<Unit, Unit> SendMessageCommand { get; }
 
+        public ReactiveCommand<Unit, Unit> NavigateToCourseNavigationPageCommand { get; }
+
         public ReactiveCommand<Unit, Unit> ShowMediaDialogCommand { get; }
 
         public ReactiveCommand<PendingAttachment, Unit> ClearFileCommand { get; }
@@ -103,6 +105,10 @@ namespace bravirix.ViewModels.PagesViewModels
                 }
             });
             SendMessageCommand = ReactiveCommand.CreateFromTask(SendMessage);
+            NavigateToCourseNavigationPageCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                await Navigate.Handle($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
+            });
             ShowMediaDialogCommand = ReactiveCommand.CreateFromTask(ShowMediaDialog);
             ClearFileCommand = ReactiveCommand.Create<PendingAttachment>(file => { Attachments.Remove(file); });
             OpenFileCommand = ReactiveCommand.CreateFromTask<Attach>(attach => Browser.OpenAsync(attach.Link));
