@@ -50,6 +50,7 @@ namespace Server
             LessonEndpoints.Map(app);
             CourseAdminEndpoints.Map(app);
             PaymentEndpoints.Map(app);
+            CertificateEndpoints.Map(app);
             app.MapFallback(context => Api.Write(context, StatusCodes.Status404NotFound,
                 Api.Serialize(Api.Failure(Messages.UnknownMethod))));
 

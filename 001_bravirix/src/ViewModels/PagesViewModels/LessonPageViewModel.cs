@@ -9,6 +9,7 @@ using bravirix.Common.Enums;
 using bravirix.Common.Helpers;
 using bravirix.Models.RestResponse;
 using bravirix.Rest.Api;
+using bravirix.ViewModels.Cells.Courses;
 using bravirix.ViewModels.ItemsViewModels.Courses;
 using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
@@ -19,11 +20,13 @@ namespace bravirix.ViewModels.PagesViewModels
 {
     /// <summary>
     /// A lesson from /content/viewpage: a header item, one item per widget and a footer item,
-    /// with the tests' answers and the lesson's completion.
+    /// with the tests' answers and the lesson's completion; the lesson strip shows the course's
+    /// lessons from App.CourseNavigation.
     /// </summary>
     public class LessonPageViewModel : BasePageViewModel
     {
         private readonly IContentApi contentApi;
+        private readonly ICoursesApi coursesApi;
 
         [Reactive] public string CourseId { get; set; }
 
@@ -33,7 +36,17 @@ namespace bravirix.ViewModels.PagesViewModels
 
         [Reactive] public double CourseFrameHeight { get; set; }
 
+        [Reactive] public bool IsCompletedCourse { get; set; }
+
         public ObservableCollection<WidgetItemViewModel> Widgets { get; } = new ObservableCollection<WidgetItemViewModel>();
+
+        public ObservableCollection<LessonItemViewModel> LessonsCollection { get; } = new ObservableCollection<LessonItemViewModel>();
+
+        public ReactiveCommand<Unit, Unit> OpenDetailsPageCommand { get; }
+
+        public ReactiveCommand<Unit, Unit> OpenCertificatePageCommand { get; }
+
+        public ReactiveCommand<LessonItemViewModel, Unit> OpenLessonPageCommand { get; }
 
         public ReactiveCommand<WidgetItemViewModel, Unit> ToAnswerCommand { get; }
 
@@ -50,6 +63,7 @@ namespace bravirix.ViewModels.PagesViewModels
         public LessonPageViewModel()
         {
             contentApi = Locator.Current.GetService<IContentApi>();
+            coursesApi = Locator.Current.GetService<ICoursesApi>();
 
             ToAnswerCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(item =>
                 SendAnswer(item, string.Join(",", item.OtherTestAnswer.Where(x => x.IsChecked).Select(x => x.Id))));
@@ -60,6 +74,12 @@ namespace bravirix.ViewModels.PagesViewModels
                 await Interactions.Popup<ImageZoomPopupViewModel>.Interaction.Handle(popup => popup.Image = item.Image));
             CompleteTheLessonCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(CompleteTheLesson);
             EditLessonCommand = ReactiveCommand.CreateFromTask(EditLesson, this.WhenAnyValue(vm => vm.IsAdmin));
+            OpenDetailsPageCommand = ReactiveCommand.CreateFromTask(async () =>
+            {
+                await Interactions.Navigate.Handle($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
+            });
+            OpenCertificatePageCommand = ReactiveCommand.CreateFromTask(OpenCertificate);
+            OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(OpenLessonPage);
 
             IsAppearingObservable
                 .Where(appearing => appearing)
@@ -83,6 +103,7 @@ namespace bravirix.ViewModels.PagesViewModels
             }
 
             var lesson = response.Result;
+            FillLessons();
             IsAdmin = lesson.Role == (int)UserInCourseRole.Owner || lesson.Role == (int)UserInCourseRole.Admin || lesson.Role == (int)UserInCourseRole.Partner;
 
             Widgets.Clear();
@@ -130,6 +151,66 @@ namespace bravirix.ViewModels.PagesViewModels
             if (response.IsSuccess)
             {
                 footer.Completed = !footer.Completed;
+                var current = LessonsCollection.FirstOrDefault(l => l.LessonId.ToString() == LessonId);
+                if (current != null)
+                {
+                    current.Lesson.Completed = footer.Completed;
+                    current.IsCompletedLesson = footer.Completed;
+                    current.SecondViewStatus = footer.Completed;
+                    IsCompletedCourse = LessonsCollection.All(l => l.IsCompletedLesson);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The strip's lessons: every lesson of the course from App.CourseNavigation, numbered in
+        /// order, when that navigation is of this lesson's course.
+        /// </summary>
+        private void FillLessons()
+        {
+            LessonsCollection.Clear();
+            var navigation = App.CourseNavigation;
+            if (navigation?.Course == null || navigation.Course.Id.ToString() != CourseId)
+            {
+                IsCompletedCourse = false;
+                return;
+            }
+
+            foreach (var item in navigation.Sections.SelectMany(s => s.Lessons).Select(l => new LessonItemViewModel(l)))
+            {
+                item.LessonSerialNumber = LessonsCollection.Count + 1;
+                item.IsFirstLesson = LessonsCollection.Count == 0;
+                LessonsCollection.Add(item);
+            }
+            if (LessonsCollection.Count > 0)
+            {
+                LessonsCollection.Last().IsLastLesson = true;
+            }
+            IsCompletedCourse = LessonsCollection.Count > 0 && LessonsCollection.All(l => l.IsCompletedLesson);
+        }
+
+        private async Task OpenLessonPage(LessonItemViewModel lesson)
+        {
+            if (lesson.IsNotAvailableLesson)
+            {
+                // A lesson that is not paid for opens the lesson payment.
+                await PaymentNavigation.OpenLessonPayment(lesson.LessonId, lesson.Title, lesson.Lesson.Price);
+                return;
+            }
+
+            await Interactions.Navigate.Handle($"{Routes.LESSONPAGE}?course_id={CourseId}&lesson_id={lesson.LessonId}");
+        }
+
+        /// <summary>
+        /// The server gives the certificate's link once every lesson of the course is completed,
+        /// and its error otherwise.
+        /// </summary>
+        private async Task OpenCertificate()
+        {
+            var response = await RequestApi<string>(() => coursesApi.Certificate(CourseId));
+            if (response.IsSuccess)
+            {
+                await Browser.OpenAsync(response.Result);
             }
         }
 

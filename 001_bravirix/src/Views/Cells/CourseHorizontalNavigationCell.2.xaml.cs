@@ -9,6 +9,46 @@ namespace bravirix.Views.Cells
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CourseHorizontalNavigationCell : ContentView
     {
+        public static readonly BindableProperty LessonsCollectionProperty =
+            BindableProperty.Create(nameof(LessonsCollection), typeof(System.Collections.IEnumerable), typeof(CourseHorizontalNavigationCell));
+
+        public static readonly BindableProperty OpenDetailsPageCommandProperty =
+            BindableProperty.Create(nameof(OpenDetailsPageCommand), typeof(System.Windows.Input.ICommand), typeof(CourseHorizontalNavigationCell));
+
+        public static readonly BindableProperty OpenCertificatePageCommandProperty =
+            BindableProperty.Create(nameof(OpenCertificatePageCommand), typeof(System.Windows.Input.ICommand), typeof(CourseHorizontalNavigationCell));
+
+        public static readonly BindableProperty OpenLessonPageCommandProperty =
+            BindableProperty.Create(nameof(OpenLessonPageCommand), typeof(System.Windows.Input.ICommand), typeof(CourseHorizontalNavigationCell));
+
+        private CourseHorizontalNavigationCell @this;
+
+        private CollectionView LessonsCollectionView;
+
+        public System.Collections.IEnumerable LessonsCollection
+        {
+            get => (System.Collections.IEnumerable)GetValue(LessonsCollectionProperty);
+            set => SetValue(LessonsCollectionProperty, value);
+        }
+
+        public System.Windows.Input.ICommand OpenDetailsPageCommand
+        {
+            get => (System.Windows.Input.ICommand)GetValue(OpenDetailsPageCommandProperty);
+            set => SetValue(OpenDetailsPageCommandProperty, value);
+        }
+
+        public System.Windows.Input.ICommand OpenCertificatePageCommand
+        {
+            get => (System.Windows.Input.ICommand)GetValue(OpenCertificatePageCommandProperty);
+            set => SetValue(OpenCertificatePageCommandProperty, value);
+        }
+
+        public System.Windows.Input.ICommand OpenLessonPageCommand
+        {
+            get => (System.Windows.Input.ICommand)GetValue(OpenLessonPageCommandProperty);
+            set => SetValue(OpenLessonPageCommandProperty, value);
+        }
+
         public CourseHorizontalNavigationCell()
         {
             InitializeComponent();

@@ -20,7 +20,7 @@ namespace bravirix.Views.Cells
 			resources.Add("singleLessonTemplate", singleLessonTemplate);
 			var firstLessonTemplate = new DataTemplate(() => new CourseHorizontalNavigationFirstLessonCell { BackgroundColor = Color.Transparent });
 			resources.Add("firstLessonTemplate", firstLessonTemplate);
-			var middleLessonTemplate = new DataTemplate(() => new CourseHorizontalNavigationCell { BackgroundColor = Color.Transparent });
+			var middleLessonTemplate = CreateLessonTemplate();
 			resources.Add("middleLessonTemplate", middleLessonTemplate);
 			var endLessonTemplate = new DataTemplate(() => new CourseHorizontalNavigationEndLessonCell { BackgroundColor = Color.Transparent });
 			resources.Add("endLessonTemplate", endLessonTemplate);
@@ -148,7 +148,7 @@ namespace bravirix.Views.Cells
 			certificateCircle.SetValue(CustomControl.BorderWidthProperty, 2d);
 			certificateCircle.SetValue(CustomControl.BackgroundColorProperty, Color.Transparent);
 			certificateCircle.SetDynamicResource(CustomControl.BorderColorProperty, "FifthColor");
-			certificateCircle.SetValue(Layout.CascadeInputTransparentProperty, false);
+			certificateCircle.SetValue(Xamarin.Forms.Layout.CascadeInputTransparentProperty, false);
 			certificateCircle.SetValue(CustomControl.CustomPainterProperty, new CirclePainter());
 			certificateCircle.Triggers.Add(new DataTrigger(typeof(CustomControl))
 			{
