@@ -37,6 +37,8 @@ namespace bravirix
 
             Routing.RegisterRoute(Routes.COURSE_DETAILS_PAGE, typeof(CourseDetailsPage));
             Routing.RegisterRoute(Routes.LESSONPAGE, typeof(LessonPage));
+            Routing.RegisterRoute(Routes.EDITLESSONPAGE, typeof(EditLessonPage));
+            RegisterPopup<LessonWidgetsPopupViewModel, LessonWidgetsPopup>(page => page.ViewModel);
             RegisterPopup<ImageZoomPopupViewModel, ImageZoomPopup>(page => page.ViewModel);
             Routing.RegisterRoute(Routes.DIALOGS_PAGE, typeof(ListOfDialogsPage));
             Routing.RegisterRoute(Routes.MESSAGES_PAGE, typeof(ListOfMessagesPage));

@@ -48,6 +48,7 @@ namespace Server
             MessengerEndpoints.Map(app);
             ContentEndpoints.Map(app);
             LessonEndpoints.Map(app);
+            WidgetEndpoints.Map(app);
             CourseAdminEndpoints.Map(app);
             PaymentEndpoints.Map(app);
             CertificateEndpoints.Map(app);

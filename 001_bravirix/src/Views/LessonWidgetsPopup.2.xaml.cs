@@ -6,6 +6,11 @@ namespace bravirix.Views
 {
     public partial class LessonWidgetsPopup : BasePopupPage<LessonWidgetsPopupViewModel>
     {
+        public LessonWidgetsPopup()
+        {
+            InitializeComponent();
+        }
+
         /// <summary>
         /// Builds one answer row: a drop-target StackLayout holding a top gap, the row grid, and a
         /// bottom gap, in that order. The gaps are what show where a dragged row will land.
