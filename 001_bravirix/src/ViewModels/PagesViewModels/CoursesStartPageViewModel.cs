@@ -134,7 +134,7 @@ namespace bravirix.ViewModels.PagesViewModels
         /// A teacher role opens the course's dialogs, a student the chat with the course; an unpaid
         /// student course opens its payment.
         /// </summary>
-        private async Task OpenCourse(CourseItemViewModel course)
+        internal static async Task OpenCourse(CourseItemViewModel course)
         {
             if (course == null)
             {

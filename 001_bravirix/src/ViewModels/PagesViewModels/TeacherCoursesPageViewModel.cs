@@ -57,7 +57,7 @@ namespace bravirix.ViewModels.PagesViewModels
             // The author's photo starts the list over: the whole list of the author, unfiltered.
             NavigateToTeacherCourseCommand = ReactiveCommand.Create(() => { SearchString = null; });
             NavigateToCreateCoursePageCommand = ReactiveCommand.CreateFromTask(async () => { await Interactions.Navigate.Handle(Routes.CREATECOURSE_PAGE); });
-            NavigateToListOfDialogsCommand = ReactiveCommand.CreateFromTask<CourseItemViewModel>(OpenCourse);
+            NavigateToListOfDialogsCommand = ReactiveCommand.CreateFromTask<CourseItemViewModel>(CoursesStartPageViewModel.OpenCourse);
             CourseIsConfirmedInfoCommand = ReactiveCommand.CreateFromTask(async () =>
             {
                 await Interactions.Alerts.Handle(new AlertArgs("CourseStartPage_ConfirmedTitle".TryTranslate(), "CourseStartPage_ConfirmedInfo".TryTranslate()));
@@ -101,32 +101,6 @@ namespace bravirix.ViewModels.PagesViewModels
             finally
             {
                 IsRefreshing = false;
-            }
-        }
-
-        /// <summary>
-        /// As on the start page: a teacher role opens the course's dialogs, a student the chat with
-        /// the course; an unpaid student course stays closed until it is paid.
-        /// </summary>
-        private async Task OpenCourse(CourseItemViewModel course)
-        {
-            if (course == null)
-            {
-                return;
-            }
-
-            App.CurrentCourseId = course.CourseId.ToString();
-            App.CurrentCourseDesign = course.Design;
-
-            if (course.IsOwner || course.IsAdmin || course.IsPartner)
-            {
-                App.SetColorCourse();
-                await Interactions.Navigate.Handle($"{Routes.DIALOGS_PAGE}?course_id={course.CourseId}&isstudent=0&design={Uri.EscapeDataString(course.Design ?? string.Empty)}");
-            }
-            else if (course.IsStudent && course.Paid)
-            {
-                App.SetColorCourse();
-                await Interactions.Navigate.Handle($"{Routes.MESSAGES_PAGE}?course_id={course.CourseId}&user_id={course.TeacherId}&isstudent=1&design={Uri.EscapeDataString(course.Design ?? string.Empty)}&name={Uri.EscapeDataString(course.Title ?? string.Empty)}");
             }
         }
     }
