@@ -17,6 +17,7 @@ using bravirix.ViewModels;
 using bravirix.Views;
 using ReactiveUI;
 using Rg.Plugins.Popup.Services;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -38,7 +39,7 @@ namespace bravirix
             Routing.RegisterRoute(Routes.COURSE_DETAILS_PAGE, typeof(CourseDetailsPage));
             Routing.RegisterRoute(Routes.LESSONPAGE, typeof(LessonPage));
             Routing.RegisterRoute(Routes.EDITLESSONPAGE, typeof(EditLessonPage));
-            RegisterPopup<LessonWidgetsPopupViewModel, LessonWidgetsPopup>(page => page.ViewModel);
+            RegisterPopup<LessonWidgetsPopupViewModel, BasePopupPage<LessonWidgetsPopupViewModel>>(page => page.ViewModel, () => DeviceInfo.Idiom == DeviceIdiom.Tablet ? new LessonWidgetsIpadViewPopup() : (BasePopupPage<LessonWidgetsPopupViewModel>)new LessonWidgetsPopup());
             RegisterPopup<ImageZoomPopupViewModel, ImageZoomPopup>(page => page.ViewModel);
             Routing.RegisterRoute(Routes.DIALOGS_PAGE, typeof(ListOfDialogsPage));
             Routing.RegisterRoute(Routes.MESSAGES_PAGE, typeof(ListOfMessagesPage));
@@ -190,11 +191,11 @@ namespace bravirix
         /// Opens the popup page of a view model type for Interactions.Popup: the caller configures
         /// the new view model before the popup is shown.
         /// </summary>
-        private void RegisterPopup<TViewModel, TPage>(Func<TPage, TViewModel> viewModelOf) where TPage : Rg.Plugins.Popup.Pages.PopupPage, new()
+        private void RegisterPopup<TViewModel, TPage>(Func<TPage, TViewModel> viewModelOf, Func<TPage> create = null) where TPage : Rg.Plugins.Popup.Pages.PopupPage, new()
         {
             Interactions.Popup<TViewModel>.Interaction.RegisterHandler(async interaction =>
             {
-                var page = new TPage();
+                var page = create != null ? create() : new TPage();
                 interaction.Input?.Invoke(viewModelOf(page));
                 await PopupNavigation.Instance.PushAsync(page);
                 interaction.SetOutput(Unit.Default);

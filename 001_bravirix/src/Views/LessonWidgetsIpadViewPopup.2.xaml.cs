@@ -79,6 +79,7 @@ namespace bravirix.Views
             };
             Grid.SetColumn(answerEntry, 1);
             answerEntry.SetBinding(Entry.TextProperty, new Binding("Answer"));
+            answerEntry.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "answer_{0}"));
 
             var addButton = new ImageButton
             {

@@ -57,6 +57,7 @@ namespace bravirix.Views
                 tapCheckBoxGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(source: this, path: "BindingContext.PressCheckBoxCommand"));
                 tapCheckBoxGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
                 checkBoxGrid.GestureRecognizers.Add(tapCheckBoxGestureRecognizer);
+                checkBoxGrid.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "right_{0}"));
 
                 // InputTransparent lets taps pass through to checkBoxGrid's tap recognizer, which
                 // runs PressCheckBoxCommand; the checkbox only shows the bound IsChecked value.
@@ -76,6 +77,7 @@ namespace bravirix.Views
                 Entry entry = new Entry();
                 entry.SetValue(Grid.ColumnProperty, 1);
                 entry.SetBinding(Entry.TextProperty, new Binding("Answer"));
+                entry.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "answer_{0}"));
                 entry.VerticalOptions = LayoutOptions.Center;
                 entry.HorizontalOptions = LayoutOptions.FillAndExpand;
 
@@ -142,9 +144,9 @@ namespace bravirix.Views
 
                 Grid grid = new Grid
                 {
-                    ColumnDefinitions = new ColumnDefinitionCollection("20,*,80"),
+                    ColumnDefinitions = (ColumnDefinitionCollection)new ColumnDefinitionCollectionTypeConverter().ConvertFromInvariantString("20,*,80"),
                     ColumnSpacing = 11,
-                    RowDefinitions = new RowDefinitionCollection("46,1"),
+                    RowDefinitions = (RowDefinitionCollection)new RowDefinitionCollectionTypeConverter().ConvertFromInvariantString("46,1"),
                     RowSpacing = 0,
                     Children =
                     {
@@ -197,6 +199,8 @@ namespace bravirix.Views
             // The named collection view only exists after InitializeComponent, so the template is
             // assigned last.
             LessonWidgetsCollectionViewGrid.ItemTemplate = loadDataTemplate;
+            LessonWidgetsRadioCollectionViewGrid.ItemTemplate = new DataTemplate(LoadDataTemplate);
+            LessonWidgetsKindsListView.ItemTemplate = CreateRowItemTemplate();
         }
     }
 }

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class LessonWidgetsIpadViewPopup : BasePopupPage<LessonWidgetsPopupViewModel>
     {
         private static DataTemplate CreateRowItemTemplate()

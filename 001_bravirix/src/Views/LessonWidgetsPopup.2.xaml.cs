@@ -9,6 +9,8 @@ namespace bravirix.Views
         public LessonWidgetsPopup()
         {
             InitializeComponent();
+            LessonWidgetsCollectionView.ItemTemplate = LoadDataTemplate();
+            LessonWidgetsRadioCollectionView.ItemTemplate = new DataTemplate(new AnswerItemTemplate().LoadDataTemplate);
         }
 
         /// <summary>
@@ -72,6 +74,7 @@ namespace bravirix.Views
             tapGestureButton.SetBinding(TapGestureRecognizer.CommandProperty, new Binding { Source = this, Path = "BindingContext.PressCheckBoxCommand" });
             tapGestureButton.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding{ Path="." });
             checkboxContainer.GestureRecognizers.Add(tapGestureButton);
+            checkboxContainer.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "right_{0}"));
 
             var checkBoxButton = new BorderedCheckBoxButton() { InputTransparent = true, VerticalOptions = LayoutOptions.Center };
             checkBoxButton.SetBinding(BorderedCheckBoxButton.IsCheckedProperty, new Binding { Path = "IsChecked" });
@@ -88,6 +91,7 @@ namespace bravirix.Views
             };
             // TwoWay writes typed text back into the item's Answer.
             answerEntery.SetBinding(Entry.TextProperty, new Binding { Path = "Answer", Mode=BindingMode.TwoWay });
+            answerEntery.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "answer_{0}"));
             mainContainer.Children.Add(answerEntery);
             Grid.SetColumn(answerEntery, 1);
 

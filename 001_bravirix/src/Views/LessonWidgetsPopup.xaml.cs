@@ -60,6 +60,7 @@ namespace bravirix.Views {
                 radioBoxTap.SetBinding(TapGestureRecognizer.CommandProperty, PageBinding("BindingContext.PressRadioBoxCommand"));
                 radioBoxTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding("."));
                 radioBoxHolder.GestureRecognizers.Add(radioBoxTap);
+                radioBoxHolder.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "right_{0}"));
 
                 // InputTransparent sends taps to the holder's tap gesture, which runs
                 // PressRadioBoxCommand instead of toggling the box locally. IsChecked therefore
@@ -79,6 +80,7 @@ namespace bravirix.Views {
                 };
                 Grid.SetColumn(answerEntry, 1);
                 answerEntry.SetBinding(Entry.TextProperty, "Answer");
+                answerEntry.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "answer_{0}"));
                 rowGrid.Children.Add(answerEntry);
 
                 var addButton = new ImageButton {

@@ -42,6 +42,7 @@ namespace Xamarin.Forms
             Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(HostIdiom);
+            global::Xamarin.Essentials.DeviceInfo.Idiom = HostIdiom == TargetIdiom.Tablet ? global::Xamarin.Essentials.DeviceIdiom.Tablet : global::Xamarin.Essentials.DeviceIdiom.Phone;
             Device.SetFlags(new List<string>());
             DependencyService.Register<ISystemResourcesProvider, AndroidSystemResources>();
             RxApp.MainThreadScheduler = new SynchronizationContextScheduler(MainLooper.Context);

@@ -1,5 +1,5 @@
 // Stand-in for the phone's screen: no renderer draws here, so this prints what is on screen as text
-// and acts on it as a finger would (tap, type, swipe, pull to refresh, scroll to the end, back).
+// and acts on it as a finger would (tap, type, swipe, drag, pull to refresh, scroll to the end, back).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -305,6 +305,61 @@ namespace Xamarin.Forms.Platform.Android
             }
 
             Swipe(parsed, textOrId);
+        }
+
+        /// <summary>
+        /// Drags what has this AutomationId ("#id") or text onto another, as a long press and a
+        /// move do: the nearest view at the start with a DragGestureRecognizer (CanDrag) gets
+        /// DragStarting (command and event; a start every recognizer cancels ends the drag), the
+        /// nearest view at the end with a DropGestureRecognizer (AllowDrop) gets DragOver and,
+        /// unless AcceptedOperation was set to None, Drop; then the dragged view gets DropCompleted.
+        /// Commands run as Xamarin.Forms runs them, without asking CanExecute.
+        /// </summary>
+        public static void Drag(string fromTextOrId, string toTextOrId)
+        {
+            Host.Update();
+            var tree = ScreenTree.Build();
+            if (Host.Dialog != null)
+            {
+                throw Fail(tree, $"An {Host.Dialog.Kind} is open; answer it first.");
+            }
+
+            var source = DragEnd(tree, fromTextOrId, v => v.GestureRecognizers.OfType<DragGestureRecognizer>().Any(r => r.CanDrag), "cannot be dragged");
+            var target = DragEnd(tree, toTextOrId, v => v.GestureRecognizers.OfType<DropGestureRecognizer>().Any(r => r.AllowDrop), "takes no drop");
+            if (!source.IsEnabled)
+            {
+                throw Fail(tree, $"\"{fromTextOrId}\" ({source.GetType().Name}{Id(source)}) is disabled.");
+            }
+
+            DataPackage package = null;
+            foreach (var drag in source.GestureRecognizers.OfType<DragGestureRecognizer>().Where(r => r.CanDrag).ToList())
+            {
+                var starting = drag.SendDragStarting(source);
+                package = starting.Cancel ? package : starting.Data;
+            }
+
+            if (package == null)
+            {
+                return;
+            }
+
+            var drops = target.GestureRecognizers.OfType<DropGestureRecognizer>().Where(r => r.AllowDrop).ToList();
+            var over = new DragEventArgs(package);
+            drops.ForEach(d => d.SendDragOver(over));
+            if (over.AcceptedOperation != DataPackageOperation.None)
+            {
+                var dropped = new DropEventArgs(package.View);
+                foreach (var drop in drops)
+                {
+                    var task = drop.SendDrop(dropped);
+                    if (task.IsFaulted)
+                    {
+                        task.GetAwaiter().GetResult();
+                    }
+                }
+            }
+
+            source.GestureRecognizers.OfType<DragGestureRecognizer>().ToList().ForEach(r => r.SendDropCompleted(new DropCompletedEventArgs()));
         }
 
         /// <summary>
@@ -1469,6 +1524,32 @@ namespace Xamarin.Forms.Platform.Android
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// One end of a drag: the best match (those with such a view first) and the view that
+        /// takes the gesture, itself or its nearest ancestor.
+        /// </summary>
+        private static View DragEnd(ScreenTree tree, string textOrId, Func<View, bool> takes, string refusal)
+        {
+            var candidates = Matches(tree, textOrId)
+                .Select(m => new { Match = m, View = m.Node.SelfAndAncestors().Select(n => n.Element).OfType<View>().FirstOrDefault(takes) })
+                .OrderBy(c => c.Match.Tier)
+                .ThenBy(c => c.View != null ? 0 : 1)
+                .ThenBy(c => c.Match.Exact ? 0 : 1)
+                .ThenBy(c => c.Match.Node.Order)
+                .ToList();
+            if (candidates.Count == 0)
+            {
+                throw Fail(tree, $"Nothing on screen matches \"{textOrId}\".");
+            }
+
+            if (candidates[0].View == null)
+            {
+                throw Fail(tree, $"\"{textOrId}\" ({Describe(candidates[0].Match.Node)}) {refusal}.");
+            }
+
+            return candidates[0].View;
         }
 
         private static SwipeItems ItemsFor(SwipeView swipe, SwipeDirection direction)

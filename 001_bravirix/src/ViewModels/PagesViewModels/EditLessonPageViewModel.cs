@@ -1,10 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
-using System.Text.Json;
 using System.Threading.Tasks;
 using bravirix.Common.Helpers;
 using bravirix.Models.RestResponse;
@@ -18,17 +18,22 @@ namespace bravirix.ViewModels.PagesViewModels
 {
     /// <summary>
     /// A lesson as its teacher edits it: the widgets from /content/viewpage built for the edit
-    /// page, deleted and moved on the server, then loaded again.
+    /// page, under the lesson's header and over the end of editing; a widget is added, edited or
+    /// deleted in the widgets popup and moved by dragging it by its move handle, then the lesson is loaded again.
     /// </summary>
     public class EditLessonPageViewModel : BasePageViewModel
     {
         private readonly IContentApi contentApi;
+        private List<Widget> models = new List<Widget>();
+        private WidgetItemViewModel dragged;
 
         [Reactive] public string CourseId { get; set; }
 
         [Reactive] public string LessonId { get; set; }
 
-        [Reactive] public string LessonTitle { get; set; }
+        [Reactive] public WidgetItemViewModel HeaderItem { get; set; }
+
+        public WidgetItemViewModel FooterItem { get; } = new WidgetItemViewModel(null, true) { WidgetType = TypeOfWidget.LessonFooter };
 
         public bool EditLessonPage => true;
 
@@ -36,20 +41,31 @@ namespace bravirix.ViewModels.PagesViewModels
 
         public ReactiveCommand<WidgetItemViewModel, Unit> AddWidgetCommand { get; }
 
-        public ReactiveCommand<WidgetItemViewModel, Unit> DeleteWidgetCommand { get; }
+        public ReactiveCommand<WidgetItemViewModel, Unit> EditWidgetCommand { get; }
 
-        public ReactiveCommand<WidgetItemViewModel, Unit> MoveUpCommand { get; }
+        public ReactiveCommand<Unit, Unit> CompleteEditCommand { get; }
 
-        public ReactiveCommand<WidgetItemViewModel, Unit> MoveDownCommand { get; }
+        public ReactiveCommand<WidgetItemViewModel, Unit> ItemDraggedCommand { get; }
+
+        public ReactiveCommand<WidgetItemViewModel, Unit> ItemDroppedCommand { get; }
 
         public EditLessonPageViewModel()
         {
             contentApi = Locator.Current.GetService<IContentApi>();
 
-            AddWidgetCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(AddWidget);
-            DeleteWidgetCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(DeleteWidget);
-            MoveUpCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(item => MoveWidget(item, -1));
-            MoveDownCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(item => MoveWidget(item, 1));
+            AddWidgetCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(item => OpenWidgetsPopup(vm =>
+            {
+                vm.LessonId = LessonId;
+                vm.Sort = item == null || item.WidgetType == TypeOfWidget.LessonHeader ? 0 : Widgets.IndexOf(item) + 1;
+            }));
+            EditWidgetCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(item => OpenWidgetsPopup(vm =>
+            {
+                vm.LessonId = LessonId;
+                vm.Widget = models.First(model => model.WidgetId == item.WidgetId);
+            }));
+            CompleteEditCommand = ReactiveCommand.Create(() => GoBack());
+            ItemDraggedCommand = ReactiveCommand.Create<WidgetItemViewModel>(item => dragged = item);
+            ItemDroppedCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(Dropped);
 
             IsAppearingObservable
                 .Where(appearing => appearing)
@@ -72,63 +88,45 @@ namespace bravirix.ViewModels.PagesViewModels
                 return;
             }
 
-            LessonTitle = response.Result.Title;
+            HeaderItem = new WidgetItemViewModel(null, true) { LessonTitle = response.Result.Title, LessonImage = response.Result.Image };
+            models = response.Result.Widgets.OrderBy(w => w.WidgetSort).ToList();
             Widgets.Clear();
-            foreach (var widget in response.Result.Widgets.OrderBy(w => w.WidgetSort))
+            foreach (var widget in models)
             {
                 Widgets.Add(new WidgetItemViewModel(widget, true));
             }
         }
 
         /// <summary>
-        /// Asks the text of a new widget in the widgets popup and puts it on the server just
-        /// below the item (at the top with no item); Cancel or the back key add nothing.
+        /// The widgets popup (the tablet's on a tablet); the lesson is loaded again once the
+        /// popup closes with the server's change.
         /// </summary>
-        private async Task AddWidget(WidgetItemViewModel item)
+        private async Task OpenWidgetsPopup(Action<LessonWidgetsPopupViewModel> configure)
         {
-            var sort = item == null ? 0 : Widgets.IndexOf(item) + 1;
             await Interactions.Popup<LessonWidgetsPopupViewModel>.Interaction.Handle(vm =>
             {
+                configure(vm);
                 vm.CloseCommand
                     .Take(1)
-                    .Where(result => !(result is bool))
-                    .SelectMany(result => Observable.FromAsync(() => CreateTextWidget(sort, (string)result)))
+                    .Where(result => result is bool changed && changed)
+                    .SelectMany(_ => Observable.FromAsync(Load))
                     .Subscribe();
             });
         }
 
-        private async Task CreateTextWidget(int sort, string text)
-        {
-            var content = JsonSerializer.Serialize(new WidgetParse { Text = text ?? string.Empty, Style = "text", Align = "left" });
-            var response = await RequestApi<object>(() => contentApi.CreateTextWidget(LessonId, sort, content));
-            if (response.IsSuccess)
-            {
-                await Load();
-            }
-        }
-
-        private async Task DeleteWidget(WidgetItemViewModel item)
-        {
-            var response = await RequestApi<object>(() => contentApi.DeleteWidget(item.WidgetId.ToString()));
-            if (response.IsSuccess)
-            {
-                await Load();
-            }
-        }
-
         /// <summary>
-        /// The widget's new place is its neighbour's place in the list (0-based, as the server
-        /// numbers the widgets); the first widget goes no higher and the last no lower.
+        /// The dragged widget takes the place of the one it is dropped on.
         /// </summary>
-        private async Task MoveWidget(WidgetItemViewModel item, int step)
+        private async Task Dropped(WidgetItemViewModel item)
         {
-            var place = Widgets.IndexOf(item) + step;
-            if (place < 0 || place >= Widgets.Count)
+            var place = Widgets.IndexOf(item);
+            if (dragged == null || dragged == item || place < 0)
             {
                 return;
             }
 
-            var response = await RequestApi<object>(() => contentApi.SortWidget(item.WidgetId.ToString(), place.ToString()));
+            var response = await RequestApi<object>(() => contentApi.SortWidget(dragged.WidgetId.ToString(), place.ToString()));
+            dragged = null;
             if (response.IsSuccess)
             {
                 await Load();

@@ -19,5 +19,14 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
 
         [Reactive]
         public int Sort { get; set; }
+
+        /// <summary>
+        /// A dragged answer hovers this one: the gap opens above it (over) or under it (down).
+        /// </summary>
+        [Reactive]
+        public bool IsBeingDraggedOver { get; set; }
+
+        [Reactive]
+        public bool IsBeingDraggedDown { get; set; }
     }
 }

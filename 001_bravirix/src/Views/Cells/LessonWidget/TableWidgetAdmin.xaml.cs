@@ -26,10 +26,12 @@ namespace bravirix.Views.Cells.LessonWidget
             var array = (TableItem[][])newValue;
             if (bindable is TableWidgetAdmin tableWidget)
             {
+                // The cells of a previous source are dropped before the new ones are added.
+                tableWidget.tableGrid.Children.Clear();
                 var rows = new RowDefinitionCollection();
                 var columns = new ColumnDefinitionCollection();
 
-                // A null source leaves the grid's existing rows, columns and cells as they are.
+                // A null source leaves the grid's existing rows and columns as they are.
                 if (array != null)
                 {
                     for (int i = 0; i < array.Length; i++)
