@@ -92,7 +92,7 @@ namespace Server
         /// <summary>
         /// The widget as the app's Widget model reads it. A test carries the user's answer
         /// (UserAnswer: the checked ids, or the open text) and, as its points, the widget's
-        /// points when that answer is right and 0 otherwise. A file link on this server is made
+        /// points unless that answer is wrong (0): the points at stake before an answer. A file link on this server is made
         /// absolute.
         /// </summary>
         public static object WidgetJson(WidgetRecord widget, int userId)
@@ -111,7 +111,7 @@ namespace Server
                 {
                     test["UserAnswer"] = new JsonArray(Ids(answer).Select(x => (JsonNode)x).ToArray());
                 }
-                points = IsRight(widget, answer) ? widget.Points : 0;
+                points = answer == null || IsRight(widget, answer) ? widget.Points : 0;
             }
             if (widget.Type == "file" && content is JsonObject file && ((string)file["Link"] ?? "").StartsWith("/"))
             {

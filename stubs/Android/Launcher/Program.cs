@@ -25,6 +25,7 @@ namespace Launcher
             "  tap TEXT|#id                tap a button, label, item, tab, toolbar item or dialog button\n" +
             "  type TEXT|#id VALUE         type VALUE into an entry (found by id, placeholder or label)\n" +
             "  swipe left|right|up|down TEXT|#id\n" +
+            "  drag TEXT|#id TEXT|#id      drag the first onto the second\n" +
             "  refresh                     pull to refresh\n" +
             "  end                         scroll the list to its end\n" +
             "  back                        the back key\n" +
@@ -221,6 +222,11 @@ namespace Launcher
                 case "swipe":
                     var direction = Required(NextToken(line, ref position), "swipe left|right|up|down TEXT|#id");
                     Screen.Swipe(direction, Rest(line, position));
+                    return true;
+
+                case "drag":
+                    var from = Required(NextToken(line, ref position), "drag TEXT|#id TEXT|#id");
+                    Screen.Drag(from, Required(Rest(line, position), "drag TEXT|#id TEXT|#id"));
                     return true;
 
                 case "refresh":
