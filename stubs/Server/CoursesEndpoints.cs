@@ -29,13 +29,14 @@ namespace Server
         /// <summary>
         /// The course as the app's Course model reads it, seen by the given user (Role 0 and no
         /// payment when they are not in it). The join password is shown to the course's teachers
-        /// only.
+        /// only. Its lessons are counted apart: those with a test widget and the others.
         /// </summary>
         public static object CourseJson(ServerState state, CourseRecord course, UserRecord user)
         {
             var member = MemberOf(state, course.Id, user.Id);
             var role = member?.Role ?? 0;
             var teacher = state.Users.FirstOrDefault(u => u.Id == course.TeacherId);
+            var withTests = state.Lessons.Where(l => l.CourseId == course.Id).Select(l => state.Widgets.Any(w => w.LessonId == l.Id && w.Type == "test")).ToList();
             return new
             {
                 id = course.Id,
@@ -56,7 +57,9 @@ namespace Server
                 paidUntil = member?.PaidUntil ?? 0,
                 subscriptionState = member?.SubscriptionState ?? 0,
                 isConfirmed = course.IsConfirmed,
-                unseenMessages = state.UnseenMessages(course.Id, user.Id)
+                unseenMessages = state.UnseenMessages(course.Id, user.Id),
+                notTestLessons = withTests.Count(test => !test),
+                testLessons = withTests.Count(test => test)
             };
         }
 

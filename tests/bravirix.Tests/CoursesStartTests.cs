@@ -111,6 +111,8 @@ namespace bravirix.Tests
 
             Assert.True(Screen.Contains("Watercolour course"), Screen.Print());
             Assert.True(Screen.Contains("English for beginners"), Screen.Print());
+            Assert.True(Screen.Contains("1 TEST"), Screen.Print());
+            Assert.True(Screen.Contains("5 LESSONS"), Screen.Print());
             Assert.Equal(new[] { "Watercolour course", "Free sketching" }, Titles(viewModel.CoursesCollection[0]));
             Assert.Equal(new[] { "Drawing basics", "English for beginners" }, Titles(viewModel.CoursesCollection[1]));
             Assert.False(viewModel.CoursesCollection[0].Visible);
