@@ -56,7 +56,7 @@ namespace bravirix.ViewModels.PagesViewModels
             ExpandedSectionViewCommand = ReactiveCommand.Create<SectionItemViewModel>(section => section.ExpandedViewStatus = !section.ExpandedViewStatus);
             OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(OpenLessonPage);
             NavigateToTeacherCoursesCommand = ReactiveCommand.CreateFromTask(NavigateToTeacherCourses);
-            ControlCourseCommand = ReactiveCommand.CreateFromTask(ControlCourse, this.WhenAnyValue(vm => vm.CanControl));
+            ControlCourseCommand = ReactiveCommand.CreateFromTask(() => ControlCourse(CourseId, Title, Role), this.WhenAnyValue(vm => vm.CanControl));
 
             // Reloaded each time the page appears, so changes made on the structure page show.
             IsAppearingObservable
@@ -126,31 +126,35 @@ namespace bravirix.ViewModels.PagesViewModels
             await Interactions.Navigate.Handle($"{Routes.TEACHER_COURSES_PAGE}?teacher_id={TeacherId}&teacher_name={Uri.EscapeDataString(TeacherName ?? "")}&teacher_photo={Uri.EscapeDataString(TeacherPhoto ?? "")}");
         }
 
-        private async Task ControlCourse()
+        /// <summary>
+        /// The course control menu (also on the course's mailings page): people, structure,
+        /// mailings and finances.
+        /// </summary>
+        internal static async Task ControlCourse(string courseId, string title, int role)
         {
             var people = "CourseDetails_People".TryTranslate();
             var structure = "CourseDetails_Structure".TryTranslate();
             var mailings = "CourseDetails_Mailings".TryTranslate();
             var finances = "CourseDetails_Finances".TryTranslate();
-            var choice = await Interactions.Actions.Handle(new ActionSheetArgs(Title, new[] { people, structure, mailings, finances }, "CourseDetails_Cancel".TryTranslate()));
+            var choice = await Interactions.Actions.Handle(new ActionSheetArgs(title, new[] { people, structure, mailings, finances }, "CourseDetails_Cancel".TryTranslate()));
 
             string route = null;
             if (choice == people)
             {
-                route = $"{Routes.COURSES_PAGE}?course_id={CourseId}&role={Role}";
+                route = $"{Routes.COURSES_PAGE}?course_id={courseId}&role={role}";
             }
             else if (choice == structure)
             {
-                route = $"{Routes.EDITCOURSE_PAGE}?course_id={CourseId}";
+                route = $"{Routes.EDITCOURSE_PAGE}?course_id={courseId}";
             }
             else if (choice == mailings)
             {
-                route = $"{Routes.MAILING_PAGE}?course_id={CourseId}";
+                route = $"{Routes.MAILING_PAGE}?course_id={courseId}";
             }
             else if (choice == finances)
             {
                 var page = Device.Idiom == TargetIdiom.Tablet ? Routes.FINANCIAL_INFO_PAGE_TABLET : Routes.FINANCIAL_INFO_PAGE_PHONE;
-                route = $"{page}?course_id={CourseId}";
+                route = $"{page}?course_id={courseId}";
             }
 
             if (route != null)

@@ -61,7 +61,7 @@ namespace bravirix.ViewModels.PagesViewModels
             {
                 await Interactions.Navigate.Handle($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
             });
-            ControlCourseCommand = ReactiveCommand.CreateFromTask(ControlCourse, this.WhenAnyValue(vm => vm.CanControl));
+            ControlCourseCommand = ReactiveCommand.CreateFromTask(() => CourseDetailsPageViewModel.ControlCourse(CourseId, course.Title, course.Role), this.WhenAnyValue(vm => vm.CanControl));
             CreateMailingCommand = ReactiveCommand.CreateFromTask(async () =>
             {
                 var settings = await Interactions.Navigate.Handle(Routes.SETTING_MAILING_PAGE) as MailingSettingsPageViewModel;
@@ -118,42 +118,6 @@ namespace bravirix.ViewModels.PagesViewModels
             foreach (var mailing in response.Result ?? new List<MailingObject>())
             {
                 MailingsCollection.Add(new MailingObjectItemViewModel(mailing));
-            }
-        }
-
-        /// <summary>
-        /// The course control menu, as on the course contents page.
-        /// </summary>
-        private async Task ControlCourse()
-        {
-            var people = "CourseDetails_People".TryTranslate();
-            var structure = "CourseDetails_Structure".TryTranslate();
-            var mailings = "CourseDetails_Mailings".TryTranslate();
-            var finances = "CourseDetails_Finances".TryTranslate();
-            var choice = await Interactions.Actions.Handle(new ActionSheetArgs(course.Title, new[] { people, structure, mailings, finances }, "CourseDetails_Cancel".TryTranslate()));
-
-            string route = null;
-            if (choice == people)
-            {
-                route = $"{Routes.COURSES_PAGE}?course_id={CourseId}&role={course.Role}";
-            }
-            else if (choice == structure)
-            {
-                route = $"{Routes.EDITCOURSE_PAGE}?course_id={CourseId}";
-            }
-            else if (choice == mailings)
-            {
-                route = $"{Routes.MAILING_PAGE}?course_id={CourseId}";
-            }
-            else if (choice == finances)
-            {
-                var page = Device.Idiom == TargetIdiom.Tablet ? Routes.FINANCIAL_INFO_PAGE_TABLET : Routes.FINANCIAL_INFO_PAGE_PHONE;
-                route = $"{page}?course_id={CourseId}";
-            }
-
-            if (route != null)
-            {
-                await Interactions.Navigate.Handle(route);
             }
         }
     }

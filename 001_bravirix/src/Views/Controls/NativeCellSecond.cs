@@ -1,7 +1,4 @@
-using System.Collections.Generic;
 using System.Windows.Input;
-using bravirix.Models.Messenger;
-using bravirix.ViewModels.ItemsViewModels.Messenger;
 using Xamarin.Forms;
 
 namespace bravirix.Views.Controls
@@ -9,46 +6,10 @@ namespace bravirix.Views.Controls
     /// <summary>
     /// My message as the course, shown on Android by a native row without a photo; swiping shows a deleter.
     /// </summary>
-    public class NativeCellSecond : ViewCell
+    public class NativeCellSecond : NativeMessageCell
     {
-        public static readonly BindableProperty MessageTextProperty = BindableProperty.Create(
-            nameof(MessageText), typeof(string), typeof(NativeCellSecond), null);
-
-        public static readonly BindableProperty TimeProperty = BindableProperty.Create(
-            nameof(Time), typeof(string), typeof(NativeCellSecond), null);
-
-        public static readonly BindableProperty AttachmentProperty = BindableProperty.Create(
-            nameof(Attachment), typeof(List<Attach>), typeof(NativeCellSecond), null);
-
-        public static readonly BindableProperty FullCellProperty = BindableProperty.Create(
-            nameof(FullCell), typeof(MessageItemViewModel), typeof(NativeCellSecond), null);
-
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(
             nameof(Command), typeof(ICommand), typeof(NativeCellSecond), null);
-
-        public string MessageText
-        {
-            get => (string)GetValue(MessageTextProperty);
-            set => SetValue(MessageTextProperty, value);
-        }
-
-        public string Time
-        {
-            get => (string)GetValue(TimeProperty);
-            set => SetValue(TimeProperty, value);
-        }
-
-        public List<Attach> Attachment
-        {
-            get => (List<Attach>)GetValue(AttachmentProperty);
-            set => SetValue(AttachmentProperty, value);
-        }
-
-        public MessageItemViewModel FullCell
-        {
-            get => (MessageItemViewModel)GetValue(FullCellProperty);
-            set => SetValue(FullCellProperty, value);
-        }
 
         public ICommand Command
         {
