@@ -23,7 +23,10 @@ namespace Server
             Api.Post(app, "/content/sortpage", true, SortLesson);
         }
 
-        private static bool IsTeacher(MemberRecord member)
+        /// <summary>
+        /// An owner, admin or partner of the course: they edit it.
+        /// </summary>
+        public static bool IsTeacher(MemberRecord member)
         {
             return member != null && member.Role >= 1 && member.Role <= 3;
         }

@@ -40,8 +40,6 @@ namespace Server
             app.MapGet("/messenger/files/{messageId:int}/{index:int}/{name}", (int messageId, int index, string name, HttpContext context) => GetFile(messageId, index, context));
         }
 
-        private static bool IsTeacher(MemberRecord member) => member != null && member.Role >= 1 && member.Role <= 3;
-
         private static bool IsStudent(MemberRecord member) => member != null && (member.Role == 4 || member.Role == 5);
 
         private static int Number(Call call, string name, int fallback)
@@ -71,7 +69,7 @@ namespace Server
             {
                 return (course, call.User, true);
             }
-            if (!IsTeacher(member))
+            if (!ContentEndpoints.IsTeacher(member))
             {
                 throw new ApiException(NotInCourse);
             }
@@ -120,7 +118,7 @@ namespace Server
         private static object Dialogs(Call call)
         {
             var course = CoursesEndpoints.FindCourse(call.State, call.Param("course_id"));
-            if (!IsTeacher(CoursesEndpoints.MemberOf(call.State, course.Id, call.User.Id)))
+            if (!ContentEndpoints.IsTeacher(CoursesEndpoints.MemberOf(call.State, course.Id, call.User.Id)))
             {
                 throw new ApiException(NotTeacher);
             }
@@ -245,7 +243,7 @@ namespace Server
         private static object DeleteDialog(Call call)
         {
             var course = CoursesEndpoints.FindCourse(call.State, call.Param("id"));
-            if (!IsTeacher(CoursesEndpoints.MemberOf(call.State, course.Id, call.User.Id)))
+            if (!ContentEndpoints.IsTeacher(CoursesEndpoints.MemberOf(call.State, course.Id, call.User.Id)))
             {
                 throw new ApiException(NotTeacher);
             }

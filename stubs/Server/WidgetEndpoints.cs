@@ -68,8 +68,7 @@ namespace Server
         /// </summary>
         private static void CheckRights(Call call, int courseId)
         {
-            var member = CoursesEndpoints.MemberOf(call.State, courseId, call.User.Id);
-            if (member == null || member.Role < 1 || member.Role > 3)
+            if (!ContentEndpoints.IsTeacher(CoursesEndpoints.MemberOf(call.State, courseId, call.User.Id)))
             {
                 throw new ApiException(NoEditRights);
             }

@@ -70,6 +70,21 @@ namespace bravirix.ViewModels
                 .DisposeWith(SubscriptionDisposables);
         }
 
+        /// <summary>
+        /// Runs load each time the page appears, once the page's id (set from its query) has a
+        /// value.
+        /// </summary>
+        protected void LoadOnAppearing(IObservable<string> id, Func<Task> load)
+        {
+            IsAppearingObservable
+                .Where(appearing => appearing)
+                .Select(_ => id.Where(value => !string.IsNullOrEmpty(value)).Take(1))
+                .Switch()
+                .SelectMany(_ => Observable.FromAsync(load))
+                .Subscribe()
+                .DisposeWith(SubscriptionDisposables);
+        }
+
         protected async Task LoginTask()
         {
         }

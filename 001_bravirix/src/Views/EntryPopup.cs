@@ -41,6 +41,15 @@ namespace bravirix.Views
             ok.SetBinding(Button.CommandProperty, "CloseCommand");
             ok.SetBinding(Button.CommandParameterProperty, "Value");
 
+            Content = Dialog(title, entry, cancel, ok);
+        }
+
+        /// <summary>
+        /// The small centred dialog of the popups built in code: two views over a row of cancel
+        /// and confirm buttons.
+        /// </summary>
+        internal static Frame Dialog(View top, View middle, View cancel, View confirm)
+        {
             var frame = new Frame
             {
                 CornerRadius = 10,
@@ -54,19 +63,19 @@ namespace bravirix.Views
                     Padding = new Thickness(20, 25, 20, 30),
                     Children =
                     {
-                        title,
-                        entry,
+                        top,
+                        middle,
                         new StackLayout
                         {
                             Orientation = StackOrientation.Horizontal,
                             Spacing = 15,
-                            Children = { cancel, ok }
+                            Children = { cancel, confirm }
                         }
                     }
                 }
             };
             frame.SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
-            Content = frame;
+            return frame;
         }
     }
 }

@@ -50,32 +50,7 @@ namespace bravirix.Views
             save.SetBinding(Button.CommandProperty, "CloseCommand");
             save.SetBinding(Button.CommandParameterProperty, "Color");
 
-            var frame = new Frame
-            {
-                CornerRadius = 10,
-                HasShadow = false,
-                WidthRequest = 300,
-                HorizontalOptions = LayoutOptions.Center,
-                VerticalOptions = LayoutOptions.CenterAndExpand,
-                Content = new StackLayout
-                {
-                    Spacing = 20,
-                    Padding = new Thickness(20, 25, 20, 30),
-                    Children =
-                    {
-                        sample,
-                        hex,
-                        new StackLayout
-                        {
-                            Orientation = StackOrientation.Horizontal,
-                            Spacing = 15,
-                            Children = { cancel, save }
-                        }
-                    }
-                }
-            };
-            frame.SetDynamicResource(BackgroundColorProperty, "BackgroundColor");
-            Content = frame;
+            Content = EntryPopup.Dialog(sample, hex, cancel, save);
         }
 
         private static BindingBase Translate(string key)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
-using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using bravirix.Common.Enums;
@@ -59,13 +58,7 @@ namespace bravirix.ViewModels.PagesViewModels
             ControlCourseCommand = ReactiveCommand.CreateFromTask(() => ControlCourse(CourseId, Title, Role), this.WhenAnyValue(vm => vm.CanControl));
 
             // Reloaded each time the page appears, so changes made on the structure page show.
-            IsAppearingObservable
-                .Where(appearing => appearing)
-                .Select(_ => this.WhenAnyValue(vm => vm.CourseId).Where(id => !string.IsNullOrEmpty(id)).Take(1))
-                .Switch()
-                .SelectMany(_ => Observable.FromAsync(Load))
-                .Subscribe()
-                .DisposeWith(SubscriptionDisposables);
+            LoadOnAppearing(this.WhenAnyValue(vm => vm.CourseId), Load);
 
             SetupErrors();
         }

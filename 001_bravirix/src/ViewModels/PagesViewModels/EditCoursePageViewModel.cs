@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
-using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using bravirix.Common.Helpers;
@@ -84,13 +83,7 @@ namespace bravirix.ViewModels.PagesViewModels
             LessonDragLeaveCommand = ReactiveCommand.Create<LessonItemViewModel>(ClearDragMarks);
             LessonDropCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(LessonDrop);
 
-            IsAppearingObservable
-                .Where(appearing => appearing)
-                .Select(_ => this.WhenAnyValue(vm => vm.CourseId).Where(id => !string.IsNullOrEmpty(id)).Take(1))
-                .Switch()
-                .SelectMany(_ => Observable.FromAsync(Load))
-                .Subscribe()
-                .DisposeWith(SubscriptionDisposables);
+            LoadOnAppearing(this.WhenAnyValue(vm => vm.CourseId), Load);
 
             SetupErrors();
         }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
-using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using bravirix.Common.Helpers;
@@ -67,13 +66,7 @@ namespace bravirix.ViewModels.PagesViewModels
             ItemDraggedCommand = ReactiveCommand.Create<WidgetItemViewModel>(item => dragged = item);
             ItemDroppedCommand = ReactiveCommand.CreateFromTask<WidgetItemViewModel>(Dropped);
 
-            IsAppearingObservable
-                .Where(appearing => appearing)
-                .Select(_ => this.WhenAnyValue(vm => vm.LessonId).Where(id => !string.IsNullOrEmpty(id)).Take(1))
-                .Switch()
-                .SelectMany(_ => Observable.FromAsync(Load))
-                .Subscribe()
-                .DisposeWith(SubscriptionDisposables);
+            LoadOnAppearing(this.WhenAnyValue(vm => vm.LessonId), Load);
 
             SetupErrors();
         }

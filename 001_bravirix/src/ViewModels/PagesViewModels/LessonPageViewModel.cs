@@ -2,7 +2,6 @@ using System;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Reactive;
-using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using bravirix.Common.Enums;
@@ -81,13 +80,7 @@ namespace bravirix.ViewModels.PagesViewModels
             OpenCertificatePageCommand = ReactiveCommand.CreateFromTask(OpenCertificate);
             OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(OpenLessonPage);
 
-            IsAppearingObservable
-                .Where(appearing => appearing)
-                .Select(_ => this.WhenAnyValue(vm => vm.LessonId).Where(id => !string.IsNullOrEmpty(id)).Take(1))
-                .Switch()
-                .SelectMany(_ => Observable.FromAsync(Load))
-                .Subscribe()
-                .DisposeWith(SubscriptionDisposables);
+            LoadOnAppearing(this.WhenAnyValue(vm => vm.LessonId), Load);
 
             SetupErrors();
         }

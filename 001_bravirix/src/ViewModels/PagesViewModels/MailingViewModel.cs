@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Reactive;
-using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using bravirix.Common.Enums;
@@ -83,13 +82,7 @@ namespace bravirix.ViewModels.PagesViewModels
 
             // Reloaded each time the page appears, so a mailing made or edited on the settings
             // page shows.
-            IsAppearingObservable
-                .Where(appearing => appearing)
-                .Select(_ => this.WhenAnyValue(vm => vm.CourseId).Where(id => !string.IsNullOrEmpty(id)).Take(1))
-                .Switch()
-                .SelectMany(_ => Observable.FromAsync(Load))
-                .Subscribe()
-                .DisposeWith(SubscriptionDisposables);
+            LoadOnAppearing(this.WhenAnyValue(vm => vm.CourseId), Load);
 
             MailingsCollection.CollectionChanged += (sender, args) => IsEmptyView = MailingsCollection.Count == 0;
 
