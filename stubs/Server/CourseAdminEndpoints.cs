@@ -68,8 +68,9 @@ namespace Server
 
         /// <summary>
         /// Joins the user to the course: a course with a password needs the right one; a course
-        /// with access 1 takes a request (role 5) for its teachers to accept, another lets the user
-        /// in as a student. A member stays as they are.
+        /// with access 1 takes a request (role 5) for its teachers to accept, and its owner gets a
+        /// "new_student" notification of it; another lets the user in as a student. A member stays
+        /// as they are.
         /// </summary>
         private static object Join(Call call)
         {
@@ -81,8 +82,29 @@ namespace Server
                     throw new ApiException(Messages.WrongCoursePassword);
                 }
                 call.State.Members.Add(new MemberRecord { CourseId = course.Id, UserId = call.User.Id, Role = course.Access == 1 ? Request : Student });
+                if (course.Access == 1)
+                {
+                    NotifyOwner(call.State, course, call.User);
+                }
             }
             return CoursesEndpoints.CourseJson(call.State, course, call.User);
+        }
+
+        private static void NotifyOwner(ServerState state, CourseRecord course, UserRecord user)
+        {
+            foreach (var owner in state.Members.Where(m => m.CourseId == course.Id && m.Role == Owner))
+            {
+                state.Notifications.Add(new NotificationRecord
+                {
+                    Id = ServerState.NextId(state.Notifications, n => n.Id),
+                    UserId = owner.UserId,
+                    CourseId = course.Id,
+                    Type = "new_student",
+                    Title = Messages.NewStudentTitle,
+                    Text = string.Format(Messages.NewStudentText, user.Name, course.Title),
+                    Date = DateTimeOffset.UtcNow.ToUnixTimeSeconds()
+                });
+            }
         }
 
         /// <summary>

@@ -82,6 +82,7 @@ namespace Server
             {
                 id = lesson.Id,
                 title = lesson.Title,
+                image = OnThisServer(lesson.Image),
                 points = lesson.Points,
                 completed = lesson.CompletedBy.Contains(call.User.Id),
                 role = member.Role,
@@ -125,6 +126,14 @@ namespace Server
                 widgetType = widget.Type,
                 widgetContent = content
             };
+        }
+
+        /// <summary>
+        /// A link of this server ("/files/…") made absolute; another link, or none, as it is.
+        /// </summary>
+        private static string OnThisServer(string link)
+        {
+            return link != null && link.StartsWith("/") ? baseAddress() + link : link;
         }
 
         /// <summary>

@@ -1,4 +1,5 @@
-// Stand-in for the app's REST server: every human-readable error text it sends, in one place.
+// Stand-in for the app's REST server: every human-readable error and notification text it sends,
+// in one place.
 namespace Server
 {
     public static class Messages
@@ -39,5 +40,8 @@ namespace Server
         public const string OwnerRoleStays = "Роль владельца курса изменить нельзя";
         public const string BadRole = "Неверная роль";
         public const string BadNumber = "Неверное значение {0}";
+        public const string NewStudentTitle = "Новая заявка";
+        /// <summary>{0} the user, {1} the course.</summary>
+        public const string NewStudentText = "{0} просит записаться на курс «{1}»";
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the app's REST server: paying for courses and lessons, and a course's finances
 // (/courses/pay, /courses/subscription, /courses/payments, /courses/payout, /courses/edit with
 // card), and the billing's payment page. Billing is not rebuilt: the payment page always answers
-// "unpaid"; only a test's own call (MarkCoursePaid, MarkLessonPaid) makes something paid.
+// "unpaid"; only a test's own call (MarkCoursePaid) makes something paid.
 using System;
 using System.Globalization;
 using System.Linq;

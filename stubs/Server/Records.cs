@@ -23,7 +23,7 @@ namespace Server
     }
 
     /// <summary>
-    /// A file the app uploaded (a profile photo).
+    /// A file the app uploaded (a profile photo), or one of the seed's files.
     /// </summary>
     public class StoredFile
     {
@@ -109,7 +109,8 @@ namespace Server
 
     /// <summary>
     /// A lesson of a course; SectionId 0 = in no section; Sort is its place in the section.
-    /// Price &gt; 0: a lesson bought on its own (PaidBy: who bought it).
+    /// Price &gt; 0: a lesson bought on its own (PaidBy: who bought it). Image: the header
+    /// image's address ("/files/…" on this server), or null.
     /// </summary>
     public class LessonRecord
     {
@@ -117,6 +118,7 @@ namespace Server
         public int CourseId { get; set; }
         public int SectionId { get; set; }
         public string Title { get; set; }
+        public string Image { get; set; }
         public int Sort { get; set; }
         public int Points { get; set; }
         public int Stop { get; set; }

@@ -2,6 +2,8 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
+using System.Text.Json.Serialization;
+using Microsoft.AspNetCore.StaticFiles;
 
 namespace Server
 {
@@ -31,6 +33,13 @@ namespace Server
 
         public List<WidgetRecord> Widgets { get; set; } = new List<WidgetRecord>();
 
+        /// <summary>
+        /// Not in the seed file: the files of the folder "files" beside it, by name, served at
+        /// /files/{name} as uploaded files are.
+        /// </summary>
+        [JsonIgnore]
+        public Dictionary<string, StoredFile> Files { get; set; } = new Dictionary<string, StoredFile>();
+
         public static Seed Load(string path)
         {
             if (!File.Exists(path))
@@ -43,7 +52,22 @@ namespace Server
                 ReadCommentHandling = JsonCommentHandling.Skip,
                 AllowTrailingCommas = true
             };
-            return JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), options) ?? new Seed();
+            var seed = JsonSerializer.Deserialize<Seed>(File.ReadAllText(path), options) ?? new Seed();
+            var folder = Path.Combine(Path.GetDirectoryName(Path.GetFullPath(path)), "files");
+            if (Directory.Exists(folder))
+            {
+                var types = new FileExtensionContentTypeProvider();
+                foreach (var file in Directory.GetFiles(folder))
+                {
+                    string type;
+                    if (!types.TryGetContentType(file, out type))
+                    {
+                        type = "application/octet-stream";
+                    }
+                    seed.Files[Path.GetFileName(file)] = new StoredFile { Content = File.ReadAllBytes(file), ContentType = type };
+                }
+            }
+            return seed;
         }
     }
 }

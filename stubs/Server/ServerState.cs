@@ -30,7 +30,7 @@ namespace Server
         public List<WidgetRecord> Widgets { get; }
         /// <summary>Bearer token → user id.</summary>
         public Dictionary<string, int> Tokens { get; } = new Dictionary<string, int>(StringComparer.Ordinal);
-        /// <summary>Uploaded file name → the file, served at /files/{name}.</summary>
+        /// <summary>Uploaded or seed file name → the file, served at /files/{name}.</summary>
         public Dictionary<string, StoredFile> Files { get; } = new Dictionary<string, StoredFile>(StringComparer.Ordinal);
         /// <summary>User id → the phone or e-mail change waiting for its code.</summary>
         public Dictionary<int, LoginChange> LoginChanges { get; } = new Dictionary<int, LoginChange>();
@@ -47,6 +47,10 @@ namespace Server
             Lessons = seed.Lessons ?? new List<LessonRecord>();
             Payments = seed.Payments ?? new List<PaymentRecord>();
             Widgets = seed.Widgets ?? new List<WidgetRecord>();
+            foreach (var file in seed.Files)
+            {
+                Files[file.Key] = file.Value;
+            }
         }
 
         /// <summary>

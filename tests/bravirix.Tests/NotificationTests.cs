@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using bravirix.Common.Helpers;
+using bravirix.ViewModels.PagesViewModels;
 using bravirix.Views;
 using bravirix.Views.Effects;
 using ReactiveUI;
@@ -47,6 +49,20 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(email)));
             Screen.Tap("Notifications_Title".TryTranslate());
             AppHost.Pump();
+        }
+
+        /// <summary>
+        /// Pumps the main thread until the condition holds.
+        /// </summary>
+        private static void PumpUntil(Func<bool> condition, int seconds = 5)
+        {
+            var until = DateTime.UtcNow.AddSeconds(seconds);
+            AppHost.Pump();
+            while (!condition() && DateTime.UtcNow < until)
+            {
+                Thread.Sleep(100);
+                AppHost.Pump();
+            }
         }
 
         private static NotificationRecord AddNotification(string email, string title, string type = "mailing", long date = 1700000000)
@@ -229,6 +245,33 @@ namespace bravirix.Tests
             AppHost.Pump();
 
             Assert.Equal("//MessengerPage", Shell.Current.CurrentState.Location.OriginalString);
+        }
+
+        [Fact]
+        public void AJoinRequestShowsOnTheOwnersTabAndOpensTheRequests()
+        {
+            // The student asks to join the teacher's course 1, which admits by request, through
+            // its invitation link.
+            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=draw2024"));
+            PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
+            Assert.True(Screen.Contains("CourseWelcome_RequestSent".TryTranslate()), Screen.Print());
+
+            OpenNotificationsTab(Teacher);
+            var text = string.Format(Messages.NewStudentText, "Ivan Student", "Drawing basics");
+            Assert.True(Screen.Contains(text), Screen.Print());
+            var newest = ((NotificationsPageViewModel)Host.CurrentPage.BindingContext).NotificationsCollection.First();
+            Assert.Equal((Messages.NewStudentTitle, text, 1, true), (newest.TitleNotification, newest.TextNotification, newest.CourseId, newest.IsNewStudent));
+            Assert.Equal(("users_icon.png", Resource("ThirdColor")), Badge(Messages.NewStudentTitle));
+
+            Screen.Tap(Messages.NewStudentTitle);
+            PumpUntil(() => Host.CurrentPage is CoursesPage page && page.ViewModel.Requests.Count == 2);
+
+            var people = Assert.IsType<CoursesPage>(Host.CurrentPage).ViewModel;
+            Assert.Equal(new[] { "Ivan Student", "Olga Learner" }, people.Requests.Select(r => r.Name).OrderBy(n => n));
+            Assert.True(people.RequestIsVisible);
+            Assert.True(people.CanManage);
+            Assert.True(Screen.Contains("Ivan Student"), Screen.Print());
         }
 
         [Fact]
