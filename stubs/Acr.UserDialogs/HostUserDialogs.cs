@@ -7,8 +7,9 @@ namespace Acr.UserDialogs
 {
     /// <summary>
     /// Dialogs answered by the host program: a toast raises ToastShown; a prompt asks DatePrompt or
-    /// TimePrompt. A prompt with no handler, or cancelled through its token, returns Ok = false with
-    /// the value it was opened with.
+    /// TimePrompt, which the host sets to show the prompt and to answer it with the user's choice.
+    /// A prompt with no handler, or cancelled through its token, returns Ok = false with the value
+    /// it was opened with.
     /// </summary>
     public class HostUserDialogs : IUserDialogs
     {

@@ -1,4 +1,6 @@
 // Stand-in for the Plugin.Badge package: only the members this app calls.
+using System;
+
 namespace Plugin.Badge
 {
     public static class CrossBadge
@@ -7,11 +9,16 @@ namespace Plugin.Badge
     }
 
     /// <summary>
-    /// The number on the app icon; the host reads Count.
+    /// The number on the app icon; the host reads Count and hears CountChanged.
     /// </summary>
     public class Badge
     {
         private int count;
+
+        /// <summary>
+        /// Raised when the app sets a different number (on the thread that set it).
+        /// </summary>
+        public event EventHandler CountChanged;
 
         public int Count
         {
@@ -20,12 +27,23 @@ namespace Plugin.Badge
 
         public void SetBadge(int badgeNumber)
         {
-            count = badgeNumber < 0 ? 0 : badgeNumber;
+            Set(badgeNumber < 0 ? 0 : badgeNumber);
         }
 
         public void ClearBadge()
         {
-            count = 0;
+            Set(0);
+        }
+
+        private void Set(int value)
+        {
+            if (value == count)
+            {
+                return;
+            }
+
+            count = value;
+            CountChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -4,7 +4,6 @@ using System.Linq;
 using bravirix.Common.Helpers;
 using bravirix.ViewModels.PagesViewModels;
 using bravirix.Views;
-using bravirix.Views.Cells;
 using ReactiveUI;
 using Server;
 using Xamarin.Forms;
@@ -109,36 +108,15 @@ namespace bravirix.Tests
         }
 
         /// <summary>
-        /// The structure row of a section is tapped beside its title (the title itself lets
-        /// touches through to the row under it).
-        /// </summary>
-        private static void TapSectionRow(string title)
-        {
-            var cell = Screen.Find(title).Parent;
-            while (!(cell is CourseStructureItemCell))
-            {
-                cell = cell.Parent;
-            }
-            var row = All(cell).OfType<View>().First(v => v.GestureRecognizers.OfType<TapGestureRecognizer>().Any());
-            row.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(row);
-            AppHost.Pump();
-        }
-
-        /// <summary>
-        /// A finger's drag of the lesson row onto another: the drag starts where the row allows it,
-        /// passes over the target and is dropped there.
+        /// A finger's drag of the lesson row onto another: the row's controls are shown (the drag
+        /// starts only then), and the lesson is dragged by its title onto the target.
         /// </summary>
         private static void DragLesson(string lesson, string target)
         {
             Screen.Tap(lesson);
             AppHost.Pump();
-            var from = Row(lesson);
-            var drag = from.GestureRecognizers.OfType<DragGestureRecognizer>().Single();
-            Assert.True(drag.CanDrag);
-            drag.SendDragStarting(from);
-            var drop = Row(target).GestureRecognizers.OfType<DropGestureRecognizer>().Single();
-            drop.SendDragOver(new DragEventArgs(new DataPackage()));
-            drop.SendDrop(new DropEventArgs(new DataPackage().View));
+            Assert.True(Row(lesson).GestureRecognizers.OfType<DragGestureRecognizer>().Single().CanDrag);
+            Screen.Drag(lesson, target);
             AppHost.Pump();
         }
 
@@ -346,7 +324,9 @@ namespace bravirix.Tests
             var course = NewCourse(new[] { "Old name", "Other" }, new[] { "Lesson" });
             StartAndOpen(Teacher, $"EditCoursePage?course_id={course}");
 
-            TapSectionRow("Old name");
+            // The title lets the tap through to the section row under it.
+            Screen.Tap("Old name");
+            AppHost.Pump();
             Screen.Tap("edit_icon");
             AppHost.Pump();
             Screen.Type("#name", "New name");
@@ -354,7 +334,8 @@ namespace bravirix.Tests
             AppHost.Pump();
             Assert.Equal(new[] { "New name", "Other" }, SectionTitles(course));
 
-            TapSectionRow("Other");
+            Screen.Tap("Other");
+            AppHost.Pump();
             Screen.Tap("trash_icon");
             AppHost.Pump();
             Screen.Tap("CourseStructure_Delete".TryTranslate());
@@ -369,7 +350,9 @@ namespace bravirix.Tests
             var course = NewCourse(new[] { "Section" }, new[] { "Lesson" });
             StartAndOpen(Teacher, $"EditCoursePage?course_id={course}");
 
-            TapSectionRow("Section");
+            // The title lets the tap through to the section row under it.
+            Screen.Tap("Section");
+            AppHost.Pump();
             Screen.Tap("add_large_icon");
             AppHost.Pump();
             Screen.Type("#name", "Added");

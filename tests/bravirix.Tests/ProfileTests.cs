@@ -4,7 +4,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
-using Acr.UserDialogs;
 using bravirix.Common.Helpers;
 using bravirix.Droid;
 using bravirix.Models.RestResponse;
@@ -147,10 +146,13 @@ namespace bravirix.Tests
         public void BirthDateSexAndPasswordAreSaved()
         {
             var user = OpenProfile();
-            ((HostUserDialogs)UserDialogs.Instance).DatePrompt = config => Task.FromResult(new DatePromptResult(true, new DateTime(1990, 5, 17)));
 
             Screen.Tap("Дата рождения");
             AppHost.Pump();
+            Assert.Equal("date", Screen.Dialog?.Kind);
+            Screen.PickDate(new DateTime(1990, 5, 17));
+            AppHost.Pump();
+            Assert.Null(Screen.Dialog);
             Assert.True(Screen.Contains("17.05.1990"), Screen.Print());
 
             Screen.Tap("Пол");

@@ -1,7 +1,7 @@
 // The stand-in device: it does the host's part and no more. It lays out the device (preferences,
 // phone or tablet), starts the app's MainActivity as Android would, pumps the main thread, prints
-// what the app shows (navigations, popups, alerts, toasts) and feeds it the user's and the OS's
-// input read from stdin, one command a line.
+// what the app shows (navigations, popups, alerts, prompts, toasts, scrolls, the icon's badge) and
+// feeds it the user's and the OS's input read from stdin, one command a line.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -10,6 +10,7 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using bravirix.Droid;
+using Plugin.Badge;
 using Plugin.FirebasePushNotification;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -26,6 +27,9 @@ namespace Launcher
             "  type TEXT|#id VALUE         type VALUE into an entry (found by id, placeholder or label)\n" +
             "  swipe left|right|up|down TEXT|#id\n" +
             "  drag TEXT|#id TEXT|#id      drag the first onto the second\n" +
+            "                              (TEXT@N or #id@N: the Nth of several matches, from 1)\n" +
+            "  date YYYY-MM-DD             answer the open date prompt (tap its cancel button to cancel)\n" +
+            "  time HH:MM                  answer the open time prompt\n" +
             "  refresh                     pull to refresh\n" +
             "  end                         scroll the list to its end\n" +
             "  back                        the back key\n" +
@@ -94,6 +98,7 @@ namespace Launcher
             }
 
             Host.Output += line => Console.WriteLine(line);
+            CrossBadge.Current.CountChanged += (sender, e) => Host.Write($"badge: {CrossBadge.Current.Count}");
 
             try
             {
@@ -227,6 +232,26 @@ namespace Launcher
                 case "drag":
                     var from = Required(NextToken(line, ref position), "drag TEXT|#id TEXT|#id");
                     Screen.Drag(from, Required(Rest(line, position), "drag TEXT|#id TEXT|#id"));
+                    return true;
+
+                case "date":
+                    var day = Required(Rest(line, position), "date YYYY-MM-DD");
+                    if (!DateTime.TryParseExact(day, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date))
+                    {
+                        throw new ArgumentException($"date takes YYYY-MM-DD, not \"{day}\".");
+                    }
+
+                    Screen.PickDate(date);
+                    return true;
+
+                case "time":
+                    var clock = Required(Rest(line, position), "time HH:MM");
+                    if (!TimeSpan.TryParseExact(clock, new[] { "h\\:mm", "hh\\:mm" }, CultureInfo.InvariantCulture, out var time))
+                    {
+                        throw new ArgumentException($"time takes HH:MM, not \"{clock}\".");
+                    }
+
+                    Screen.PickTime(time);
                     return true;
 
                 case "refresh":

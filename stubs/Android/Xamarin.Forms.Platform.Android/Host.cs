@@ -1,8 +1,12 @@
 // Stand-in for what the Android host shows around the app: the record of what the user saw
-// (Shell navigations, popups, dialogs, toasts), the live page and the open dialogs.
+// (Shell navigations, popups, dialogs, date and time prompts, toasts, list scrolls), the live page
+// and the open dialogs.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using Acr.UserDialogs;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Events;
@@ -15,9 +19,10 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>
     /// The host's side of the running app. LoadApplication starts it: from then on every Shell
     /// navigation ("nav: //LoginPage"), popup ("popup: ConfirmPopup", "popup closed: ConfirmPopup"),
-    /// alert ("alert: Title | Message"), action sheet ("sheet: Title | A | B"), dialog answer
-    /// ("answer: OK") and toast ("toast: text") is added to Log and raised through Output.
-    /// Call it on the main thread.
+    /// alert ("alert: Title | Message"), action sheet ("sheet: Title | A | B"), date or time prompt
+    /// ("date: Title | 01.04.1986", "time: Title | 14:30"), dialog answer ("answer: OK"), toast
+    /// ("toast: text") and scroll of a list by the app ("scroll: item 1 "text"") is added to Log
+    /// and raised through Output. Call it on the main thread.
     /// </summary>
     public static class Host
     {
@@ -28,6 +33,8 @@ namespace Xamarin.Forms.Platform.Android
         private static IPopupNavigation popups;
         private static HostUserDialogs toasts;
         private static bool dialogsHooked;
+        private static Application scrolled;
+        private static ConditionalWeakTable<Element, Application> scrollers = new ConditionalWeakTable<Element, Application>();
 
         /// <summary>
         /// Every line written since the app was last loaded, oldest first. Lock on it to read it
@@ -96,7 +103,7 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// The open alerts and action sheets, the last one on top.
+        /// The open alerts, action sheets and date and time prompts, the last one on top.
         /// </summary>
         public static IReadOnlyList<HostDialog> Dialogs
         {
@@ -156,7 +163,8 @@ namespace Xamarin.Forms.Platform.Android
             Screen.Reset();
             HookDialogs();
             HookPopups(application);
-            HookToasts();
+            HookUserDialogs();
+            HookScrolls(application);
 
             tracker = new PageTracker(application);
         }
@@ -236,23 +244,136 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        private static void HookToasts()
+        private static void HookUserDialogs()
         {
             var current = UserDialogs.Instance as HostUserDialogs;
-            if (current == toasts)
+            if (current != toasts)
+            {
+                if (toasts != null)
+                {
+                    toasts.ToastShown -= OnToastShown;
+                    toasts.DatePrompt = null;
+                    toasts.TimePrompt = null;
+                }
+
+                toasts = current;
+                if (toasts != null)
+                {
+                    toasts.ToastShown += OnToastShown;
+                }
+            }
+
+            if (toasts != null)
+            {
+                toasts.DatePrompt = OnDatePrompt;
+                toasts.TimePrompt = OnTimePrompt;
+            }
+        }
+
+        /// <summary>
+        /// Every list of the app (CollectionView, CarouselView, ListView), now and later, tells the
+        /// host when the app scrolls it.
+        /// </summary>
+        private static void HookScrolls(Application application)
+        {
+            if (scrolled != null)
+            {
+                scrolled.DescendantAdded -= OnDescendantAdded;
+            }
+
+            scrolled = application;
+            scrollers = new ConditionalWeakTable<Element, Application>();
+            application.DescendantAdded += OnDescendantAdded;
+            HookScrolls(application, (Element)application);
+        }
+
+        private static void HookScrolls(Application application, Element element)
+        {
+            if (element is ItemsView items && !scrollers.TryGetValue(items, out _))
+            {
+                scrollers.Add(items, application);
+                items.ScrollToRequested += OnScrollToRequested;
+            }
+
+            if (element is ListView list && !scrollers.TryGetValue(list, out _))
+            {
+                scrollers.Add(list, application);
+                list.ScrollToRequested += OnListScrollToRequested;
+
+                // What a renderer marks on the list it shows: a scroll asked before now goes out.
+                list.IsPlatformEnabled = true;
+            }
+
+            foreach (var child in ((IElementController)element).LogicalChildren)
+            {
+                HookScrolls(application, child);
+            }
+        }
+
+        private static void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            if (sender is Application application && application == scrolled)
+            {
+                HookScrolls(application, e.Element);
+            }
+        }
+
+        private static void OnScrollToRequested(object sender, ScrollToRequestEventArgs e)
+        {
+            var byItem = e.Mode == ScrollToMode.Element;
+            Scrolled((Element)sender, byItem, e.Item, e.Index, e.GroupIndex, e.ScrollToPosition);
+        }
+
+        private static void OnListScrollToRequested(object sender, ScrollToRequestedEventArgs e)
+        {
+            Scrolled((Element)sender, true, ((ITemplatedItemsListScrollToRequestedEventArgs)e).Item, -1, -1, e.Position);
+        }
+
+        private static void Scrolled(Element list, bool byItem, object item, int index, int groupIndex, ScrollToPosition position)
+        {
+            if (!MainLooper.IsMainThread)
+            {
+                MainLooper.Post(() => Scrolled(list, byItem, item, index, groupIndex, position));
+                return;
+            }
+
+            if (tracker == null || !scrollers.TryGetValue(list, out var owner) || owner != tracker.Application)
             {
                 return;
             }
 
-            if (toasts != null)
-            {
-                toasts.ToastShown -= OnToastShown;
-            }
+            Write($"scroll: {Screen.ScrollTarget(list, byItem, item, index, groupIndex, position)}");
+        }
 
-            toasts = current;
-            if (toasts != null)
+        private static Task<DatePromptResult> OnDatePrompt(DatePromptConfig config)
+        {
+            var answer = new TaskCompletionSource<DatePromptResult>();
+            OnMainThread(() => Open(new HostDialog(config, answer)));
+            return answer.Task;
+        }
+
+        private static Task<TimePromptResult> OnTimePrompt(TimePromptConfig config)
+        {
+            var answer = new TaskCompletionSource<TimePromptResult>();
+            OnMainThread(() => Open(new HostDialog(config, answer)));
+            return answer.Task;
+        }
+
+        private static void Open(HostDialog dialog)
+        {
+            dialogs.Add(dialog);
+            Write($"{dialog.Kind}: {dialog.Title} | {dialog.Message}");
+        }
+
+        private static void OnMainThread(Action action)
+        {
+            if (MainLooper.IsMainThread)
             {
-                toasts.ToastShown += OnToastShown;
+                action();
+            }
+            else
+            {
+                MainLooper.Post(action);
             }
         }
 
@@ -284,12 +405,18 @@ namespace Xamarin.Forms.Platform.Android
     }
 
     /// <summary>
-    /// An alert (Page.DisplayAlert) or action sheet (Page.DisplayActionSheet) waiting for the user.
+    /// An alert (Page.DisplayAlert), action sheet (Page.DisplayActionSheet), or date or time prompt
+    /// (UserDialogs' DatePromptAsync, TimePromptAsync) waiting for the user.
     /// </summary>
     public sealed class HostDialog
     {
         private readonly AlertArguments alert;
         private readonly ActionSheetArguments sheet;
+        private readonly TaskCompletionSource<DatePromptResult> date;
+        private readonly TaskCompletionSource<TimePromptResult> time;
+        private readonly string ok;
+        private DateTime selectedDate;
+        private TimeSpan selectedTime;
 
         internal HostDialog(AlertArguments alert)
         {
@@ -331,13 +458,39 @@ namespace Xamarin.Forms.Platform.Android
             Buttons = buttons;
         }
 
+        internal HostDialog(DatePromptConfig config, TaskCompletionSource<DatePromptResult> date)
+        {
+            this.date = date;
+            Kind = "date";
+            Title = config.Title;
+            selectedDate = (config.SelectedDate ?? DateTime.Today).Date;
+            Message = selectedDate.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
+            ok = string.IsNullOrEmpty(config.OkText) ? "Ok" : config.OkText;
+            Buttons = new List<string> { ok, string.IsNullOrEmpty(config.CancelText) ? "Cancel" : config.CancelText };
+        }
+
+        internal HostDialog(TimePromptConfig config, TaskCompletionSource<TimePromptResult> time)
+        {
+            this.time = time;
+            Kind = "time";
+            Title = config.Title;
+            selectedTime = config.SelectedTime ?? DateTime.Now.TimeOfDay;
+            selectedTime = new TimeSpan(selectedTime.Hours, selectedTime.Minutes, 0);
+            Message = selectedTime.ToString("hh\\:mm", CultureInfo.InvariantCulture);
+            ok = string.IsNullOrEmpty(config.OkText) ? "Ok" : config.OkText;
+            Buttons = new List<string> { ok, string.IsNullOrEmpty(config.CancelText) ? "Cancel" : config.CancelText };
+        }
+
         /// <summary>
-        /// "alert" or "sheet".
+        /// "alert", "sheet", "date" or "time".
         /// </summary>
         public string Kind { get; }
 
         public string Title { get; }
 
+        /// <summary>
+        /// An alert's message; a prompt's value as shown (a date as 17.05.1990, a time as 14:30).
+        /// </summary>
         public string Message { get; }
 
         /// <summary>
@@ -368,10 +521,57 @@ namespace Xamarin.Forms.Platform.Android
             {
                 alert.SetResult(button == alert.Accept && !string.IsNullOrEmpty(alert.Accept));
             }
-            else
+            else if (sheet != null)
             {
                 sheet.SetResult(button);
             }
+            else
+            {
+                Finish(button == ok);
+            }
+        }
+
+        /// <summary>
+        /// Picks this date in a date prompt and confirms it.
+        /// </summary>
+        public void Pick(DateTime value)
+        {
+            if (date == null)
+            {
+                throw new InvalidOperationException($"The {Kind} takes no date.");
+            }
+
+            if (!IsOpen)
+            {
+                throw new InvalidOperationException("The dialog is closed.");
+            }
+
+            selectedDate = value.Date;
+            Pick(selectedDate.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture));
+        }
+
+        /// <summary>
+        /// Picks this time (hours and minutes) in a time prompt and confirms it.
+        /// </summary>
+        public void Pick(TimeSpan value)
+        {
+            if (time == null)
+            {
+                throw new InvalidOperationException($"The {Kind} takes no time.");
+            }
+
+            if (value < TimeSpan.Zero || value >= TimeSpan.FromDays(1))
+            {
+                throw new ArgumentException($"No time of day {value}.");
+            }
+
+            if (!IsOpen)
+            {
+                throw new InvalidOperationException("The dialog is closed.");
+            }
+
+            selectedTime = new TimeSpan(value.Hours, value.Minutes, 0);
+            Pick(selectedTime.ToString("hh\\:mm", CultureInfo.InvariantCulture));
         }
 
         /// <summary>
@@ -390,9 +590,13 @@ namespace Xamarin.Forms.Platform.Android
             {
                 alert.SetResult(false);
             }
-            else
+            else if (sheet != null)
             {
                 sheet.SetResult(null);
+            }
+            else
+            {
+                Finish(false);
             }
         }
 
@@ -417,6 +621,28 @@ namespace Xamarin.Forms.Platform.Android
         {
             IsOpen = false;
             Host.Close(this);
+        }
+
+        private void Pick(string shown)
+        {
+            Close();
+            Host.Write($"answer: {shown}");
+            Finish(true);
+        }
+
+        /// <summary>
+        /// A prompt's result: confirmed or not, with the value it holds.
+        /// </summary>
+        private void Finish(bool confirmed)
+        {
+            if (date != null)
+            {
+                date.SetResult(new DatePromptResult(confirmed, selectedDate));
+            }
+            else
+            {
+                time.SetResult(new TimePromptResult(confirmed, selectedTime));
+            }
         }
     }
 }

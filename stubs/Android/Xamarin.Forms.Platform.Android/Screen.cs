@@ -13,10 +13,13 @@ namespace Xamarin.Forms.Platform.Android
     /// <summary>
     /// The screen of the stand-in device: the top popup, else the current page, as a live tree of
     /// its visible elements (item views of CollectionView, CarouselView and ListView made from their
-    /// templates with the item as BindingContext). An open alert or action sheet lies on top of it.
-    /// Targets are found by AutomationId ("#id") or by visible text (exact matches first, then
-    /// text containing it; case is ignored). Call every member on the main thread, then pump
-    /// MainLooper (RunUntilIdle) so the work the action started runs.
+    /// templates with the item as BindingContext). An open alert, action sheet, or date or time
+    /// prompt lies on top of it. Targets are found by AutomationId ("#id") or by visible text
+    /// (exact matches first, then text containing it; case is ignored); "TEXT@2" or "#id@2" names
+    /// the second of several matches (counted from 1, in the order the first is chosen). A touch
+    /// (tap, swipe, drag) on an input-transparent view reaches the view beneath it. Call every
+    /// member on the main thread, then pump MainLooper (RunUntilIdle) so the work the action
+    /// started runs.
     /// </summary>
     public static class Screen
     {
@@ -31,7 +34,7 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// The open alert or action sheet on top of the screen, or null.
+        /// The open alert, action sheet, or date or time prompt on top of the screen, or null.
         /// </summary>
         public static HostDialog Dialog
         {
@@ -58,13 +61,14 @@ namespace Xamarin.Forms.Platform.Android
         public static bool Contains(string textOrId)
         {
             Host.Update();
+            var wanted = Which(textOrId, out var nth);
             var dialog = Host.Dialog;
-            if (dialog != null && !IsId(textOrId) && DialogButton(dialog, textOrId) != null)
+            if (dialog != null && nth == 1 && !IsId(wanted) && DialogButton(dialog, wanted) != null)
             {
                 return true;
             }
 
-            return Matches(ScreenTree.Build(), textOrId).Count > 0;
+            return Matches(ScreenTree.Build(), wanted).Count >= nth;
         }
 
         /// <summary>
@@ -75,16 +79,13 @@ namespace Xamarin.Forms.Platform.Android
         {
             Host.Update();
             var tree = ScreenTree.Build();
-            var match = Matches(tree, textOrId)
+            var wanted = Which(textOrId, out var nth);
+            var matches = Matches(tree, wanted)
                 .OrderBy(m => m.Tier)
                 .ThenBy(m => m.Exact ? 0 : 1)
                 .ThenBy(m => m.Node.Order)
-                .FirstOrDefault();
-            if (match == null)
-            {
-                throw Fail(tree, $"Nothing on screen matches \"{textOrId}\".");
-            }
-
+                .ToList();
+            var match = Nth(tree, matches, nth, textOrId);
             return (Element)match.Span ?? match.Node.Element;
         }
 
@@ -93,15 +94,17 @@ namespace Xamarin.Forms.Platform.Android
         /// A Button or ImageButton is clicked; a label (or image, or container) fires its own
         /// TapGestureRecognizers or those of the nearest ancestor that has them; a span fires its
         /// own; a list item is selected (CollectionView) or tapped (ListView); a CheckBox, Switch
-        /// or RadioButton changes; a toolbar item, tab or revealed swipe item is invoked.
+        /// or RadioButton changes; a toolbar item, tab or revealed swipe item is invoked. On an
+        /// input-transparent view the tap goes to the view beneath it.
         /// </summary>
         public static void Tap(string textOrId)
         {
             Host.Update();
+            var wanted = Which(textOrId, out var nth);
             var dialog = Host.Dialog;
             if (dialog != null)
             {
-                var button = IsId(textOrId) ? null : DialogButton(dialog, textOrId);
+                var button = IsId(wanted) ? null : DialogButton(dialog, wanted);
                 if (button == null)
                 {
                     throw Fail(ScreenTree.Build(), $"The open {dialog.Kind} has no button \"{textOrId}\".");
@@ -112,19 +115,14 @@ namespace Xamarin.Forms.Platform.Android
             }
 
             var tree = ScreenTree.Build();
-            var candidates = Matches(tree, textOrId)
+            var candidates = Matches(tree, wanted)
                 .Select(m => new { Match = m, Action = Resolve(m.Node, m.Span) })
                 .OrderBy(c => c.Match.Tier)
                 .ThenBy(c => c.Action != null ? 0 : 1)
                 .ThenBy(c => c.Match.Exact ? 0 : 1)
                 .ThenBy(c => c.Match.Node.Order)
                 .ToList();
-            if (candidates.Count == 0)
-            {
-                throw Fail(tree, $"Nothing on screen matches \"{textOrId}\".");
-            }
-
-            var best = candidates[0];
+            var best = Nth(tree, candidates, nth, textOrId);
             if (best.Action == null)
             {
                 throw Fail(tree, $"\"{textOrId}\" ({Describe(best.Match.Node)}) does not react to a tap.");
@@ -153,14 +151,17 @@ namespace Xamarin.Forms.Platform.Android
             var tree = ScreenTree.Build();
             if (Host.Dialog != null)
             {
-                throw Fail(tree, $"An {Host.Dialog.Kind} is open; answer it first.");
+                throw Fail(tree, $"{Opened(Host.Dialog)} is open; answer it first.");
             }
 
-            var node = FindInput(tree, textOrId);
-            if (node == null)
+            var wanted = Which(textOrId, out var nth);
+            var found = FindInputs(tree, wanted);
+            if (found.Count == 0)
             {
                 throw Fail(tree, $"No input on screen matches \"{textOrId}\".");
             }
+
+            var node = Nth(tree, found, nth, textOrId);
 
             var element = (VisualElement)node.Element;
             if (!element.IsEnabled)
@@ -239,7 +240,8 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Swipes across what has this AutomationId ("#id") or text (or, with none, the first thing
-        /// that takes this swipe): the nearest SwipeGestureRecognizer for the direction fires; a
+        /// that takes this swipe; "TEXT@2" the second match that takes it): the nearest
+        /// SwipeGestureRecognizer for the direction fires (beneath an input-transparent view); a
         /// SwipeView opens the items on the side the swipe uncovers (Left uncovers RightItems) or,
         /// in Execute mode, invokes the first; a CarouselView moves to the next (Left) or previous
         /// (Right) item.
@@ -255,17 +257,18 @@ namespace Xamarin.Forms.Platform.Android
 
             if (Host.Dialog != null)
             {
-                throw Fail(tree, $"An {Host.Dialog.Kind} is open; answer it first.");
+                throw Fail(tree, $"{Opened(Host.Dialog)} is open; answer it first.");
             }
 
+            var wanted = Which(textOrId, out var nth);
             IEnumerable<Node> starts;
-            if (string.IsNullOrWhiteSpace(textOrId))
+            if (string.IsNullOrWhiteSpace(wanted))
             {
                 starts = tree.All;
             }
             else
             {
-                starts = Matches(tree, textOrId)
+                starts = Matches(tree, wanted)
                     .OrderBy(m => m.Tier)
                     .ThenBy(m => m.Exact ? 0 : 1)
                     .ThenBy(m => m.Node.Order)
@@ -277,20 +280,24 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
 
+            var takers = 0;
             foreach (var start in starts)
             {
-                foreach (var node in string.IsNullOrWhiteSpace(textOrId) ? new[] { start } : start.SelfAndAncestors())
+                var path = string.IsNullOrWhiteSpace(wanted) ? new[] { start } : TouchPath(start).Select(t => t.Node);
+                var action = path.Select(n => SwipeAction(n, direction)).FirstOrDefault(a => a != null);
+                if (action != null && ++takers == nth)
                 {
-                    var action = SwipeAction(node, direction);
-                    if (action != null)
-                    {
-                        action();
-                        return;
-                    }
+                    action();
+                    return;
                 }
             }
 
-            var where = string.IsNullOrWhiteSpace(textOrId) ? "on screen" : $"at \"{textOrId}\"";
+            var where = string.IsNullOrWhiteSpace(wanted) ? "on screen" : $"at \"{wanted}\"";
+            if (takers > 0)
+            {
+                throw Fail(tree, $"Only {takers} {(takers == 1 ? "thing" : "things")} {where} {(takers == 1 ? "takes" : "take")} a swipe {direction.ToString().ToLowerInvariant()}, not {nth}.");
+            }
+
             throw Fail(tree, $"Nothing {where} takes a swipe {direction.ToString().ToLowerInvariant()}.");
         }
 
@@ -309,7 +316,8 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// Drags what has this AutomationId ("#id") or text onto another, as a long press and a
-        /// move do: the nearest view at the start with a DragGestureRecognizer (CanDrag) gets
+        /// move do ("TEXT@2" for the second match): the nearest view at the start (beneath an
+        /// input-transparent view) with a DragGestureRecognizer (CanDrag) gets
         /// DragStarting (command and event; a start every recognizer cancels ends the drag), the
         /// nearest view at the end with a DropGestureRecognizer (AllowDrop) gets DragOver and,
         /// unless AcceptedOperation was set to None, Drop; then the dragged view gets DropCompleted.
@@ -321,7 +329,7 @@ namespace Xamarin.Forms.Platform.Android
             var tree = ScreenTree.Build();
             if (Host.Dialog != null)
             {
-                throw Fail(tree, $"An {Host.Dialog.Kind} is open; answer it first.");
+                throw Fail(tree, $"{Opened(Host.Dialog)} is open; answer it first.");
             }
 
             var source = DragEnd(tree, fromTextOrId, v => v.GestureRecognizers.OfType<DragGestureRecognizer>().Any(r => r.CanDrag), "cannot be dragged");
@@ -477,6 +485,81 @@ namespace Xamarin.Forms.Platform.Android
             Host.Write("back: leaves the app");
         }
 
+        /// <summary>
+        /// Picks this date in the open date prompt and confirms it (its Cancel button is tapped as
+        /// any dialog button is).
+        /// </summary>
+        public static void PickDate(DateTime date)
+        {
+            Prompt("date").Pick(date);
+        }
+
+        /// <summary>
+        /// Picks this time of day in the open time prompt and confirms it.
+        /// </summary>
+        public static void PickTime(TimeSpan time)
+        {
+            Prompt("time").Pick(time);
+        }
+
+        /// <summary>
+        /// The item an app's ScrollTo brings into view (by item, or by index and group index), as
+        /// the host's "scroll:" line names it: the list's #id if it has one, the item's place in
+        /// the list (from 1) and first text, and where it comes to rest (start, center, end) unless
+        /// it is only made visible.
+        /// </summary>
+        internal static string ScrollTarget(Element view, bool byItem, object item, int index, int groupIndex, ScrollToPosition position)
+        {
+            var tree = ScreenTree.BuildFor(view);
+            var items = tree.Root.Children.Where(c => c.IsItemRoot).ToList();
+            var target = byItem
+                ? items.FirstOrDefault(n => Equals(n.Item.Item, item))
+                : items.FirstOrDefault(n => n.Item.Group >= 0 ? n.Item.Group == groupIndex && n.Item.IndexInGroup == index : n.Item.Index == index);
+            var list = string.IsNullOrEmpty(view.AutomationId) ? string.Empty : $"#{view.AutomationId} ";
+            var where = position == ScrollToPosition.MakeVisible ? string.Empty : $" ({position.ToString().ToLowerInvariant()})";
+            if (target == null)
+            {
+                return $"{list}an item that is not in the list{where}";
+            }
+
+            var text = new[] { target }.Concat(target.Descendants())
+                .SelectMany(TextsOf)
+                .Where(t => !t.Weak && Normalize(t.Text).Length > 0)
+                .Select(t => Normalize(t.Text))
+                .FirstOrDefault();
+            return $"{list}item {target.Item.Index + 1}{(text == null ? string.Empty : " " + Quote(text))}{where}";
+        }
+
+        private static HostDialog Prompt(string kind)
+        {
+            Host.Update();
+            var dialog = Host.Dialog;
+            if (dialog == null || dialog.Kind != kind)
+            {
+                var open = dialog == null ? "nothing is open" : $"{Opened(dialog).ToLowerInvariant()} is open";
+                throw Fail(ScreenTree.Build(), $"No {kind} prompt is open ({open}).");
+            }
+
+            return dialog;
+        }
+
+        /// <summary>
+        /// "An alert", "A sheet", "A date prompt", "A time prompt".
+        /// </summary>
+        private static string Opened(HostDialog dialog)
+        {
+            switch (dialog.Kind)
+            {
+                case "alert":
+                    return "An alert";
+                case "date":
+                case "time":
+                    return $"A {dialog.Kind} prompt";
+                default:
+                    return $"A {dialog.Kind}";
+            }
+        }
+
         internal static void Reset()
         {
             focused = null;
@@ -546,7 +629,7 @@ namespace Xamarin.Forms.Platform.Android
         private static string Describe(Node node, Dictionary<Node, InputInfo> inputs, HashSet<Node> consumed)
         {
             var element = node.Element;
-            var tap = OwnAction(node, false) != null;
+            var tap = !Transparent(node) && OwnAction(node, false) != null;
             switch (node.Kind)
             {
                 case NodeKind.Tab:
@@ -725,7 +808,7 @@ namespace Xamarin.Forms.Platform.Android
                     return $"[swipeview{Id(element)}]{(sides.Count > 0 ? $" (swipe: {string.Join(", ", sides)})" : string.Empty)}{(open ? " (open)" : string.Empty)}";
             }
 
-            var swipes = SwipeMarks(element);
+            var swipes = Transparent(node) ? null : SwipeMarks(element);
             if (!tap && swipes == null && inputs.Values.Any(i => i.Owner == node))
             {
                 // A control around one input (a bordered entry) shows as that input.
@@ -952,6 +1035,44 @@ namespace Xamarin.Forms.Platform.Android
             return textOrId != null && textOrId.Length > 1 && textOrId[0] == '#';
         }
 
+        /// <summary>
+        /// The text or id that "TEXT@N" looks for, and N (1 without a suffix).
+        /// </summary>
+        private static string Which(string textOrId, out int nth)
+        {
+            nth = 1;
+            var at = textOrId?.LastIndexOf('@') ?? -1;
+            if (at <= 0 || at == textOrId.Length - 1 || !textOrId.Substring(at + 1).All(c => c >= '0' && c <= '9'))
+            {
+                return textOrId;
+            }
+
+            if (!int.TryParse(textOrId.Substring(at + 1), NumberStyles.None, CultureInfo.InvariantCulture, out nth) || nth < 1)
+            {
+                throw new ArgumentException($"\"{textOrId}\": the matches are counted from 1.");
+            }
+
+            return textOrId.Substring(0, at).TrimEnd();
+        }
+
+        /// <summary>
+        /// The nth (from 1) of the matches, best first.
+        /// </summary>
+        private static T Nth<T>(ScreenTree tree, List<T> ordered, int nth, string textOrId)
+        {
+            if (ordered.Count == 0)
+            {
+                throw Fail(tree, $"Nothing on screen matches \"{textOrId}\".");
+            }
+
+            if (nth > ordered.Count)
+            {
+                throw Fail(tree, $"Only {ordered.Count} {(ordered.Count == 1 ? "thing" : "things")} on screen {(ordered.Count == 1 ? "matches" : "match")} \"{Which(textOrId, out _)}\", not {nth}.");
+            }
+
+            return ordered[nth - 1];
+        }
+
         internal static string Normalize(string text)
         {
             return string.Join(" ", (text ?? string.Empty).Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
@@ -1175,11 +1296,23 @@ namespace Xamarin.Forms.Platform.Android
             return result;
         }
 
-        private static Node FindInput(ScreenTree tree, string textOrId)
+        /// <summary>
+        /// The inputs that this AutomationId or name finds, the best first.
+        /// </summary>
+        private static List<Node> FindInputs(ScreenTree tree, string textOrId)
         {
+            var found = new List<Node>();
+            void Add(Node n)
+            {
+                if (n != null && !found.Contains(n))
+                {
+                    found.Add(n);
+                }
+            }
+
             if (tree.Root == null || string.IsNullOrWhiteSpace(textOrId))
             {
-                return null;
+                return found;
             }
 
             var inputs = InputInfos(tree);
@@ -1191,23 +1324,18 @@ namespace Xamarin.Forms.Platform.Android
                 var id = textOrId.Substring(1);
                 foreach (var comparison in new[] { StringComparison.Ordinal, StringComparison.OrdinalIgnoreCase })
                 {
-                    var own = inputs.FirstOrDefault(i => string.Equals(i.Value.Id, id, comparison)).Key;
-                    if (own != null)
+                    foreach (var own in tree.All.Where(n => inputs.TryGetValue(n, out var info) && string.Equals(info.Id, id, comparison)))
                     {
-                        return own;
+                        Add(own);
                     }
 
                     foreach (var node in tree.All.Where(n => string.Equals(n.Element.AutomationId, id, comparison)))
                     {
-                        var inside = FirstInside(node);
-                        if (inside != null)
-                        {
-                            return inside;
-                        }
+                        Add(FirstInside(node));
                     }
                 }
 
-                return null;
+                return found;
             }
 
             var wanted = Normalize(textOrId);
@@ -1235,10 +1363,9 @@ namespace Xamarin.Forms.Platform.Android
                 name => Normalize(name).IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0
             })
             {
-                var hit = ordered.FirstOrDefault(n => NamesOf(n).Any(name => !string.IsNullOrEmpty(name) && test(name)));
-                if (hit != null)
+                foreach (var hit in ordered.Where(n => NamesOf(n).Any(name => !string.IsNullOrEmpty(name) && test(name))))
                 {
-                    return hit;
+                    Add(hit);
                 }
             }
 
@@ -1255,7 +1382,8 @@ namespace Xamarin.Forms.Platform.Android
                     var held = above.Descendants().Where(Takes).ToList();
                     if (held.Count > 0)
                     {
-                        return held.FirstOrDefault(n => n.Order > match.Node.Order) ?? held[0];
+                        Add(held.FirstOrDefault(n => n.Order > match.Node.Order) ?? held[0]);
+                        break;
                     }
 
                     if (above.Element is Page)
@@ -1265,17 +1393,18 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
 
-            return null;
+            return found;
         }
 
         // ---- acting --------------------------------------------------------------------------
 
         /// <summary>
-        /// What a tap on the node does: its own reaction or that of the nearest ancestor.
+        /// What a tap on the node does: its own reaction or that of the nearest view the touch
+        /// goes on to (see TouchPath).
         /// </summary>
         private static Action Resolve(Node node, Span span)
         {
-            if (span != null)
+            if (span != null && !Transparent(node))
             {
                 var taps = span.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
                 if (taps.Count > 0)
@@ -1285,21 +1414,92 @@ namespace Xamarin.Forms.Platform.Android
                 }
             }
 
-            foreach (var above in node.SelfAndAncestors())
+            foreach (var (above, entered) in TouchPath(node))
             {
-                var action = OwnAction(above, above == node);
+                var action = OwnAction(above, entered);
                 if (action != null)
                 {
                     return action;
                 }
-
-                if (above.Element is Page)
-                {
-                    break;
-                }
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// The views a touch on the node reaches, in the order they may take it, up to the page:
+        /// the node, then each view around it in turn. An input-transparent view takes no touch:
+        /// it goes first to the views beneath it, the earlier children of the same container that
+        /// lie under it (in a Grid those sharing a cell with it, in an AbsoluteLayout or
+        /// RelativeLayout all), each with its own reactions. Entered is true for a view the touch
+        /// lands on, false for one around it.
+        /// </summary>
+        private static IEnumerable<(Node Node, bool Entered)> TouchPath(Node hit)
+        {
+            for (var level = hit; level != null; level = level.Parent)
+            {
+                if (!Transparent(level))
+                {
+                    yield return (level, level == hit);
+                }
+                else if (level.Parent != null)
+                {
+                    var siblings = level.Parent.Children;
+                    for (var i = siblings.IndexOf(level) - 1; i >= 0; i--)
+                    {
+                        if (!Transparent(siblings[i]) && Under(level.Parent, siblings[i], level))
+                        {
+                            yield return (siblings[i], true);
+                        }
+                    }
+                }
+
+                if (level.Element is Page)
+                {
+                    yield break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether a view takes no touch: it is InputTransparent, or inside a layout that is
+        /// InputTransparent with CascadeInputTransparent.
+        /// </summary>
+        private static bool Transparent(Node node)
+        {
+            if (node.Kind != NodeKind.Element || !(node.Element is VisualElement visual))
+            {
+                return false;
+            }
+
+            if (visual.InputTransparent)
+            {
+                return true;
+            }
+
+            return node.Ancestors().Any(a => a.Kind == NodeKind.Element && a.Element is Layout layout && layout.InputTransparent && layout.CascadeInputTransparent);
+        }
+
+        /// <summary>
+        /// Whether the earlier child lies under the later one in their container.
+        /// </summary>
+        private static bool Under(Node container, Node lower, Node upper)
+        {
+            switch (container.Element)
+            {
+                case Grid _:
+                    var a = lower.Element;
+                    var b = upper.Element;
+                    return Grid.GetRow(a) < Grid.GetRow(b) + Math.Max(1, Grid.GetRowSpan(b))
+                        && Grid.GetRow(b) < Grid.GetRow(a) + Math.Max(1, Grid.GetRowSpan(a))
+                        && Grid.GetColumn(a) < Grid.GetColumn(b) + Math.Max(1, Grid.GetColumnSpan(b))
+                        && Grid.GetColumn(b) < Grid.GetColumn(a) + Math.Max(1, Grid.GetColumnSpan(a));
+                case AbsoluteLayout _:
+                case RelativeLayout _:
+                    return true;
+                default:
+                    return false;
+            }
         }
 
         private static Action OwnAction(Node node, bool isTarget)
@@ -1527,29 +1727,26 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// One end of a drag: the best match (those with such a view first) and the view that
-        /// takes the gesture, itself or its nearest ancestor.
+        /// One end of a drag: the best match (those with such a view first), or the nth with
+        /// "TEXT@N", and the view that takes the gesture, on its touch path (see TouchPath).
         /// </summary>
         private static View DragEnd(ScreenTree tree, string textOrId, Func<View, bool> takes, string refusal)
         {
-            var candidates = Matches(tree, textOrId)
-                .Select(m => new { Match = m, View = m.Node.SelfAndAncestors().Select(n => n.Element).OfType<View>().FirstOrDefault(takes) })
+            var wanted = Which(textOrId, out var nth);
+            var candidates = Matches(tree, wanted)
+                .Select(m => new { Match = m, View = TouchPath(m.Node).Select(t => t.Node.Element).OfType<View>().FirstOrDefault(takes) })
                 .OrderBy(c => c.Match.Tier)
                 .ThenBy(c => c.View != null ? 0 : 1)
                 .ThenBy(c => c.Match.Exact ? 0 : 1)
                 .ThenBy(c => c.Match.Node.Order)
                 .ToList();
-            if (candidates.Count == 0)
+            var best = Nth(tree, candidates, nth, textOrId);
+            if (best.View == null)
             {
-                throw Fail(tree, $"Nothing on screen matches \"{textOrId}\".");
+                throw Fail(tree, $"\"{textOrId}\" ({Describe(best.Match.Node)}) {refusal}.");
             }
 
-            if (candidates[0].View == null)
-            {
-                throw Fail(tree, $"\"{textOrId}\" ({Describe(candidates[0].Match.Node)}) {refusal}.");
-            }
-
-            return candidates[0].View;
+            return best.View;
         }
 
         private static SwipeItems ItemsFor(SwipeView swipe, SwipeDirection direction)

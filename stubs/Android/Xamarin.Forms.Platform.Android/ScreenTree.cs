@@ -148,6 +148,17 @@ namespace Xamarin.Forms.Platform.Android
             return tree;
         }
 
+        /// <summary>
+        /// One look at a part of the app, on screen or not: the element and what it shows.
+        /// </summary>
+        public static ScreenTree BuildFor(Element element)
+        {
+            var tree = new ScreenTree();
+            tree.Root = tree.Add(null, element, NodeKind.Element, null);
+            tree.AddChildren(tree.Root);
+            return tree;
+        }
+
         private void AddShellChrome(Page page)
         {
             if (!(Application.Current?.MainPage is Shell shell) || shell.CurrentItem == null)
