@@ -11,6 +11,7 @@ using ReactiveUI;
 using ReactiveUI.Fody.Helpers;
 using Splat;
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Text.Json.Serialization;
@@ -129,7 +130,17 @@ namespace bravirix
 
                         Extensions.SetDefaultColor();
 
+                        // A pending push route is the previous user's, as while signed out.
+                        CurrentPushData.Clear();
+
                         await Shell.Current.GoToAsync(Routes.GetAbsoluteRoute("LoginPage"));
+
+                        // Shell keeps each tab's stack, so every tab returns to its first page and
+                        // the next user starts there.
+                        foreach (var section in Shell.Current.Items.SelectMany(item => item.Items))
+                        {
+                            await section.Navigation.PopToRootAsync(false);
+                        }
                     }
                     else
                     {

@@ -272,9 +272,9 @@ namespace bravirix.Tests
             PumpUntil(() => viewModel.Requests.Count == 1);
 
             Screen.Tap("#category");
-            PumpUntil(() => Screen.Contains("Заявки1"));
-            Assert.True(Screen.Contains("Организаторы1"), Screen.Print());
-            Screen.Tap("Заявки1");
+            PumpUntil(() => Screen.Contains("Заявки (1)"));
+            Assert.True(Screen.Contains("Организаторы (1)"), Screen.Print());
+            Screen.Tap("Заявки (1)");
             AppHost.Pump();
 
             Assert.False(viewModel.ShowPickerState);

@@ -229,7 +229,7 @@ namespace bravirix.Tests
 
             Assert.Equal(new[]
             {
-                "CoursesPage?course_id=1",
+                "CoursesPage?course_id=1&ispush=1",
                 "FinancialInfoPageForPhone?course_id=1",
                 "FinancialInfoPageForPhone?course_id=3",
                 "//MessengerPage"
@@ -269,7 +269,7 @@ namespace bravirix.Tests
 
             var people = Assert.IsType<CoursesPage>(Host.CurrentPage).ViewModel;
             Assert.Equal(new[] { "Ivan Student", "Olga Learner" }, people.Requests.Select(r => r.Name).OrderBy(n => n));
-            Assert.True(people.RequestIsVisible);
+            Assert.Equal("requests", people.SelectedCategory.Alias);
             Assert.True(people.CanManage);
             Assert.True(Screen.Contains("Ivan Student"), Screen.Print());
         }

@@ -153,6 +153,9 @@ namespace bravirix.Tests
 
             var popup = Assert.IsType<CoursePaymentPopup>(Host.TopPopup);
             Assert.Equal("10", popup.ViewModel.PageId);
+            Assert.Equal("100", ((Label)Screen.Find("#price")).Text);
+            Assert.False(Screen.Contains("Payment_Period".TryTranslate()), Screen.Print());
+            Assert.False(Screen.Contains("#autorenewal"), Screen.Print());
             Tap("#pay");
             PumpUntil(() => Host.CurrentPage is WebViewForPayment);
 

@@ -205,6 +205,10 @@ namespace bravirix.Views
                     }
             };
 
+            // The tap grid around the radio box is the right-answer switch, named as in the other
+            // row templates.
+            ((Grid)radioBox.Parent).SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "right_{0}"));
+
             // Each call builds fresh views and recognizers, so no two rows share one instance.
             return controlTemplate;
         }

@@ -401,6 +401,7 @@ namespace bravirix.Views
             var toggle = new Switch();
             Grid.SetColumn(toggle, 1);
             toggle.SetBinding(Switch.IsToggledProperty, togglePath);
+            toggle.AutomationId = togglePath;
             toggle.SetDynamicResource(Switch.OnColorProperty, "ThirdColor");
             toggle.SetDynamicResource(Switch.ThumbColorProperty, "TertiaryTextColor");
             toggle.HorizontalOptions = LayoutOptions.End;

@@ -21,6 +21,7 @@ namespace bravirix.Common.Helpers
                 if (await Interactions.Navigate.Handle(COURSE_PAYMENT_PAGE) is CoursePaymentPageViewModel vm)
                 {
                     vm.CourseId = courseId.ToString();
+                    vm.IsCoursePayment = true;
                     vm.Title = title;
                     vm.Price = price;
                     vm.Period = period;
@@ -34,6 +35,7 @@ namespace bravirix.Common.Helpers
             await Interactions.Popup<CoursePaymentPopupViewModel>.Interaction.Handle(popup =>
             {
                 popup.CourseId = courseId.ToString();
+                popup.IsCoursePayment = true;
                 popup.Title = title;
                 popup.Price = price;
                 popup.Period = period;
@@ -58,6 +60,7 @@ namespace bravirix.Common.Helpers
             await Interactions.Popup<CoursePaymentPopupViewModel>.Interaction.Handle(popup =>
             {
                 popup.PageId = lessonId.ToString();
+                popup.IsLessonPayment = true;
                 popup.Title = title;
                 popup.Price = price;
                 popup.Period = 1;

@@ -1,6 +1,8 @@
 using System;
+using System.Globalization;
 using System.Reactive.Linq;
 using System.Reactive.Subjects;
+using System.Text.Json;
 using System.Threading.Tasks;
 using bravirix.Common.Helpers;
 using bravirix.Models.RestResponse;
@@ -8,6 +10,7 @@ using bravirix.Rest;
 using bravirix.Rest.Api;
 using ReactiveUI;
 using Splat;
+using Xamarin.CommunityToolkit.Helpers;
 
 namespace bravirix.Common.Managers
 {
@@ -101,6 +104,7 @@ namespace bravirix.Common.Managers
                 var response = await apiService.RequestAsync<User>(() => accountApi.Profile());
                 if (response.IsSuccess)
                 {
+                    ApplyUserSettings(response.Result);
                     user.OnNext(response.Result);
                 }
             }
@@ -108,6 +112,37 @@ namespace bravirix.Common.Managers
             {
                 this.Log().Error(ex);
             }
+        }
+
+        /// <summary>
+        /// The profile's language and design become this device's, as the profile and design
+        /// pages keep them when they save; then the app is recoloured.
+        /// </summary>
+        private static void ApplyUserSettings(User value)
+        {
+            if (!string.IsNullOrEmpty(value.Language))
+            {
+                Settings.Language = value.Language == "ru" ? "ru" : "en";
+                LocalizationResourceManager.Current.CurrentCulture = CultureInfo.GetCultureInfo(Settings.Language);
+            }
+
+            var design = value.Design;
+            if (design != null)
+            {
+                var customDesign = design.CustomDesign != null && design.CustomDesign.Count == 8
+                    ? JsonSerializer.Serialize(design.CustomDesign)
+                    : Settings.CurrentUserCustomDesignDefault;
+                Settings.CurrentUserDesignTheme = design.Theme ?? Settings.CurrentUserDesignThemeDefault;
+                Settings.CurrentUserCustomDesign = customDesign;
+                Settings.PriorityCourseDesign = design.PriorityCourseDesign;
+                Settings.PrioritySystemTheme = design.PrioritySystemTheme;
+
+                App.CurrentUserDesignTheme = Settings.CurrentUserDesignTheme;
+                App.CurrentUserCustomDesign = customDesign;
+                App.PriorityCourseDesign = design.PriorityCourseDesign;
+            }
+
+            Extensions.SetDefaultColor();
         }
 
         private async void SendPushToken()

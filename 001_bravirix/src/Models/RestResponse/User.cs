@@ -21,5 +21,10 @@ namespace bravirix.Models.RestResponse
         public string Photo { get; set; }
 
         public string Language { get; set; }
+
+        /// <summary>
+        /// The design that the design page saves, or null when none is saved.
+        /// </summary>
+        public UserDesignModel Design { get; set; }
     }
 }

@@ -23,6 +23,7 @@ namespace bravirix.ViewModels.PagesViewModels
         
         [Reactive] public string CourseId { get; set; }
         [Reactive] public string PageId { get; set; }
+        [Reactive] public bool IsCoursePayment { get; set; }
         [Reactive] public int Period { get; set; }
         [Reactive] public string Title { get; set; }
         [Reactive] public int Price { get; set; }

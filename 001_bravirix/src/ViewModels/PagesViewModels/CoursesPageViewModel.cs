@@ -162,10 +162,11 @@ namespace bravirix.ViewModels.PagesViewModels
             Fill(Students, members.Result.Where(s => s.Role == (int)UserInCourseRole.Student));
             Fill(Requests, members.Result.Where(s => s.Role == (int)UserInCourseRole.Request));
 
-            Categories.First(c => c.Alias == AllAlias).Counter = (Organizers.Count + Students.Count + Requests.Count).ToString();
-            Categories.First(c => c.Alias == OrganizersAlias).Counter = Organizers.Count.ToString();
-            Categories.First(c => c.Alias == StudentsAlias).Counter = Students.Count.ToString();
-            Categories.First(c => c.Alias == RequestsAlias).Counter = Requests.Count.ToString();
+            // The page draws the counter straight after the name, so it carries its own separator.
+            Categories.First(c => c.Alias == AllAlias).Counter = $" ({Organizers.Count + Students.Count + Requests.Count})";
+            Categories.First(c => c.Alias == OrganizersAlias).Counter = $" ({Organizers.Count})";
+            Categories.First(c => c.Alias == StudentsAlias).Counter = $" ({Students.Count})";
+            Categories.First(c => c.Alias == RequestsAlias).Counter = $" ({Requests.Count})";
         }
 
         private static void Fill(ObservableCollection<Student> list, IEnumerable<Student> items)

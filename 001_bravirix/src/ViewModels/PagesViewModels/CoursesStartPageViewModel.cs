@@ -52,9 +52,14 @@ namespace bravirix.ViewModels.PagesViewModels
         {
             coursesApi = Locator.Current.GetService<ICoursesApi>();
 
+            // A pull to refresh, like a search, brings the replaced list back to its start.
             ReloadContentCommand = ReactiveCommand.CreateFromTask<bool>(async _ =>
             {
                 await LoadCourses();
+                if (IsRefreshing)
+                {
+                    ScrollToStart = true;
+                }
                 IsRefreshing = false;
             });
             NavigateToCreateCoursePageCommand = ReactiveCommand.CreateFromTask(async () => { await Interactions.Navigate.Handle(Routes.CREATECOURSE_PAGE); });
@@ -64,11 +69,16 @@ namespace bravirix.ViewModels.PagesViewModels
                 await Interactions.Alerts.Handle(new AlertArgs("CourseStartPage_ConfirmedTitle".TryTranslate(), "CourseStartPage_ConfirmedInfo".TryTranslate()));
             });
 
-            // The list is loaded each time the page appears.
+            // The list is loaded each time the page appears, in the user's own colours rather
+            // than those of a course left.
             IsAppearingObservable
                 .Where(x => x)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(_ => ReloadContentCommand.Execute(false).Subscribe())
+                .Subscribe(_ =>
+                {
+                    Extensions.SetDefaultColor();
+                    ReloadContentCommand.Execute(false).Subscribe();
+                })
                 .DisposeWith(SubscriptionDisposables);
 
             this.WhenAnyValue(vm => vm.SearchString)
@@ -76,7 +86,7 @@ namespace bravirix.ViewModels.PagesViewModels
                 .Throttle(TimeSpan.FromMilliseconds(500))
                 .DistinctUntilChanged()
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(_ => ReloadContentCommand.Execute(false).Subscribe())
+                .Subscribe(_ => ReloadContentCommand.Execute(false).Subscribe(__ => ScrollToStart = true))
                 .DisposeWith(SubscriptionDisposables);
 
             // A push that is not for the messenger opens its page from here once the page is shown.

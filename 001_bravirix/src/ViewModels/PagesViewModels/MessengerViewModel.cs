@@ -47,9 +47,11 @@ namespace bravirix.ViewModels.PagesViewModels
             ReloadContentCommand.IsExecuting.BindTo(this, vm => vm.IsBusy);
             NavigateToListOfDialogsCommand = ReactiveCommand.CreateFromTask<CourseItemViewModelForMessenger>(item => OpenCourse(item.CourseId));
 
-            // The counts change as messages are read, so the list loads each time the tab shows.
+            // The counts change as messages are read, so the list loads each time the tab shows,
+            // in the user's own colours rather than those of a course left.
             IsAppearingObservable
                 .Where(appearing => appearing)
+                .Do(_ => Extensions.SetDefaultColor())
                 .Select(_ => true)
                 .InvokeCommand(this, vm => vm.ReloadContentCommand)
                 .DisposeWith(SubscriptionDisposables);

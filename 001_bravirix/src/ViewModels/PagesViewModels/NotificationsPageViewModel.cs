@@ -151,7 +151,8 @@ namespace bravirix.ViewModels.PagesViewModels
             }
             else if (item.IsNewStudent)
             {
-                route = $"{Routes.COURSES_PAGE}?course_id={item.CourseId}";
+                // Opened on the requests, as the same push opens it.
+                route = $"{Routes.COURSES_PAGE}?course_id={item.CourseId}&ispush=1";
             }
             else if (item.IsMailing)
             {
