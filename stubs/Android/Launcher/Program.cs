@@ -23,6 +23,7 @@ namespace Launcher
         private const string Usage =
             "commands:\n" +
             "  screen                      print the screen\n" +
+            "  colours                     print the app's colours (FirstColor ... EighthColor, BackgroundColor)\n" +
             "  tap TEXT|#id                tap a button, label, item, tab, toolbar item or dialog button\n" +
             "  type TEXT|#id VALUE         type VALUE into an entry (found by id, placeholder or label)\n" +
             "  swipe left|right|up|down TEXT|#id\n" +
@@ -213,6 +214,18 @@ namespace Launcher
             {
                 case "screen":
                     Console.WriteLine(Screen.Print());
+                    return true;
+
+                case "colours":
+                    // The design in force: the colour resources that the pages read.
+                    var resources = Xamarin.Forms.Application.Current?.Resources ?? throw new InvalidOperationException("The app has not started.");
+                    var colours = new List<string>();
+                    foreach (var slot in new[] { "First", "Second", "Third", "Fourth", "Fifth", "Sixth", "Seventh", "Eighth", "Background" })
+                    {
+                        colours.Add($"{slot}Color {((Color)resources[slot + "Color"]).ToHex()}");
+                    }
+
+                    Console.WriteLine("colours: " + string.Join(", ", colours));
                     return true;
 
                 case "tap":

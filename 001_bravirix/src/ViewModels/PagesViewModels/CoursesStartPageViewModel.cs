@@ -52,15 +52,17 @@ namespace bravirix.ViewModels.PagesViewModels
         {
             coursesApi = Locator.Current.GetService<ICoursesApi>();
 
-            // A pull to refresh, like a search, brings the replaced list back to its start.
+            // A pull to refresh, like a search, brings the replaced list back to its start. It is
+            // read first, since the refresh view clears it while the command runs.
             ReloadContentCommand = ReactiveCommand.CreateFromTask<bool>(async _ =>
             {
+                var pulled = IsRefreshing;
                 await LoadCourses();
-                if (IsRefreshing)
+                IsRefreshing = false;
+                if (pulled)
                 {
                     ScrollToStart = true;
                 }
-                IsRefreshing = false;
             });
             NavigateToCreateCoursePageCommand = ReactiveCommand.CreateFromTask(async () => { await Interactions.Navigate.Handle(Routes.CREATECOURSE_PAGE); });
             NavigateToListOfDialogsCommand = ReactiveCommand.CreateFromTask<CourseItemViewModel>(OpenCourse);
