@@ -61,6 +61,21 @@ namespace bravirix.Tests
         {
             MainLooper.RunUntilIdle(TimeSpan.FromMilliseconds(100), TimeSpan.FromSeconds(10));
         }
+
+        /// <summary>
+        /// Pumps the main thread until the condition holds (a server call may still be in flight,
+        /// or work off the main thread leave the looper idle for a while).
+        /// </summary>
+        public static void PumpUntil(Func<bool> condition)
+        {
+            var until = DateTime.UtcNow.AddSeconds(10);
+            Pump();
+            while (!condition() && DateTime.UtcNow < until)
+            {
+                System.Threading.Thread.Sleep(50);
+                Pump();
+            }
+        }
     }
 
     /// <summary>

@@ -50,20 +50,6 @@ namespace bravirix.Tests
             }
         }
 
-        /// <summary>
-        /// Pumps the main thread until the condition holds (timers and throttles included).
-        /// </summary>
-        private static void PumpUntil(Func<bool> condition, int seconds = 5)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            AppHost.Pump();
-            while (!condition() && DateTime.UtcNow < until)
-            {
-                Thread.Sleep(100);
-                AppHost.Pump();
-            }
-        }
-
         private static void GoTo(string route)
         {
             Shell.Current.GoToAsync(route);
@@ -109,14 +95,14 @@ namespace bravirix.Tests
                 Screen.Type("Название курса", title);
                 EssentialsHost.Queue(PickablePhoto(400, 300));
                 Screen.Tap("Загрузить обложку");
-                PumpUntil(() => Host.CurrentPage is PhotoEditorCoursesPage);
+                AppHost.PumpUntil(() => Host.CurrentPage is PhotoEditorCoursesPage);
                 Assert.IsType<PhotoEditorCoursesPage>(Host.CurrentPage);
                 Screen.Tap("Сохранить");
-                PumpUntil(() => Host.CurrentPage is CreateCoursePage page && page.ViewModel.Image != null);
+                AppHost.PumpUntil(() => Host.CurrentPage is CreateCoursePage page && page.ViewModel.Image != null);
                 Assert.NotNull(((CreateCoursePage)Host.CurrentPage).ViewModel.Image);
 
                 Screen.Tap("Далее");
-                PumpUntil(() => Host.CurrentPage is EditCoursePage);
+                AppHost.PumpUntil(() => Host.CurrentPage is EditCoursePage);
 
                 var course = Read(state => state.Courses.Single(c => c.Title == title));
                 Assert.Equal(1, course.TeacherId);
@@ -161,7 +147,7 @@ namespace bravirix.Tests
             try
             {
                 Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=draw2024"));
-                PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
+                AppHost.PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
 
                 Assert.Equal(5, Read(state => state.Members.Single(m => m.CourseId == 1 && m.UserId == 2).Role));
                 Assert.IsType<CourseWelcomePassPage>(Host.CurrentPage);
@@ -180,7 +166,7 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(Student)));
 
             Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=guess"));
-            PumpUntil(() => Host.Dialog != null);
+            AppHost.PumpUntil(() => Host.Dialog != null);
 
             Assert.Equal("Неверный пароль курса", Host.Dialog.Message);
             Assert.Null(Read(state => state.Members.FirstOrDefault(m => m.CourseId == 1 && m.UserId == 2)));
@@ -194,19 +180,19 @@ namespace bravirix.Tests
             try
             {
                 Application.Current.SendOnAppLinkRequestReceived(new Uri("https://links.learnhub.example/join?course_id=4&password=english2024"));
-                PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
+                AppHost.PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
                 Assert.Equal(4, Read(state => state.Members.Single(m => m.CourseId == 4 && m.UserId == 2).Role));
                 Assert.True(Screen.Contains("CourseWelcome_Joined".TryTranslate()), Screen.Print());
 
                 // Once the welcome animation is over the start page lists the course among the
                 // student's own, and the tab bar is back.
                 var start = (CoursesStartPageViewModel)((IShellContentController)Shell.Current.Items.SelectMany(i => i.Items).Single(t => t.Route == Routes.COURSESTART_PAGE).CurrentItem).Page.BindingContext;
-                PumpUntil(() => start.CoursesCollection.Count > 0 && start.CoursesCollection[0].Any(c => c.CourseId == 4));
+                AppHost.PumpUntil(() => start.CoursesCollection.Count > 0 && start.CoursesCollection[0].Any(c => c.CourseId == 4));
                 Assert.Contains(start.CoursesCollection[0], c => c.Title == "English for beginners");
                 Assert.True(Shell.GetTabBarIsVisible(Host.CurrentPage));
 
                 Screen.Tap("#welcomecourse");
-                PumpUntil(() => Host.CurrentPage is CourseDetailsPage);
+                AppHost.PumpUntil(() => Host.CurrentPage is CourseDetailsPage);
 
                 Assert.IsType<CourseDetailsPage>(Host.CurrentPage);
                 Assert.Equal("4", ((CourseDetailsPage)Host.CurrentPage).ViewModel.CourseId.ToString());
@@ -224,14 +210,14 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
             GoTo($"{Routes.TEACHER_COURSES_PAGE}?teacher_id=1&teacher_name=Anna%20Teacher");
             var viewModel = (TeacherCoursesPageViewModel)Host.CurrentPage.BindingContext;
-            PumpUntil(() => viewModel.CoursesCollection.Count > 0);
+            AppHost.PumpUntil(() => viewModel.CoursesCollection.Count > 0);
 
             Assert.Equal(new[] { "Drawing basics", "Watercolour course", "Free sketching" }, viewModel.CoursesCollection.Select(c => c.Title));
             Assert.True(Screen.Contains("Anna Teacher"), Screen.Print());
             Assert.False(Screen.Contains("English for beginners"), Screen.Print());
 
             Screen.Type("Поиск", "water");
-            PumpUntil(() => viewModel.CoursesCollection.Count == 1);
+            AppHost.PumpUntil(() => viewModel.CoursesCollection.Count == 1);
 
             Assert.Equal("Watercolour course", viewModel.CoursesCollection.Single().Title);
             Assert.False(Screen.Contains("Free sketching"), Screen.Print());
@@ -245,12 +231,12 @@ namespace bravirix.Tests
             {
                 GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
                 var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
-                PumpUntil(() => viewModel.Requests.Count == 1);
+                AppHost.PumpUntil(() => viewModel.Requests.Count == 1);
                 Assert.Equal(new[] { "Anna Teacher" }, viewModel.Organizers.Select(s => s.Name));
                 Assert.True(Screen.Contains("Olga Learner"), Screen.Print());
 
                 Screen.Tap("Принять");
-                PumpUntil(() => viewModel.Students.Count == 1);
+                AppHost.PumpUntil(() => viewModel.Students.Count == 1);
 
                 Assert.Equal(4, Read(state => state.Members.Single(m => m.CourseId == 1 && m.UserId == OlgaId).Role));
                 Assert.Empty(viewModel.Requests);
@@ -269,10 +255,10 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
-            PumpUntil(() => viewModel.Requests.Count == 1);
+            AppHost.PumpUntil(() => viewModel.Requests.Count == 1);
 
             Screen.Tap("#category");
-            PumpUntil(() => Screen.Contains("Заявки (1)"));
+            AppHost.PumpUntil(() => Screen.Contains("Заявки (1)"));
             Assert.True(Screen.Contains("Организаторы (1)"), Screen.Print());
             Screen.Tap("Заявки (1)");
             AppHost.Pump();
@@ -288,7 +274,7 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&ispush=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
-            PumpUntil(() => viewModel.Requests.Count == 1);
+            AppHost.PumpUntil(() => viewModel.Requests.Count == 1);
 
             Assert.True(viewModel.CanManage);
             Assert.Equal("requests", viewModel.SelectedCategory.Alias);
@@ -301,17 +287,17 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
-            PumpUntil(() => viewModel.Organizers.Count == 1);
+            AppHost.PumpUntil(() => viewModel.Organizers.Count == 1);
 
             Screen.Tap("Удалить");
-            PumpUntil(() => viewModel.Errors.Count > 0);
+            AppHost.PumpUntil(() => viewModel.Errors.Count > 0);
             Assert.True(Screen.Contains("Роль владельца курса изменить нельзя"), Screen.Print());
             Assert.Equal(1, Read(state => state.Members.Single(m => m.CourseId == 1 && m.UserId == 1).Role));
 
             AppHost.StartWithServer(("accessToken", TokenOf(Student)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=3&role=4");
             viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
-            PumpUntil(() => viewModel.Errors.Count > 0);
+            AppHost.PumpUntil(() => viewModel.Errors.Count > 0);
             Assert.True(Screen.Contains("Недостаточно прав в этом курсе"), Screen.Print());
             Assert.False(viewModel.CanManage);
         }

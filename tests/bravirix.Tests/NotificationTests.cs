@@ -51,20 +51,6 @@ namespace bravirix.Tests
             AppHost.Pump();
         }
 
-        /// <summary>
-        /// Pumps the main thread until the condition holds.
-        /// </summary>
-        private static void PumpUntil(Func<bool> condition, int seconds = 5)
-        {
-            var until = DateTime.UtcNow.AddSeconds(seconds);
-            AppHost.Pump();
-            while (!condition() && DateTime.UtcNow < until)
-            {
-                Thread.Sleep(100);
-                AppHost.Pump();
-            }
-        }
-
         private static NotificationRecord AddNotification(string email, string title, string type = "mailing", long date = 1700000000)
         {
             lock (AppHost.ServerState.Sync)
@@ -254,7 +240,7 @@ namespace bravirix.Tests
             // its invitation link.
             AppHost.StartWithServer(("accessToken", TokenOf(Student)));
             Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=draw2024"));
-            PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
+            AppHost.PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
             Assert.True(Screen.Contains("CourseWelcome_RequestSent".TryTranslate()), Screen.Print());
 
             OpenNotificationsTab(Teacher);
@@ -265,7 +251,7 @@ namespace bravirix.Tests
             Assert.Equal(("users_icon.png", Resource("ThirdColor")), Badge(Messages.NewStudentTitle));
 
             Screen.Tap(Messages.NewStudentTitle);
-            PumpUntil(() => Host.CurrentPage is CoursesPage page && page.ViewModel.Requests.Count == 2);
+            AppHost.PumpUntil(() => Host.CurrentPage is CoursesPage page && page.ViewModel.Requests.Count == 2);
 
             var people = Assert.IsType<CoursesPage>(Host.CurrentPage).ViewModel;
             Assert.Equal(new[] { "Ivan Student", "Olga Learner" }, people.Requests.Select(r => r.Name).OrderBy(n => n));

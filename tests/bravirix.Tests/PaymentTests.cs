@@ -57,20 +57,6 @@ namespace bravirix.Tests
             AppHost.Pump();
         }
 
-        /// <summary>
-        /// Pumps until the condition holds (a server call may still be in flight).
-        /// </summary>
-        private static void PumpUntil(Func<bool> condition)
-        {
-            var end = DateTime.UtcNow.AddSeconds(10);
-            AppHost.Pump();
-            while (!condition() && DateTime.UtcNow < end)
-            {
-                Thread.Sleep(50);
-                AppHost.Pump();
-            }
-        }
-
         private static string Fetch(string url)
         {
             using (var client = new HttpClient())
@@ -89,7 +75,7 @@ namespace bravirix.Tests
             Assert.True(Screen.Contains("500"), Screen.Print());
 
             Tap("#pay");
-            PumpUntil(() => Host.CurrentPage is WebViewForPayment);
+            AppHost.PumpUntil(() => Host.CurrentPage is WebViewForPayment);
             Assert.Null(Host.TopPopup);
             var web = Assert.IsType<WebViewForPayment>(Host.CurrentPage);
             var link = web.ViewModel.Source;
@@ -97,9 +83,9 @@ namespace bravirix.Tests
             Assert.Contains(PaymentEndpoints.Unpaid, Fetch(link));
 
             Tap("#back");
-            PumpUntil(() => Host.CurrentPage is CoursesStartPage);
+            AppHost.PumpUntil(() => Host.CurrentPage is CoursesStartPage);
             var start = (CoursesStartPageViewModel)Host.CurrentPage.BindingContext;
-            PumpUntil(() => start.CoursesCollection.Count > 0);
+            AppHost.PumpUntil(() => start.CoursesCollection.Count > 0);
             Assert.False(start.CoursesCollection[0].Single(c => c.Title == "Watercolour course").Paid);
             Tap("Watercolour course");
             Assert.IsType<CoursePaymentPopup>(Host.TopPopup);
@@ -122,7 +108,7 @@ namespace bravirix.Tests
         {
             AppHost.StartWithServer(("accessToken", TokenOf(Student)));
             Tap("Messenger_Title".TryTranslate());
-            PumpUntil(() => Screen.Contains("Watercolour course"));
+            AppHost.PumpUntil(() => Screen.Contains("Watercolour course"));
 
             Tap("Watercolour course");
 
@@ -137,7 +123,7 @@ namespace bravirix.Tests
             AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
 
             CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { ["type"] = "buy", ["course_id"] = "2" });
-            PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone page0 && page0.ViewModel.PaymentsCollection.Count > 0);
+            AppHost.PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone page0 && page0.ViewModel.PaymentsCollection.Count > 0);
 
             var page = Assert.IsType<FinancialInfoPageForPhone>(Host.CurrentPage);
             Assert.True(page.ViewModel.IsPush);
@@ -157,7 +143,7 @@ namespace bravirix.Tests
             Assert.False(Screen.Contains("Payment_Period".TryTranslate()), Screen.Print());
             Assert.False(Screen.Contains("#autorenewal"), Screen.Print());
             Tap("#pay");
-            PumpUntil(() => Host.CurrentPage is WebViewForPayment);
+            AppHost.PumpUntil(() => Host.CurrentPage is WebViewForPayment);
 
             var web = Assert.IsType<WebViewForPayment>(Host.CurrentPage);
             Assert.Equal("10", web.ViewModel.LessonId);
@@ -183,14 +169,14 @@ namespace bravirix.Tests
                 Assert.True(Screen.Contains("CreateCourse_Payment_Monthly".TryTranslate()), Screen.Print());
 
                 Tap("#autorenewal");
-                PumpUntil(() => Host.Log.Any(l => l.StartsWith("toast:")));
+                AppHost.PumpUntil(() => Host.Log.Any(l => l.StartsWith("toast:")));
                 lock (AppHost.ServerState.Sync)
                 {
                     Assert.Equal(1, AppHost.ServerState.Members.Single(m => m.CourseId == 2 && m.UserId == UserId(Student)).SubscriptionState);
                 }
 
                 Tap("#pay");
-                PumpUntil(() => Host.CurrentPage is WebViewForPayment);
+                AppHost.PumpUntil(() => Host.CurrentPage is WebViewForPayment);
                 Assert.IsType<WebViewForPayment>(Host.CurrentPage);
             }
             finally
@@ -207,7 +193,7 @@ namespace bravirix.Tests
             var popup = Assert.IsType<CoursePaymentPopup>(Host.TopPopup);
 
             Tap("#autorenewal");
-            PumpUntil(() => Host.Log.Any(l => l.StartsWith("toast:")));
+            AppHost.PumpUntil(() => Host.Log.Any(l => l.StartsWith("toast:")));
             Assert.True(popup.ViewModel.SubscriptionState);
 
             // The student leaves the course: the server refuses, and the switch goes back.
@@ -216,7 +202,7 @@ namespace bravirix.Tests
                 AppHost.ServerState.Members.RemoveAll(m => m.CourseId == 2 && m.UserId == UserId(Student));
             }
             Tap("#autorenewal");
-            PumpUntil(() => popup.ViewModel.Errors.Count > 0);
+            AppHost.PumpUntil(() => popup.ViewModel.Errors.Count > 0);
             Assert.True(popup.ViewModel.SubscriptionState);
             Assert.Contains(PaymentEndpoints.NotMember, popup.ViewModel.Errors);
         }
@@ -248,7 +234,7 @@ namespace bravirix.Tests
 
             Tap("#control");
             Host.Dialog.Answer("CourseDetails_Finances".TryTranslate());
-            PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone page0 && page0.ViewModel.PaymentsCollection.Count > 0);
+            AppHost.PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone page0 && page0.ViewModel.PaymentsCollection.Count > 0);
 
             var page = Assert.IsType<FinancialInfoPageForPhone>(Host.CurrentPage);
             Assert.Equal(500, page.ViewModel.Balance);
@@ -259,16 +245,16 @@ namespace bravirix.Tests
             // A withdrawal needs a payout card first.
             Screen.Type("#sum", "200");
             Tap("#payout");
-            PumpUntil(() => page.ViewModel.Errors.Count > 0);
+            AppHost.PumpUntil(() => page.ViewModel.Errors.Count > 0);
             Assert.Contains(PaymentEndpoints.NoCard, page.ViewModel.Errors);
 
             page.ViewModel.CardNumber = "4276123412341234";
-            PumpUntil(() => AppHost.ServerState.Courses.Single(c => c.Id == 2).Card != null);
+            AppHost.PumpUntil(() => AppHost.ServerState.Courses.Single(c => c.Id == 2).Card != null);
             Assert.Equal("4276123412341234", AppHost.ServerState.Courses.Single(c => c.Id == 2).Card);
 
             Screen.Type("#sum", "200");
             Tap("#payout");
-            PumpUntil(() => page.ViewModel.Balance == 300);
+            AppHost.PumpUntil(() => page.ViewModel.Balance == 300);
             Assert.Equal(300, page.ViewModel.Balance);
             Assert.Equal(-200, page.ViewModel.PaymentsCollection[0].Price);
             Assert.True(page.ViewModel.PaymentsCollection[0].Negative);
@@ -283,7 +269,7 @@ namespace bravirix.Tests
                 StartAndOpen(Teacher, "CourseDetailsPage?course_id=2");
                 Tap("#control");
                 Host.Dialog.Answer("CourseDetails_Finances".TryTranslate());
-                PumpUntil(() => Host.CurrentPage is FinancialInfoPageForTablet page0 && page0.ViewModel.PaymentsCollection.Count > 0);
+                AppHost.PumpUntil(() => Host.CurrentPage is FinancialInfoPageForTablet page0 && page0.ViewModel.PaymentsCollection.Count > 0);
 
                 Assert.IsType<FinancialInfoPageForTablet>(Host.CurrentPage);
                 Assert.True(Screen.Contains("Olga"), Screen.Print());
@@ -301,17 +287,17 @@ namespace bravirix.Tests
         {
             StartAndOpen(Teacher, "FinancialInfoPageForPhone?course_id=2&ispush=1");
             var page = Assert.IsType<FinancialInfoPageForPhone>(Host.CurrentPage);
-            PumpUntil(() => page.ViewModel.PaymentsCollection.Count > 0);
+            AppHost.PumpUntil(() => page.ViewModel.PaymentsCollection.Count > 0);
             Assert.True(page.ViewModel.IsPush);
 
             Screen.Type("#sum", "300");
             Tap("#topup");
-            PumpUntil(() => Host.CurrentPage is WebViewForPayment);
+            AppHost.PumpUntil(() => Host.CurrentPage is WebViewForPayment);
 
             var web = Assert.IsType<WebViewForPayment>(Host.CurrentPage);
             Assert.Contains(PaymentEndpoints.Unpaid, Fetch(web.ViewModel.Source));
             Tap("#back");
-            PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone);
+            AppHost.PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone);
             Assert.Equal(0, page.ViewModel.Balance);
         }
 
@@ -320,7 +306,7 @@ namespace bravirix.Tests
         {
             StartAndOpen(Student, "FinancialInfoPageForPhone?course_id=2");
             var page = Assert.IsType<FinancialInfoPageForPhone>(Host.CurrentPage);
-            PumpUntil(() => page.ViewModel.Errors.Count > 0);
+            AppHost.PumpUntil(() => page.ViewModel.Errors.Count > 0);
 
             Assert.Contains(PaymentEndpoints.NotFinanceManager, page.ViewModel.Errors);
             Assert.Empty(page.ViewModel.PaymentsCollection);
@@ -347,14 +333,14 @@ namespace bravirix.Tests
         {
             StartAndOpen(Teacher, "FinancialInfoPageForPhone?course_id=2");
             var page = Assert.IsType<FinancialInfoPageForPhone>(Host.CurrentPage);
-            PumpUntil(() => page.ViewModel.PaymentsCollection.Count > 0);
+            AppHost.PumpUntil(() => page.ViewModel.PaymentsCollection.Count > 0);
 
             page.ViewModel.CardNumber = "427612341234123";
             AppHost.Pump();
             Assert.Null(AppHost.ServerState.Courses.Single(c => c.Id == 2).Card);
 
             page.ViewModel.CardNumber = "4276123412341234";
-            PumpUntil(() => AppHost.ServerState.Courses.Single(c => c.Id == 2).Card != null);
+            AppHost.PumpUntil(() => AppHost.ServerState.Courses.Single(c => c.Id == 2).Card != null);
             Assert.Equal("4276123412341234", AppHost.ServerState.Courses.Single(c => c.Id == 2).Card);
             Assert.True(Screen.Contains("4276"), Screen.Print());
 
@@ -362,7 +348,7 @@ namespace bravirix.Tests
             Tap("4276");
             Assert.IsType<ConfirmPopup>(Host.TopPopup);
             Tap("Profile_Yes".TryTranslate());
-            PumpUntil(() => page.ViewModel.CardNumber == string.Empty);
+            AppHost.PumpUntil(() => page.ViewModel.CardNumber == string.Empty);
             Assert.Equal(string.Empty, page.ViewModel.CardNumber);
             Assert.False(Screen.Contains("4276"), Screen.Print());
         }

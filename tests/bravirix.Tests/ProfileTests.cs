@@ -80,20 +80,6 @@ namespace bravirix.Tests
             }
         }
 
-        /// <summary>
-        /// Pumps the main thread until the condition holds (work off the main thread, such as
-        /// encoding a photo, can leave the looper idle for a while).
-        /// </summary>
-        private static void PumpUntil(Func<bool> condition)
-        {
-            var until = DateTime.UtcNow.AddSeconds(10);
-            AppHost.Pump();
-            while (!condition() && DateTime.UtcNow < until)
-            {
-                AppHost.Pump();
-            }
-        }
-
         private static string PickablePhoto()
         {
             var path = Path.Combine(Path.GetTempPath(), $"profile-photo-{Guid.NewGuid():N}.png");
@@ -248,10 +234,10 @@ namespace bravirix.Tests
             EssentialsHost.Queue(PickablePhoto());
 
             Screen.Tap("Загрузить фото");
-            PumpUntil(() => Host.CurrentPage is PhotoEditorCoursesPage);
+            AppHost.PumpUntil(() => Host.CurrentPage is PhotoEditorCoursesPage);
             Assert.IsType<PhotoEditorCoursesPage>(Host.CurrentPage);
             Screen.Tap("Сохранить");
-            PumpUntil(() => (Host.CurrentPage.BindingContext as ProfilePageViewModel)?.Photo != null);
+            AppHost.PumpUntil(() => (Host.CurrentPage.BindingContext as ProfilePageViewModel)?.Photo != null);
 
             var photo = Read(() => user.Photo);
             Assert.NotNull(photo);
@@ -269,7 +255,7 @@ namespace bravirix.Tests
             Screen.Tap("Изменить фото");
             AppHost.Pump();
             Screen.Tap("Удалить фото");
-            PumpUntil(() => ((ProfilePageViewModel)Host.CurrentPage.BindingContext).Photo == null);
+            AppHost.PumpUntil(() => ((ProfilePageViewModel)Host.CurrentPage.BindingContext).Photo == null);
 
             Assert.Null(Read(() => user.Photo));
             Assert.True(Screen.Contains("Загрузить фото"), Screen.Print());

@@ -126,23 +126,31 @@ namespace bravirix.Common.Managers
                 LocalizationResourceManager.Current.CurrentCulture = CultureInfo.GetCultureInfo(Settings.Language);
             }
 
-            var design = value.Design;
-            if (design != null)
+            if (value.Design != null)
             {
-                var customDesign = design.CustomDesign != null && design.CustomDesign.Count == 8
-                    ? JsonSerializer.Serialize(design.CustomDesign)
-                    : Settings.CurrentUserCustomDesignDefault;
-                Settings.CurrentUserDesignTheme = design.Theme ?? Settings.CurrentUserDesignThemeDefault;
-                Settings.CurrentUserCustomDesign = customDesign;
-                Settings.PriorityCourseDesign = design.PriorityCourseDesign;
-                Settings.PrioritySystemTheme = design.PrioritySystemTheme;
-
-                App.CurrentUserDesignTheme = Settings.CurrentUserDesignTheme;
-                App.CurrentUserCustomDesign = customDesign;
-                App.PriorityCourseDesign = design.PriorityCourseDesign;
+                KeepDesign(value.Design);
             }
 
             Extensions.SetDefaultColor();
+        }
+
+        /// <summary>
+        /// The user's design, kept in Settings and in the App values that
+        /// Extensions.SetDefaultColor() reads; custom colours only as all eight.
+        /// </summary>
+        public static void KeepDesign(UserDesignModel design)
+        {
+            var customDesign = design.CustomDesign != null && design.CustomDesign.Count == 8
+                ? JsonSerializer.Serialize(design.CustomDesign)
+                : Settings.CurrentUserCustomDesignDefault;
+            Settings.CurrentUserDesignTheme = design.Theme ?? Settings.CurrentUserDesignThemeDefault;
+            Settings.CurrentUserCustomDesign = customDesign;
+            Settings.PriorityCourseDesign = design.PriorityCourseDesign;
+            Settings.PrioritySystemTheme = design.PrioritySystemTheme;
+
+            App.CurrentUserDesignTheme = Settings.CurrentUserDesignTheme;
+            App.CurrentUserCustomDesign = customDesign;
+            App.PriorityCourseDesign = design.PriorityCourseDesign;
         }
 
         private async void SendPushToken()

@@ -9,6 +9,7 @@ using System.Text.Json;
 using System.Threading.Tasks;
 using bravirix.Common.Helpers;
 using bravirix.Common.Interfaces;
+using bravirix.Common.Managers;
 using bravirix.Models.RestResponse;
 using bravirix.Rest.Api;
 using ReactiveUI;
@@ -151,18 +152,7 @@ namespace bravirix.ViewModels.PagesViewModels
                 return;
             }
 
-            var customDesign = UserDesign.CustomDesign != null && UserDesign.CustomDesign.Count == 8
-                ? JsonSerializer.Serialize(UserDesign.CustomDesign)
-                : Settings.CurrentUserCustomDesignDefault;
-            Settings.CurrentUserDesignTheme = UserDesign.Theme;
-            Settings.CurrentUserCustomDesign = customDesign;
-            Settings.PriorityCourseDesign = UserDesign.PriorityCourseDesign;
-            Settings.PrioritySystemTheme = UserDesign.PrioritySystemTheme;
-
-            App.CurrentUserDesignTheme = UserDesign.Theme;
-            App.CurrentUserCustomDesign = customDesign;
-            App.PriorityCourseDesign = UserDesign.PriorityCourseDesign;
-
+            UserManager.KeepDesign(UserDesign);
             Extensions.SetDefaultColor();
             SuccessInteraction.Handle("Profile_SavedSuccessfully".TryTranslate()).Subscribe();
         }
