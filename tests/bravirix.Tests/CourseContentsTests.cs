@@ -120,18 +120,6 @@ namespace bravirix.Tests
             AppHost.Pump();
         }
 
-        private static IEnumerable<Element> All(Element element)
-        {
-            foreach (var child in ((IElementController)element).LogicalChildren)
-            {
-                yield return child;
-                foreach (var below in All(child))
-                {
-                    yield return below;
-                }
-            }
-        }
-
         private static View Row(string lesson)
         {
             Element element = Screen.Find(lesson);
@@ -414,8 +402,7 @@ namespace bravirix.Tests
                 Screen.Tap("Lesson 1");
                 AppHost.Pump();
                 // With the controls shown, the open area lies over the title.
-                var open = All(Row("Lesson 1")).OfType<BoxView>().Single(b => b.GestureRecognizers.Any());
-                open.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(open);
+                Screen.Tap("BoxView");
                 AppHost.Pump();
             }
 

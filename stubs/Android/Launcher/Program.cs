@@ -28,7 +28,8 @@ namespace Launcher
             "  type TEXT|#id VALUE         type VALUE into an entry (found by id, placeholder or label)\n" +
             "  swipe left|right|up|down TEXT|#id\n" +
             "  drag TEXT|#id TEXT|#id      drag the first onto the second\n" +
-            "                              (TEXT@N or #id@N: the Nth of several matches, from 1)\n" +
+            "                              (TEXT@N or #id@N: the Nth of several matches, from 1;\n" +
+            "                              a view printed with no text or id by its name: BoxView)\n" +
             "  date YYYY-MM-DD             answer the open date prompt (tap its cancel button to cancel)\n" +
             "  time HH:MM                  answer the open time prompt\n" +
             "  refresh                     pull to refresh\n" +

@@ -90,7 +90,8 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         /// <summary>
-        /// Taps what has this AutomationId ("#id") or text. With a dialog open, taps its button.
+        /// Taps what has this AutomationId ("#id") or text (or, printed with neither, its type
+        /// name, as "BoxView"). With a dialog open, taps its button.
         /// A Button or ImageButton is clicked; a label (or image, or container) fires its own
         /// TapGestureRecognizers or those of the nearest ancestor that has them; a span fires its
         /// own; a list item is selected (CollectionView) or tapped (ListView); a CheckBox, Switch
@@ -1119,6 +1120,7 @@ namespace Xamarin.Forms.Platform.Android
             }
 
             var wanted = Normalize(textOrId);
+            Dictionary<Node, InputInfo> inputs = null;
             foreach (var node in tree.All)
             {
                 foreach (var (text, span, weak) in TextsOf(node))
@@ -1141,6 +1143,18 @@ namespace Xamarin.Forms.Platform.Android
                     else if (shown.IndexOf(wanted, StringComparison.OrdinalIgnoreCase) >= 0)
                     {
                         matches.Add(new Match { Node = node, Span = span, Tier = tierBase + 1 });
+                    }
+                }
+
+                // A view printed by its type name alone (no text, no id), as "BoxView (tap)".
+                var name = node.Element.GetType().Name;
+                if (node.Kind == NodeKind.Element && name.Equals(wanted, StringComparison.OrdinalIgnoreCase) && string.IsNullOrEmpty(node.Element.AutomationId))
+                {
+                    inputs = inputs ?? InputInfos(tree);
+                    var line = Describe(node, inputs, new HashSet<Node>());
+                    if (line == name || line?.StartsWith(name + " ", StringComparison.Ordinal) == true)
+                    {
+                        matches.Add(new Match { Node = node, Tier = 2, Exact = name == wanted });
                     }
                 }
             }
