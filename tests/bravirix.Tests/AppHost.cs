@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Server;
@@ -46,6 +47,26 @@ namespace bravirix.Tests
         }
 
         public static ServerState ServerState => Server.Services.GetRequiredService<ServerState>();
+
+        /// <summary>
+        /// A sign-in token the server stand-in issues for the seed's user with this e-mail.
+        /// </summary>
+        public static string TokenOf(string email)
+        {
+            lock (ServerState.Sync)
+            {
+                var state = ServerState;
+                return state.IssueToken(state.Users.Single(u => u.Email == email));
+            }
+        }
+
+        public static int UserId(string email)
+        {
+            lock (ServerState.Sync)
+            {
+                return ServerState.Users.Single(u => u.Email == email).Id;
+            }
+        }
 
         /// <summary>
         /// Starts the app pointed at the server stand-in.

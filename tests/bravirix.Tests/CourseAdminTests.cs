@@ -25,15 +25,6 @@ namespace bravirix.Tests
         private const string Student = "student@example.com";
         private const int OlgaId = 3;
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
         private static T Read<T>(Func<ServerState, T> read)
         {
             lock (AppHost.ServerState.Sync)
@@ -85,7 +76,7 @@ namespace bravirix.Tests
         public void CreateCourseWithNameAndCroppedCover()
         {
             const string title = "Oil painting";
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             try
             {
                 Screen.Tap("Создать курс");
@@ -127,7 +118,7 @@ namespace bravirix.Tests
         [Fact]
         public void EmptyCourseNameIsRefusedBeforeAnyCall()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             var count = Read(state => state.Courses.Count);
             GoTo(Routes.CREATECOURSE_PAGE);
 
@@ -143,7 +134,7 @@ namespace bravirix.Tests
         [Fact]
         public void InvitationLinkSendsARequestAndShowsTheWelcomePage()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             try
             {
                 Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=draw2024"));
@@ -163,7 +154,7 @@ namespace bravirix.Tests
         [Fact]
         public void WrongLinkPasswordShowsTheServersErrorAndJoinsNothing()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
 
             Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=guess"));
             AppHost.PumpUntil(() => Host.Dialog != null);
@@ -176,7 +167,7 @@ namespace bravirix.Tests
         [Fact]
         public void OpenCourseLetsTheStudentInAndTheCardOpensItsContents()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             try
             {
                 Application.Current.SendOnAppLinkRequestReceived(new Uri("https://links.learnhub.example/join?course_id=4&password=english2024"));
@@ -207,7 +198,7 @@ namespace bravirix.Tests
         [Fact]
         public void AuthorsCoursesAreHisOnlyAndFollowTheSearch()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             GoTo($"{Routes.TEACHER_COURSES_PAGE}?teacher_id=1&teacher_name=Anna%20Teacher");
             var viewModel = (TeacherCoursesPageViewModel)Host.CurrentPage.BindingContext;
             AppHost.PumpUntil(() => viewModel.CoursesCollection.Count > 0);
@@ -226,7 +217,7 @@ namespace bravirix.Tests
         [Fact]
         public void AcceptingARequestMakesTheUserAStudent()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             try
             {
                 GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
@@ -252,7 +243,7 @@ namespace bravirix.Tests
         [Fact]
         public void CategoryPickerShowsOneListWithItsCounter()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
             AppHost.PumpUntil(() => viewModel.Requests.Count == 1);
@@ -271,7 +262,7 @@ namespace bravirix.Tests
         [Fact]
         public void PeoplePageFromAPushShowsRequestsWithTheRoleFromTheCourse()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&ispush=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
             AppHost.PumpUntil(() => viewModel.Requests.Count == 1);
@@ -284,7 +275,7 @@ namespace bravirix.Tests
         [Fact]
         public void OwnerCannotBeRemovedAndAStudentCannotSeeThePeople()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
             AppHost.PumpUntil(() => viewModel.Organizers.Count == 1);
@@ -294,7 +285,7 @@ namespace bravirix.Tests
             Assert.True(Screen.Contains("Роль владельца курса изменить нельзя"), Screen.Print());
             Assert.Equal(1, Read(state => state.Members.Single(m => m.CourseId == 1 && m.UserId == 1).Role));
 
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             GoTo($"{Routes.COURSES_PAGE}?course_id=3&role=4");
             viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
             AppHost.PumpUntil(() => viewModel.Errors.Count > 0);

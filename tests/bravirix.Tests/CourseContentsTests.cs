@@ -37,18 +37,9 @@ namespace bravirix.Tests
             }
         }
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
         private static void StartAndOpen(string email, string route)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(email)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(email)));
             Shell.Current.GoToAsync(route);
             AppHost.Pump();
         }

@@ -30,18 +30,9 @@ namespace bravirix.Tests
         private const string Teacher = "teacher@example.com";
         private const string Student = "student@example.com";
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
         private static CoursesStartPageViewModel StartAs(string email)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(email)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(email)));
             return (CoursesStartPageViewModel)Host.CurrentPage.BindingContext;
         }
 

@@ -20,21 +20,12 @@ namespace bravirix.Tests
         private const string Teacher = "teacher@example.com";
         private const string Student = "student@example.com";
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
         /// <summary>
         /// Lesson 8 "Lines" of course 3, on the edit page.
         /// </summary>
         private static void OpenEditPage(string email)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(email)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(email)));
             Shell.Current.GoToAsync("EditLessonPage?course_id=3&lesson_id=8");
             AppHost.Pump();
             Assert.IsType<EditLessonPage>(Host.CurrentPage);
@@ -67,7 +58,7 @@ namespace bravirix.Tests
         [Fact]
         public void TeacherOpensTheEditPageFromTheLesson()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             Shell.Current.GoToAsync("CourseDetailsPage?course_id=3");
             AppHost.Pump();
             Screen.Tap("Lines");

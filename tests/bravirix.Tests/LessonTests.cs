@@ -23,21 +23,12 @@ namespace bravirix.Tests
     {
         private const string Student = "student@example.com";
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
         /// <summary>
         /// The student opens course 3's contents and taps the lesson.
         /// </summary>
         private static void OpenLesson(string lesson)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             Shell.Current.GoToAsync("CourseDetailsPage?course_id=3");
             AppHost.Pump();
             Screen.Tap(lesson);
@@ -170,7 +161,7 @@ namespace bravirix.Tests
             {
                 AppHost.ServerState.Widgets.Add(new WidgetRecord { Id = 100, LessonId = 9, Sort = 5, Type = "onlinemusic", Content = System.Text.Json.Nodes.JsonNode.Parse("{\"Link\": \"https://soundcloud.com/artist/track\"}") });
             }
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)), ("oembedbaseaddress", AppHost.Server.BaseAddress()));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)), ("oembedbaseaddress", AppHost.Server.BaseAddress()));
             Shell.Current.GoToAsync("CourseDetailsPage?course_id=3");
             AppHost.Pump();
             Screen.Tap("Hatching");

@@ -44,23 +44,6 @@ namespace bravirix.Tests
                 state.Users.RemoveAll(u => users.Contains(u.Id));
             }
         }
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
-        private static int UserId(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                return AppHost.ServerState.Users.Single(u => u.Email == email).Id;
-            }
-        }
-
         /// <summary>
         /// A free course of the seed teacher with the seed student in it, and its chat: each text
         /// a message, from the student when it starts with "s:", an hour apart from the given time.
@@ -70,8 +53,8 @@ namespace bravirix.Tests
             lock (AppHost.ServerState.Sync)
             {
                 var state = AppHost.ServerState;
-                var teacher = UserId(Teacher);
-                var student = UserId(Student);
+                var teacher = AppHost.UserId(Teacher);
+                var student = AppHost.UserId(Student);
                 var course = new CourseRecord { Id = ServerState.NextId(state.Courses, c => c.Id), Title = title, TeacherId = teacher };
                 state.Courses.Add(course);
                 courses.Add(course.Id);
@@ -97,7 +80,7 @@ namespace bravirix.Tests
 
         private static void OpenMessengerTab(string email)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(email)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(email)));
             Screen.Tap("Messenger_Title".TryTranslate());
             AppHost.Pump();
         }
@@ -164,7 +147,7 @@ namespace bravirix.Tests
             Assert.DoesNotContain("\"2\"", RowOf(course.Title));
             lock (AppHost.ServerState.Sync)
             {
-                Assert.Equal(0, AppHost.ServerState.UnseenMessages(course.Id, UserId(Teacher)));
+                Assert.Equal(0, AppHost.ServerState.UnseenMessages(course.Id, AppHost.UserId(Teacher)));
             }
         }
 
@@ -274,8 +257,8 @@ namespace bravirix.Tests
                 {
                     Id = ServerState.NextId(state.ChatMessages, m => m.Id),
                     CourseId = courseId,
-                    StudentId = UserId(Student),
-                    SenderId = fromStudent ? UserId(Student) : UserId(Teacher),
+                    StudentId = AppHost.UserId(Student),
+                    SenderId = fromStudent ? AppHost.UserId(Student) : AppHost.UserId(Teacher),
                     FromStudent = fromStudent,
                     Text = text,
                     Date = DateTimeOffset.UtcNow.ToUnixTimeSeconds()
@@ -469,7 +452,7 @@ namespace bravirix.Tests
         [Fact]
         public void ChatWithSomeoneOutsideTheCourseShowsTheServersError()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             Shell.Current.GoToAsync("//MessengerPage/ListOfMessagesPage?course_id=3&user_id=999&isstudent=0&name=Nobody");
             AppHost.Pump();
 
@@ -480,9 +463,9 @@ namespace bravirix.Tests
         public void OpenedToUserPushRoutesToTheMessengerAndOpensTheChat()
         {
             var course = NewChat("Push " + Guid.NewGuid().ToString("N").Substring(0, 4), DateTimeOffset.UtcNow.AddDays(-1), "A new lesson is out");
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
 
-            CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { ["type"] = "to_user", ["course_id"] = course.Id.ToString(), ["user_id"] = UserId(Teacher).ToString() });
+            CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { ["type"] = "to_user", ["course_id"] = course.Id.ToString(), ["user_id"] = AppHost.UserId(Teacher).ToString() });
             AppHost.Pump();
 
             var navigations = Host.Log.Where(l => l.StartsWith("nav: ")).ToList();
@@ -496,9 +479,9 @@ namespace bravirix.Tests
         public void OpenedToCoursePushOpensTheCoursesDialogs()
         {
             var course = NewChat("Push course " + Guid.NewGuid().ToString("N").Substring(0, 4), DateTimeOffset.UtcNow.AddDays(-1), "s:I have a question");
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
 
-            CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { ["type"] = "to_course", ["course_id"] = course.Id.ToString(), ["user_id"] = UserId(Student).ToString() });
+            CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { ["type"] = "to_course", ["course_id"] = course.Id.ToString(), ["user_id"] = AppHost.UserId(Student).ToString() });
             AppHost.Pump();
 
             Assert.IsType<ListOfDialogsPage>(Host.CurrentPage);
@@ -511,7 +494,7 @@ namespace bravirix.Tests
             try
             {
                 bravirix.App.CurrentPushData.Update(new Dictionary<string, object> { ["type"] = "to_user", ["course_id"] = "3" }, Device.Android);
-                AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+                AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
 
                 Assert.Equal("nav: //MessengerPage", Host.Log.Last(l => l.StartsWith("nav: ")));
                 Assert.IsType<MessengerPage>(Host.CurrentPage);

@@ -27,26 +27,9 @@ namespace bravirix.Tests
         /// </summary>
         private const int CourseId = 3;
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
-        private static int UserId(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                return AppHost.ServerState.Users.Single(u => u.Email == email).Id;
-            }
-        }
-
         private static void OpenNotificationsTab(string email)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(email)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(email)));
             Screen.Tap("Notifications_Title".TryTranslate());
             AppHost.Pump();
         }
@@ -117,7 +100,7 @@ namespace bravirix.Tests
         /// </summary>
         private static void OpenMailingsFromCourseMenu()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
             Shell.Current.GoToAsync($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
             AppHost.Pump();
             Screen.Tap("#control");
@@ -238,7 +221,7 @@ namespace bravirix.Tests
         {
             // The student asks to join the teacher's course 1, which admits by request, through
             // its invitation link.
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             Application.Current.SendOnAppLinkRequestReceived(new Uri("https://app.learnhub.example/join?course_id=1&password=draw2024"));
             AppHost.PumpUntil(() => Host.CurrentPage is CourseWelcomePassPage page && page.ViewModel.Course != null);
             Assert.True(Screen.Contains("CourseWelcome_RequestSent".TryTranslate()), Screen.Print());
@@ -348,8 +331,8 @@ namespace bravirix.Tests
             List<NotificationRecord> saved;
             lock (seedStudent.Sync)
             {
-                saved = seedStudent.Notifications.Where(n => n.UserId == UserId(Student)).ToList();
-                seedStudent.Notifications.RemoveAll(n => n.UserId == UserId(Student));
+                saved = seedStudent.Notifications.Where(n => n.UserId == AppHost.UserId(Student)).ToList();
+                seedStudent.Notifications.RemoveAll(n => n.UserId == AppHost.UserId(Student));
             }
             try
             {
@@ -553,7 +536,7 @@ namespace bravirix.Tests
         public void StudentCannotSeeACoursesMailings()
         {
             SetMailings(Birthday());
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
 
             Shell.Current.GoToAsync($"{Routes.MAILING_PAGE}?course_id={CourseId}");
             AppHost.Pump();

@@ -26,26 +26,9 @@ namespace bravirix.Tests
         private const string Teacher = "teacher@example.com";
         private const string Student = "student@example.com";
 
-        private static string TokenOf(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                var state = AppHost.ServerState;
-                return state.IssueToken(state.Users.Single(u => u.Email == email));
-            }
-        }
-
-        private static int UserId(string email)
-        {
-            lock (AppHost.ServerState.Sync)
-            {
-                return AppHost.ServerState.Users.Single(u => u.Email == email).Id;
-            }
-        }
-
         private static void StartAndOpen(string email, string route)
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(email)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(email)));
             var navigation = Shell.Current.GoToAsync(route);
             AppHost.Pump();
             Assert.Null(navigation.Exception);
@@ -68,7 +51,7 @@ namespace bravirix.Tests
         [Fact]
         public void PayingForACourseOpensThePaymentPageAndTheCourseStaysUnpaid()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
 
             Tap("Watercolour course");
             var popup = Assert.IsType<CoursePaymentPopup>(Host.TopPopup);
@@ -94,8 +77,8 @@ namespace bravirix.Tests
         [Fact]
         public void APaidCourseOpensTheChatFromItsCard()
         {
-            PaymentEndpoints.MarkCoursePaid(AppHost.ServerState, 2, UserId(Student));
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            PaymentEndpoints.MarkCoursePaid(AppHost.ServerState, 2, AppHost.UserId(Student));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
 
             Tap("Watercolour course");
 
@@ -106,7 +89,7 @@ namespace bravirix.Tests
         [Fact]
         public void AnUnpaidCourseInTheMessengerOpensItsPayment()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             Tap("Messenger_Title".TryTranslate());
             AppHost.PumpUntil(() => Screen.Contains("Watercolour course"));
 
@@ -120,7 +103,7 @@ namespace bravirix.Tests
         [Fact]
         public void ABuyPushOpensTheCourseFinances()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Teacher)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Teacher)));
 
             CrossFirebasePushNotification.Current.RaiseNotificationOpened(new Dictionary<string, object> { ["type"] = "buy", ["course_id"] = "2" });
             AppHost.PumpUntil(() => Host.CurrentPage is FinancialInfoPageForPhone page0 && page0.ViewModel.PaymentsCollection.Count > 0);
@@ -160,7 +143,7 @@ namespace bravirix.Tests
             Forms.HostIdiom = TargetIdiom.Tablet;
             try
             {
-                AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+                AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
                 Tap("Watercolour course");
 
                 var page = Assert.IsType<CoursePaymentPage>(Host.CurrentPage);
@@ -172,7 +155,7 @@ namespace bravirix.Tests
                 AppHost.PumpUntil(() => Host.Log.Any(l => l.StartsWith("toast:")));
                 lock (AppHost.ServerState.Sync)
                 {
-                    Assert.Equal(1, AppHost.ServerState.Members.Single(m => m.CourseId == 2 && m.UserId == UserId(Student)).SubscriptionState);
+                    Assert.Equal(1, AppHost.ServerState.Members.Single(m => m.CourseId == 2 && m.UserId == AppHost.UserId(Student)).SubscriptionState);
                 }
 
                 Tap("#pay");
@@ -188,7 +171,7 @@ namespace bravirix.Tests
         [Fact]
         public void AutoRenewalIsSavedAndFlippedBackOnFailure()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             Tap("Watercolour course");
             var popup = Assert.IsType<CoursePaymentPopup>(Host.TopPopup);
 
@@ -199,7 +182,7 @@ namespace bravirix.Tests
             // The student leaves the course: the server refuses, and the switch goes back.
             lock (AppHost.ServerState.Sync)
             {
-                AppHost.ServerState.Members.RemoveAll(m => m.CourseId == 2 && m.UserId == UserId(Student));
+                AppHost.ServerState.Members.RemoveAll(m => m.CourseId == 2 && m.UserId == AppHost.UserId(Student));
             }
             Tap("#autorenewal");
             AppHost.PumpUntil(() => popup.ViewModel.Errors.Count > 0);
@@ -210,7 +193,7 @@ namespace bravirix.Tests
         [Fact]
         public void ThePopupPriceIsThePeriodPriceTimesTheChosenMultiple()
         {
-            AppHost.StartWithServer(("accessToken", TokenOf(Student)));
+            AppHost.StartWithServer(("accessToken", AppHost.TokenOf(Student)));
             Tap("Watercolour course");
             var popup = Assert.IsType<CoursePaymentPopup>(Host.TopPopup);
             Assert.Equal(500, popup.ViewModel.Price);
@@ -229,7 +212,7 @@ namespace bravirix.Tests
         [Fact]
         public void TheFinancesShowTheHistoryBalanceAndCard()
         {
-            PaymentEndpoints.MarkCoursePaid(AppHost.ServerState, 2, UserId(Student));
+            PaymentEndpoints.MarkCoursePaid(AppHost.ServerState, 2, AppHost.UserId(Student));
             StartAndOpen(Teacher, "CourseDetailsPage?course_id=2");
 
             Tap("#control");

@@ -2,6 +2,7 @@ using System;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using bravirix.ViewModels;
+using bravirix.ViewModels.Cells.Courses;
 using bravirix.ViewModels.PagesViewModels;
 using Xamarin.Forms;
 
@@ -42,6 +43,20 @@ namespace bravirix.Common.Helpers
                 popup.SubscriptionState = subscriptionState;
                 popup.Design = design;
             });
+        }
+
+        /// <summary>
+        /// Opens a lesson of the course, or the lesson's payment while it is not paid for.
+        /// </summary>
+        public static async Task OpenLesson(string courseId, LessonItemViewModel lesson)
+        {
+            if (lesson.IsNotAvailableLesson)
+            {
+                await OpenLessonPayment(lesson.LessonId, lesson.Title, lesson.Lesson.Price);
+                return;
+            }
+
+            await Interactions.Navigate.Handle($"{Routes.LESSONPAGE}?course_id={courseId}&lesson_id={lesson.LessonId}");
         }
 
         public static async Task OpenLessonPayment(int lessonId, string title, int price)

@@ -53,7 +53,7 @@ namespace bravirix.ViewModels.PagesViewModels
             contentApi = Locator.Current.GetService<IContentApi>();
 
             ExpandedSectionViewCommand = ReactiveCommand.Create<SectionItemViewModel>(section => section.ExpandedViewStatus = !section.ExpandedViewStatus);
-            OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(OpenLessonPage);
+            OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(lesson => PaymentNavigation.OpenLesson(CourseId, lesson));
             NavigateToTeacherCoursesCommand = ReactiveCommand.CreateFromTask(NavigateToTeacherCourses);
             ControlCourseCommand = ReactiveCommand.CreateFromTask(() => ControlCourse(CourseId, Title, Role), this.WhenAnyValue(vm => vm.CanControl));
 
@@ -100,18 +100,6 @@ namespace bravirix.ViewModels.PagesViewModels
                 }
                 SectionsCollection.Add(item);
             }
-        }
-
-        private async Task OpenLessonPage(LessonItemViewModel lesson)
-        {
-            if (lesson.IsNotAvailableLesson)
-            {
-                // A lesson that is not paid for opens the lesson payment.
-                await PaymentNavigation.OpenLessonPayment(lesson.LessonId, lesson.Title, lesson.Lesson.Price);
-                return;
-            }
-
-            await Interactions.Navigate.Handle($"{Routes.LESSONPAGE}?course_id={CourseId}&lesson_id={lesson.LessonId}");
         }
 
         private async Task NavigateToTeacherCourses()

@@ -78,7 +78,7 @@ namespace bravirix.ViewModels.PagesViewModels
                 await Interactions.Navigate.Handle($"{Routes.COURSE_DETAILS_PAGE}?course_id={CourseId}");
             });
             OpenCertificatePageCommand = ReactiveCommand.CreateFromTask(OpenCertificate);
-            OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(OpenLessonPage);
+            OpenLessonPageCommand = ReactiveCommand.CreateFromTask<LessonItemViewModel>(lesson => PaymentNavigation.OpenLesson(CourseId, lesson));
 
             LoadOnAppearing(this.WhenAnyValue(vm => vm.LessonId), Load);
 
@@ -180,18 +180,6 @@ namespace bravirix.ViewModels.PagesViewModels
                 LessonsCollection.Last().IsLastLesson = true;
             }
             IsCompletedCourse = LessonsCollection.Count > 0 && LessonsCollection.All(l => l.IsCompletedLesson);
-        }
-
-        private async Task OpenLessonPage(LessonItemViewModel lesson)
-        {
-            if (lesson.IsNotAvailableLesson)
-            {
-                // A lesson that is not paid for opens the lesson payment.
-                await PaymentNavigation.OpenLessonPayment(lesson.LessonId, lesson.Title, lesson.Lesson.Price);
-                return;
-            }
-
-            await Interactions.Navigate.Handle($"{Routes.LESSONPAGE}?course_id={CourseId}&lesson_id={lesson.LessonId}");
         }
 
         /// <summary>
