@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using bravirix.Common.Helpers;
 using bravirix.Common.Managers;
 using bravirix.Models.RestResponse;
+using bravirix.Models.RestResponse.Courses;
 using bravirix.Rest;
 using bravirix.Rest.Api;
 using bravirix.ViewModels.ItemsViewModels.Courses;
@@ -406,6 +407,22 @@ namespace bravirix.Tests
             Assert.True(new CourseItemViewModel(new Course { Role = 4, FullPrice = 0, PaidUntil = 0 }).Paid);
             Assert.True(new CourseItemViewModel(new Course { Role = 1, FullPrice = 500, PaidUntil = 0 }).Paid);
             Assert.True(new CourseItemViewModel(new Course { Role = 3, FullPrice = 500, PaidUntil = past }).Paid);
+        }
+
+        [Fact]
+        public void ACoursesProgressIsTheShareOfItsPointsEarned()
+        {
+            StartAs(Student);
+            var statistics = new List<CourseStatistics>
+            {
+                new CourseStatistics { Statistics = new List<StatisticsList> { new StatisticsList { Points = 5 } } }
+            };
+            int Percent(int points, int userPoints) => new CourseItemViewModel(new Course { Points = points, UserPoints = userPoints, Statistics = statistics }).UserPointsPercent;
+
+            Assert.Equal(25, Percent(200, 50));
+            Assert.Equal(100, Percent(200, 200));
+            Assert.Equal(100, Percent(200, 260));
+            Assert.Equal(0, Percent(0, 0));
         }
     }
 }

@@ -320,9 +320,14 @@ namespace bravirix.Tests
             AppHost.Pump();
 
             Screen.Type("Messenger_SendField".TryTranslate(), "  My question  ");
+            // The send icon's press animation runs on the main thread, as views must.
+            var sendIcon = ((Layout<View>)Screen.Find("#send").Parent).Children.OfType<Image>().Single();
+            var scaleThreads = new List<bool>();
+            sendIcon.PropertyChanged += (o, e) => { if (e.PropertyName == nameof(VisualElement.Scale)) scaleThreads.Add(MainLooper.IsMainThread); };
             Screen.Tap("#send");
-            AppHost.Pump();
+            AppHost.PumpUntil(() => scaleThreads.Count == 20);
 
+            Assert.Equal(Enumerable.Repeat(true, 20), scaleThreads);
             var sent = ServerChat(course.Id).Last();
             Assert.Equal("My question", sent.Text);
             Assert.True(sent.FromStudent);

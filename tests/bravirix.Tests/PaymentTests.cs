@@ -334,6 +334,14 @@ namespace bravirix.Tests
             AppHost.PumpUntil(() => page.ViewModel.CardNumber == string.Empty);
             Assert.Equal(string.Empty, page.ViewModel.CardNumber);
             Assert.False(Screen.Contains("4276"), Screen.Print());
+
+            // A number set by the page's model in place of another shows only its own digits.
+            page.ViewModel.CardNumber = "5555666677778888";
+            AppHost.Pump();
+            page.ViewModel.CardNumber = "6666777788889999";
+            AppHost.Pump();
+            Assert.Contains("\"6666\"", Screen.Print());
+            Assert.False(Screen.Contains("5555"), Screen.Print());
         }
     }
 }

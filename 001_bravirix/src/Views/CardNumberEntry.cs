@@ -49,19 +49,22 @@ namespace bravirix.Views
         private static void CardNumberPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var view = (CardNumberEntry)bindable;
-            // Entries are cleared first, so typed digits never remain once the number is shown as
-            // labels or reset.
+            // Entries and labels are cleared first, so typed digits never remain once the number
+            // is shown as labels or reset, and a new number never follows the old one's digits.
             view.FirstEntry.Text = string.Empty;
             view.SecondEntry.Text = string.Empty;
             view.ThirdEntry.Text = string.Empty;
             view.FourthEntry.Text = string.Empty;
+            view.FirstLabel.Text = string.Empty;
+            view.SecondLabel.Text = string.Empty;
+            view.ThirdLabel.Text = string.Empty;
+            view.FourthLabel.Text = string.Empty;
             if (!string.IsNullOrEmpty(newValue?.ToString()) && newValue.ToString().Length == 16)
             {
 
-                // Labels are appended to, not assigned, so they must be empty beforehand;
-                // ChangeCardNumber clears them before resetting the number. Characters 0-3, 4-7,
-                // 8-11 and 12-15 fill the four labels, e.g. "1234567812345678" gives "1234",
-                // "5678", "1234", "5678".
+                // Labels are appended to, not assigned, so they were emptied above. Characters
+                // 0-3, 4-7, 8-11 and 12-15 fill the four labels, e.g. "1234567812345678" gives
+                // "1234", "5678", "1234", "5678".
                 for (int i = 0; i < 4; i++)
                 {
                     view.FirstLabel.Text += newValue.ToString()[i];
@@ -437,12 +440,13 @@ namespace bravirix.Views
                     await this.ThirdLabel.FadeTo(0, 25);
                     await this.SecondLabel.FadeTo(0, 25);
                     await this.FirstLabel.FadeTo(0, 25);
-                    // Labels must be emptied before CardNumber changes, because the property
-                    // change handler appends to them.
+                    // The labels are emptied here as well as by the property change handler, and
+                    // the digit counts start again for the new number.
                     FirstLabel.Text = string.Empty;
                     SecondLabel.Text = string.Empty;
                     ThirdLabel.Text = string.Empty;
                     FourthLabel.Text = string.Empty;
+                    FirstCount = SecondCount = ThirdCount = FourthCount = 0;
                     CardNumber = string.Empty;
                     // The first group takes focus because the Focused handlers would redirect any
                     // later group back to it anyway.

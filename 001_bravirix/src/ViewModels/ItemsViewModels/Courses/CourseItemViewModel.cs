@@ -276,14 +276,14 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         };
                         StatisticsLineChart = statisticsLineChart;
                         // For example, Points 200 and UserPoints 50 give 100 * 50 / 200f = 25.
-                        // UserPoints at or above Points gives 0.
+                        // UserPoints at or above Points gives 100, and no Points gives 0.
                         if (_model.Points > 0 && _model.Points > _model.UserPoints)
                         {
                             UserPointsPercent = (int)Math.Round(100 * _model.UserPoints / (float)_model.Points, 0);
                         }
                         else
                         {
-                            UserPointsPercent = 0; 
+                            UserPointsPercent = _model.Points > 0 ? 100 : 0; 
                         }
 
                         // The two slices always add up to 100. The remaining share is drawn in

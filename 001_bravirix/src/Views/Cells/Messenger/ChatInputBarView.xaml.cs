@@ -20,9 +20,10 @@ namespace bravirix.Views.Cells.Messenger
         }
         private void Clicked(object sender, EventArgs e)
         {
-            // Not awaited, so the send runs at once. Ten steps of 0.03 shrink the icon by 0.3 (1.0
-            // to 0.7), then ten steps restore it.
-            _= Task.Run(async () =>
+            // Not awaited, so the send runs at once; the icon is a view, so it changes on the main
+            // thread. Ten steps of 0.03 shrink the icon by 0.3 (1.0 to 0.7), then ten steps
+            // restore it.
+            _= Device.InvokeOnMainThreadAsync(async () =>
            {
                for (int i = 0; i < 10; i++)
                {
