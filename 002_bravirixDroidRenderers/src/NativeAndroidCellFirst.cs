@@ -89,10 +89,10 @@ namespace bravirix.Droid.Renderers
                 Attachment.RemoveAllViews();
             }
 
+            // Attaches holds the attachments of the message bound now.
+            Attaches.Clear();
             if (cell != null)
             {
-                // Attaches only grows here: every bind appends the new list without clearing the
-                // old entries.
                 Attaches.AddRange(cell);
                 foreach (var item in cell)
                 {
@@ -172,11 +172,14 @@ namespace bravirix.Droid.Renderers
                     .SetDiskCacheStrategy(DiskCacheStrategy.All)
                     .Override(80 * d, 80 * d))
                     .Into(Photo);
+                // A recycled row drops the initials of the sender it showed before.
+                LettersView.Text = null;
             }
             else
             {
-                // Clearing the bitmap stops a recycled row from showing the previous sender's
-                // photo.
+                // Clearing the bitmap, and cancelling a load still on its way, stops a recycled
+                // row from showing the previous sender's photo.
+                Bumptech.Glide.Glide.With(activity).Clear(Photo);
                 Photo.SetImageBitmap(null);
                 var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
                 ((Android.Graphics.Drawables.GradientDrawable)this.Photo.Background).SetColor(Android.Graphics.Color.Wheat);
@@ -193,6 +196,9 @@ namespace bravirix.Droid.Renderers
             if (!string.IsNullOrEmpty(str) && !string.IsNullOrWhiteSpace(str))
             {
                 char[] delimiterChars = { ' ', ',', '.', ':', '\t' };
+                // A name of delimiters alone has no initials.
+                if (str.Trim(delimiterChars).Length == 0)
+                    return null;
                 // Trimming first makes sure index 0 is a letter-like character and not a
                 // delimiter.
                 var res = str.Trim(delimiterChars).ToUpper()[0].ToString();

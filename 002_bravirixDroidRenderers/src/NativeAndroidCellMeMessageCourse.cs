@@ -96,9 +96,10 @@ namespace bravirix.Droid.Renderers
                 Attachment.RemoveAllViews();
             }
 
+            // Attaches holds the attachments of the message bound now.
+            Attaches.Clear();
             if (cell != null)
             {
-                // Entries are appended on every bind and never cleared.
                 Attaches.AddRange(cell);
                 foreach (var item in cell)
                 {

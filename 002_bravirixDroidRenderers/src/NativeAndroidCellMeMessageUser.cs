@@ -100,9 +100,10 @@ namespace bravirix.Droid.Renderers
                 Attachment.RemoveAllViews();
             }
 
+            // Attaches holds the attachments of the message bound now.
+            Attaches.Clear();
             if (cell != null)
             {
-                // Accumulates across binds, because nothing clears Attaches.
                 Attaches.AddRange(cell);
                 foreach (var item in cell)
                 {
@@ -175,11 +176,15 @@ namespace bravirix.Droid.Renderers
                     .SetDiskCacheStrategy(DiskCacheStrategy.All)
                     .Override(80 * d, 80 * d))
                     .Into(Photo);
+                // A recycled row drops the initials of the sender it showed before.
+                LettersView.Text = null;
 
             }
             else
             {
-                // Clears any bitmap left from a previous sender on a recycled row.
+                // Clears any bitmap left from a previous sender on a recycled row, and cancels a
+                // load of it still on its way.
+                Bumptech.Glide.Glide.With(activity).Clear(Photo);
                 Photo.SetImageBitmap(null);
                 var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
                 ((Android.Graphics.Drawables.GradientDrawable)this.Photo.Background).SetColor(Android.Graphics.Color.Wheat);
@@ -197,6 +202,9 @@ namespace bravirix.Droid.Renderers
             if (!string.IsNullOrEmpty(str) && !string.IsNullOrWhiteSpace(str))
             {
                 char[] delimiterChars = { ' ', ',', '.', ':', '\t' };
+                // A name of delimiters alone has no initials.
+                if (str.Trim(delimiterChars).Length == 0)
+                    return null;
                 var res = str.Trim(delimiterChars).ToUpper()[0].ToString();
                 var firstTwo = str.Trim(delimiterChars).Split(delimiterChars);
                 // The second word is checked because doubled delimiters produce empty pieces.

@@ -76,8 +76,9 @@ namespace Ascetic.UI
                         else
                         {
                             // A known prefix with an unknown name shows the question-circle icon
-                            // instead.
+                            // instead, in the solid font it belongs to.
                             label.Text = FontAwesomeCollection.Icons["fas-question-circle"];
+                            Application.Current.Resources.TryGetValue("AwesomeSolidFamily", out fontFamily);
                         }
                         // The resource is expected to be OnPlatform<string>, which converts to the
                         // current platform's family name.

@@ -114,6 +114,7 @@ namespace bravirix.Views
             // The placeholder picture is tinted with the card colour and kept at 0.12 opacity, so
             // only a faint pattern shows over the SecondColor fill.
             emptyImage.SetDynamicResource(ImageTintEffectParameters.TintColorProperty, "FourthColor");
+            emptyImage.Effects.Add(new ImageTintEffect());
             emptyGrid.Children.Add(emptyImage);
             contentGrid.Children.Add(emptyGrid);
 

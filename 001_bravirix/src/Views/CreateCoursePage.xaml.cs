@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using bravirix.ViewModels.PagesViewModels;
 using ReactiveUI;
@@ -26,7 +27,7 @@ namespace bravirix.Views
                     Cover.Source = ViewModel.Image;
                     Cover.Aspect = Aspect.Fill;
 
-                });
+                }).DisposeWith(d);
             });
         }
 

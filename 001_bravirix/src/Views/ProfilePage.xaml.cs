@@ -55,6 +55,7 @@ namespace bravirix.Views
                 VerticalOptions = LayoutOptions.Start
             };
             background.SetDynamicResource(ImageTintEffectParameters.TintColorProperty, "FourthColor");
+            background.Effects.Add(new ImageTintEffect());
             rootGrid.Children.Add(background);
 
             MainGrid = new LightGrid
@@ -244,6 +245,7 @@ namespace bravirix.Views
                 VerticalOptions = LayoutOptions.Center
             };
             cameraIcon.SetDynamicResource(ImageTintEffectParameters.TintColorProperty, "SecondColor");
+            cameraIcon.Effects.Add(new ImageTintEffect());
             cameraFrame.Content = cameraIcon;
             photoGrid.Children.Add(cameraFrame);
 

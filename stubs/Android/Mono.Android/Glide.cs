@@ -22,6 +22,14 @@ namespace Bumptech.Glide
         {
             return new RequestBuilder(model);
         }
+
+        /// <summary>
+        /// Loads here end at once, so clearing leaves the view without the loaded image.
+        /// </summary>
+        public void Clear(ImageView view)
+        {
+            view.SetImageDrawable(null);
+        }
     }
 
     public class RequestBuilder

@@ -16,8 +16,7 @@ namespace bravirix.Common.Helpers
             {
                 var option = interaction.Input;
                 var result = await page
-                    .DisplayActionSheet(option.Title, option.Cancel, null, option.Options)
-                    .DisposeWith(disposable);
+                    .DisplayActionSheet(option.Title, option.Cancel, null, option.Options);
 
                 // The output is the text of the tapped button, so callers compare it with their
                 // option or cancel strings.

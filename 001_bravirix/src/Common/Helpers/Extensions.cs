@@ -113,9 +113,9 @@ namespace bravirix.Common.Helpers
 
                 using (var jpgStream = await aspectRatio.AsJPGStreamAsync(60))
                 {
-                    // The file name is built from the local clock.
-                    imageFullPath = System.IO.Path.Combine(FileSystem.CacheDirectory, "bravirix_" + DateTime.Now.ToString("yyyyMMddhhmmsss") + ".jpg");
-                    using (var saveStream = File.OpenWrite(imageFullPath))
+                    // The file name is built from the local clock, to the millisecond.
+                    imageFullPath = System.IO.Path.Combine(FileSystem.CacheDirectory, "bravirix_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg");
+                    using (var saveStream = File.Create(imageFullPath))
                     {
                         await jpgStream.CopyToAsync(saveStream);
                     }

@@ -129,10 +129,8 @@ namespace bravirix.ViewModels.PagesViewModels
 					.Subscribe(color =>
 					{
 						var colorCode = color.ToRGBHex();
-						// Matches on the colour code the popup opened with, so if two entries
-						// share that code only the first one is changed.
-						var colorPair = ColorCodeList.FirstOrDefault(x => x.ColorCode == pair.ColorCode);
-						colorPair.ColorCode = colorCode;
+						// The tapped entry takes the colour, even where another shares its code.
+						pair.ColorCode = colorCode;
 					});
 			});
 		}

@@ -458,7 +458,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
             // size.
             using (var stream = await ImageService.Instance.LoadUrl(link).AsJPGStreamAsync(80))
             {
-                var bitmap = SKBitmap.Decode(stream);
+                using var bitmap = SKBitmap.Decode(stream);
 
                 
                 if (Device.RuntimePlatform == Device.iOS)
