@@ -247,9 +247,17 @@ namespace bravirix.Tests
             GoTo($"{Routes.COURSES_PAGE}?course_id=1&role=1");
             var viewModel = (CoursesPageViewModel)Host.CurrentPage.BindingContext;
             AppHost.PumpUntil(() => viewModel.Requests.Count == 1);
+            // Back on the page after another one, the list still opens once.
+            var page = Host.CurrentPage;
+            GoTo("MailingPage?course_id=1");
+            Screen.Back();
+            AppHost.Pump();
+            Assert.Same(page, Host.CurrentPage);
 
             Screen.Tap("#category");
             AppHost.PumpUntil(() => Screen.Contains("Заявки (1)"));
+            AppHost.Pump();
+            Assert.Equal(96, page.FindByName<StackLayout>("PickerList").HeightRequest);
             Assert.True(Screen.Contains("Организаторы (1)"), Screen.Print());
             Screen.Tap("Заявки (1)");
             AppHost.Pump();
