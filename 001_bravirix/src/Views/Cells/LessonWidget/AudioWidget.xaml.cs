@@ -4,11 +4,14 @@ using Xamarin.Forms.Xaml;
 namespace bravirix.Views.Cells.LessonWidget
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class FileWidget : ContentView
+    public partial class AudioWidget : ContentView
     {
-        public FileWidget()
+        /// <summary>
+        /// The web view swallows taps, so the edit tap sits on its row (the move icon's column).
+        /// AudioWidget.xaml.cs holds FileWidget, the code-behind of FileWidget.xaml.
+        /// </summary>
+        public AudioWidget()
         {
-            // Builds the XAML card; its bindings read the block's Text and FileSize.
             InitializeComponent();
         }
     }
