@@ -25,7 +25,7 @@ namespace bravirix.Droid.Renderers
         {
             activity = context;
             NativeCell = cell;
-            d = (int)Resources.DisplayMetrics.Density;
+            density = (int)Resources.DisplayMetrics.Density;
             Attaches = new List<Attach>();
             Regular = Typeface.Create("sans-serif", TypefaceStyle.Normal);
             Medium = Typeface.Create("sans-serif-medium", TypefaceStyle.Normal);

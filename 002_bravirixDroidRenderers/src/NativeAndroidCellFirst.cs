@@ -20,7 +20,7 @@ namespace bravirix.Droid.Renderers
 {
     public partial class NativeAndroidCell : LinearLayout, INativeElementView
     {
-        int d;
+        int density;
         public List<Attach> Attaches { get; set; }
         public LinearLayout MainLayout { get; set; }
         public TextView MessageTextView { get; set; }
@@ -63,12 +63,12 @@ namespace bravirix.Droid.Renderers
         /// Shared click handler for image and file attachments. The URL lives in the view's Tag.
         /// Any sender that is not an ImageView is cast to LinearLayout.
         /// </summary>
-        public async void OpenImage(object o, EventArgs e)
+        public async void OpenImage(object sender, EventArgs e)
         {
             string url;
-            if (o is ImageView)
-                url = (string)((ImageView)o).Tag;
-            else url = (string)((LinearLayout)o).Tag;
+            if (sender is ImageView)
+                url = (string)((ImageView)sender).Tag;
+            else url = (string)((LinearLayout)sender).Tag;
             // Attachments with an empty link stay clickable but do nothing.
             if (!string.IsNullOrEmpty(url))
                 await Browser.OpenAsync(url);
@@ -76,7 +76,7 @@ namespace bravirix.Droid.Renderers
 
 
 
-        public void SetAttach(List<Attach> cell)
+        public void SetAttach(List<Attach> attachments)
         {
             // Handlers are detached before RemoveAllViews, while the children can still be
             // reached, so a recycled row never fires the old rows' clicks.
@@ -91,10 +91,10 @@ namespace bravirix.Droid.Renderers
 
             // Attaches holds the attachments of the message bound now.
             Attaches.Clear();
-            if (cell != null)
+            if (attachments != null)
             {
-                Attaches.AddRange(cell);
-                foreach (var item in cell)
+                Attaches.AddRange(attachments);
+                foreach (var item in attachments)
                 {
                     if (IsImage(item.Name))
                     {
@@ -106,20 +106,20 @@ namespace bravirix.Droid.Renderers
                         {
                             img.Click += OpenImage;
                             img.SetClipToOutline(true);
-                            // Glide is asked to decode at the same 143x95 size (times d) as the
+                            // Glide is asked to decode at the same 143x95 size (times density) as the
                             // slot the view is added with, so the bitmap is not decoded larger
                             // than shown.
                             Bumptech.Glide.Glide
                                .With(activity)
                                 .Load(item.Link).Apply(new RequestOptions()
                                 .SetDiskCacheStrategy(DiskCacheStrategy.All)
-                                .Override(143 * d, 95 * d))
+                                .Override(143 * density, 95 * density))
 
                              .Into(img);
                             img.Tag = item.Link;
                             // The inflated root is discarded and only the inner ImageView is
                             // added, with explicit width and height.
-                            Attachment.AddView(img, 143 * d, 95 * d);
+                            Attachment.AddView(img, 143 * density, 95 * density);
                         }
                     }
                     else
@@ -139,7 +139,7 @@ namespace bravirix.Droid.Renderers
                             // throw.
                             ImageView imageFile = (ImageView)file.GetChildAt(0);
                             var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
-                            gradientDrawable.SetCornerRadius(20 * d);
+                            gradientDrawable.SetCornerRadius(20 * density);
                             // Forms theme colours are converted via their hex string, because
                             // Android and Forms colour types differ.
                             gradientDrawable.SetColor(Android.Graphics.Color.ParseColor(((Xamarin.Forms.Color)Application.Current.Resources["ThirdColor"]).ToRGBHex()));
@@ -151,7 +151,7 @@ namespace bravirix.Droid.Renderers
                             nameFile.SetTextColor(Android.Graphics.Color.ParseColor(((Xamarin.Forms.Color)Application.Current.Resources["SecondColor"]).ToRGBHex()));
                             nameFile.Typeface = Regular;
                             nameFile.Text = item.Name;
-                            Attachment.AddView(file, 160 * d, 40 * d);
+                            Attachment.AddView(file, 160 * density, 40 * density);
                         }
                     }
                 }
@@ -159,18 +159,18 @@ namespace bravirix.Droid.Renderers
         }
 
         /// <summary>
-        /// A photo URL loads an 80x80 (times d) avatar. Otherwise the photo is cleared and initials
+        /// A photo URL loads an 80x80 (times density) avatar. Otherwise the photo is cleared and initials
         /// are shown on a tinted background.
         /// </summary>
-        public void SetImage(string filename, string name)
+        public void SetImage(string photoUrl, string name)
         {
-            if (!string.IsNullOrWhiteSpace(filename))
+            if (!string.IsNullOrWhiteSpace(photoUrl))
             {
                 Bumptech.Glide.Glide
                     .With(activity)
-                    .Load(filename).Apply(new RequestOptions()
+                    .Load(photoUrl).Apply(new RequestOptions()
                     .SetDiskCacheStrategy(DiskCacheStrategy.All)
-                    .Override(80 * d, 80 * d))
+                    .Override(80 * density, 80 * density))
                     .Into(Photo);
                 // A recycled row drops the initials of the sender it showed before.
                 LettersView.Text = null;
@@ -181,7 +181,6 @@ namespace bravirix.Droid.Renderers
                 // row from showing the previous sender's photo.
                 Bumptech.Glide.Glide.With(activity).Clear(Photo);
                 Photo.SetImageBitmap(null);
-                var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
                 ((Android.Graphics.Drawables.GradientDrawable)this.Photo.Background).SetColor(Android.Graphics.Color.Wheat);
                 LettersView.Text = FirstLetterTwoWords(name);
             }
@@ -191,26 +190,26 @@ namespace bravirix.Droid.Renderers
         /// Builds up to two initials from the first two words. For example, "anna maria" gives
         /// "AM", "  bob" gives "B", and null or whitespace gives null.
         /// </summary>
-        public string FirstLetterTwoWords(string str)
+        public string FirstLetterTwoWords(string name)
         {
-            if (!string.IsNullOrEmpty(str) && !string.IsNullOrWhiteSpace(str))
+            if (!string.IsNullOrEmpty(name) && !string.IsNullOrWhiteSpace(name))
             {
                 char[] delimiterChars = { ' ', ',', '.', ':', '\t' };
                 // A name of delimiters alone has no initials.
-                if (str.Trim(delimiterChars).Length == 0)
+                if (name.Trim(delimiterChars).Length == 0)
                     return null;
                 // Trimming first makes sure index 0 is a letter-like character and not a
                 // delimiter.
-                var res = str.Trim(delimiterChars).ToUpper()[0].ToString();
-                var firstTwo = str.Trim(delimiterChars).Split(delimiterChars);
+                var initials = name.Trim(delimiterChars).ToUpper()[0].ToString();
+                var words = name.Trim(delimiterChars).Split(delimiterChars);
                 // Consecutive delimiters yield empty pieces, so "a  b" gives only "A".
-                if (firstTwo.Length > 1
-                    && !string.IsNullOrEmpty(firstTwo[1])
-                    && !string.IsNullOrWhiteSpace(firstTwo[1]))
+                if (words.Length > 1
+                    && !string.IsNullOrEmpty(words[1])
+                    && !string.IsNullOrWhiteSpace(words[1]))
                 {
-                    res += firstTwo[1].Trim(delimiterChars).ToUpper()[0].ToString();
+                    initials += words[1].Trim(delimiterChars).ToUpper()[0].ToString();
                 }
-                return res;
+                return initials;
             }
             return null;
         }

@@ -28,10 +28,10 @@ namespace bravirix.Droid.Renderers
     {
 
         /// <summary>
-        /// d multiplies every pixel size below and is used as a density scale. At 0, every
+        /// density, the display density scale, multiplies every pixel size below. At 0, every
         /// attachment slot and corner radius would collapse to zero.
         /// </summary>
-        int d;
+        int density;
         public List<Attach> Attaches { get; set; }
         public LinearLayout MainLayout { get; set; }
         public TextView MessageTextView { get; set; }
@@ -45,12 +45,12 @@ namespace bravirix.Droid.Renderers
         public SwipeLayout SwipeLayout { get; set; }
         public Typeface Regular { get; set; }
 
-        public async void OpenImage(object o, EventArgs e)
+        public async void OpenImage(object sender, EventArgs e)
         {
             string url;
-            if (o is ImageView)
-                url = (string)((ImageView)o).Tag;
-            else url = (string)((LinearLayout)o).Tag;
+            if (sender is ImageView)
+                url = (string)((ImageView)sender).Tag;
+            else url = (string)((LinearLayout)sender).Tag;
             if (!string.IsNullOrEmpty(url))
                 await Browser.OpenAsync(url);
         }
@@ -58,7 +58,7 @@ namespace bravirix.Droid.Renderers
         /// Deleting passes the whole FullCell model to the cell's Command, so NativeCell must be
         /// bound before the deleter is tapped.
         /// </summary>
-        public void ClickDeleter(object o, EventArgs e)
+        public void ClickDeleter(object sender, EventArgs e)
         {
             NativeCell.Command.Execute(NativeCell.FullCell);
         }
@@ -83,7 +83,7 @@ namespace bravirix.Droid.Renderers
         }
 
 
-        public void SetAttach(List<Attach> cell)
+        public void SetAttach(List<Attach> attachments)
         {
             // Unhooking before RemoveAllViews keeps the old attachment views from holding click
             // handlers after reuse.
@@ -98,10 +98,10 @@ namespace bravirix.Droid.Renderers
 
             // Attaches holds the attachments of the message bound now.
             Attaches.Clear();
-            if (cell != null)
+            if (attachments != null)
             {
-                Attaches.AddRange(cell);
-                foreach (var item in cell)
+                Attaches.AddRange(attachments);
+                foreach (var item in attachments)
                 {
                     if (IsImage(item.Name))
                     {
@@ -116,13 +116,13 @@ namespace bravirix.Droid.Renderers
                                .With(activity)
                                 .Load(item.Link).Apply(new RequestOptions()
                                 .SetDiskCacheStrategy(DiskCacheStrategy.All)
-                                .Override(143 * d, 95 * d))
+                                .Override(143 * density, 95 * density))
 
                              .Into(img);
                             img.Tag = item.Link;
                             // Only the ImageView from the inflated layout is added, sized like the
                             // Glide decode target.
-                            Attachment.AddView(img, 143 * d, 95 * d);
+                            Attachment.AddView(img, 143 * density, 95 * density);
                         }
                     }
                     else
@@ -140,7 +140,7 @@ namespace bravirix.Droid.Renderers
                             // native_attachment_file, or these casts fail.
                             ImageView imageFile = (ImageView)file.GetChildAt(0);
                             var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
-                            gradientDrawable.SetCornerRadius(20 * d);
+                            gradientDrawable.SetCornerRadius(20 * density);
                             gradientDrawable.SetColor(Android.Graphics.Color.ParseColor(((Xamarin.Forms.Color)Application.Current.Resources["ThirdColor"]).ToRGBHex()));
                             imageFile.SetBackground(gradientDrawable);
                             imageFile.SetImageDrawable(Resources.GetDrawable(Resource.Mipmap.svgocc45cdc253));
@@ -150,7 +150,7 @@ namespace bravirix.Droid.Renderers
                             nameFile.SetTextColor(Android.Graphics.Color.ParseColor(((Xamarin.Forms.Color)Application.Current.Resources["SecondColor"]).ToRGBHex()));
                             nameFile.Typeface = Regular;
                             nameFile.Text = item.Name;
-                            Attachment.AddView(file, 160 * d, 40 * d);
+                            Attachment.AddView(file, 160 * density, 40 * density);
                         }
                     }
                 }

@@ -27,10 +27,10 @@ namespace bravirix.Droid.Renderers
     public partial class NativeAndroidCellMeMessageUser : LinearLayout, INativeElementView
     {
         /// <summary>
-        /// d scales all sizes here (143x95 images, 160x40 files, 80x80 photo, radius 20). If it is
+        /// density scales all sizes here (143x95 images, 160x40 files, 80x80 photo, radius 20). If it is
         /// 0, everything collapses.
         /// </summary>
-        int d;
+        int density;
         public List<Attach> Attaches { get; set; }
         public LinearLayout MainLayout { get; set; }
         public TextView MessageTextView { get; set; }
@@ -49,19 +49,19 @@ namespace bravirix.Droid.Renderers
         public Element Element => NativeCell;
 
 
-        public async void OpenImage(object o, EventArgs e)
+        public async void OpenImage(object sender, EventArgs e)
         {
             string url;
-            if (o is ImageView)
-                url = (string)((ImageView)o).Tag;
-            else url = (string)((LinearLayout)o).Tag;
+            if (sender is ImageView)
+                url = (string)((ImageView)sender).Tag;
+            else url = (string)((LinearLayout)sender).Tag;
             if (!string.IsNullOrEmpty(url))
                 await Browser.OpenAsync(url);
         }
         /// <summary>
         /// Sends the bound FullCell to the cell's Command. A null Command throws.
         /// </summary>
-        public void ClickDeleter(object o, EventArgs e)
+        public void ClickDeleter(object sender, EventArgs e)
         {
             NativeCell.Command.Execute(NativeCell.FullCell);
         }
@@ -88,7 +88,7 @@ namespace bravirix.Droid.Renderers
 
 
 
-        public void SetAttach(List<Attach> cell)
+        public void SetAttach(List<Attach> attachments)
         {
             // Unsubscribes while the children are still reachable, then clears them.
             if ((Attachment != null) && Attachment.ChildCount != 0)
@@ -102,10 +102,10 @@ namespace bravirix.Droid.Renderers
 
             // Attaches holds the attachments of the message bound now.
             Attaches.Clear();
-            if (cell != null)
+            if (attachments != null)
             {
-                Attaches.AddRange(cell);
-                foreach (var item in cell)
+                Attaches.AddRange(attachments);
+                foreach (var item in attachments)
                 {
                     if (IsImage(item.Name))
                     {
@@ -116,17 +116,17 @@ namespace bravirix.Droid.Renderers
                         {
                             img.Click += OpenImage;
                             img.SetClipToOutline(true);
-                            // The decode size matches the view slot, 143x95 times d. For example,
-                            // with d = 3 that is 429x285 pixels.
+                            // The decode size matches the view slot, 143x95 times density. For example,
+                            // with density = 3 that is 429x285 pixels.
                             Bumptech.Glide.Glide
                                .With(activity)
                                 .Load(item.Link).Apply(new RequestOptions()
                                 .SetDiskCacheStrategy(DiskCacheStrategy.All)
-                                .Override(143 * d, 95 * d))
+                                .Override(143 * density, 95 * density))
 
                              .Into(img);
                             img.Tag = item.Link;
-                            Attachment.AddView(img, 143 * d, 95 * d);
+                            Attachment.AddView(img, 143 * density, 95 * density);
                         }
                     }
                     else
@@ -145,7 +145,7 @@ namespace bravirix.Droid.Renderers
                             // 0 and the name TextView at child 1.
                             ImageView imageFile = (ImageView)file.GetChildAt(0);
                             var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
-                            gradientDrawable.SetCornerRadius(20 * d);
+                            gradientDrawable.SetCornerRadius(20 * density);
                             gradientDrawable.SetColor(Android.Graphics.Color.ParseColor(((Xamarin.Forms.Color)Application.Current.Resources["ThirdColor"]).ToRGBHex()));
                             imageFile.SetBackground(gradientDrawable);
                             imageFile.SetImageDrawable(Resources.GetDrawable(Resource.Mipmap.svgocc45cdc253));
@@ -155,7 +155,7 @@ namespace bravirix.Droid.Renderers
                             nameFile.SetTextColor(Android.Graphics.Color.ParseColor(((Xamarin.Forms.Color)Application.Current.Resources["SecondColor"]).ToRGBHex()));
                             nameFile.Typeface = Regular;
                             nameFile.Text = item.Name;
-                            Attachment.AddView(file, 160 * d, 40 * d);
+                            Attachment.AddView(file, 160 * density, 40 * density);
                         }
                     }
                 }
@@ -163,18 +163,18 @@ namespace bravirix.Droid.Renderers
         }
 
         /// <summary>
-        /// A non-blank photo URL goes to Glide at 80x80 (times d). Otherwise the initials path
+        /// A non-blank photo URL goes to Glide at 80x80 (times density). Otherwise the initials path
         /// runs.
         /// </summary>
-        public void SetImage(string filename, string name)
+        public void SetImage(string photoUrl, string name)
         {
-            if (!string.IsNullOrWhiteSpace(filename))
+            if (!string.IsNullOrWhiteSpace(photoUrl))
             {
                 Bumptech.Glide.Glide
                     .With(activity)
-                    .Load(filename).Apply(new RequestOptions()
+                    .Load(photoUrl).Apply(new RequestOptions()
                     .SetDiskCacheStrategy(DiskCacheStrategy.All)
-                    .Override(80 * d, 80 * d))
+                    .Override(80 * density, 80 * density))
                     .Into(Photo);
                 // A recycled row drops the initials of the sender it showed before.
                 LettersView.Text = null;
@@ -186,7 +186,6 @@ namespace bravirix.Droid.Renderers
                 // load of it still on its way.
                 Bumptech.Glide.Glide.With(activity).Clear(Photo);
                 Photo.SetImageBitmap(null);
-                var gradientDrawable = new Android.Graphics.Drawables.GradientDrawable();
                 ((Android.Graphics.Drawables.GradientDrawable)this.Photo.Background).SetColor(Android.Graphics.Color.Wheat);
                 LettersView.Text = FirstLetterTwoWords(name);
             }
@@ -197,24 +196,24 @@ namespace bravirix.Droid.Renderers
         /// "ivan petrov" gives "IP", "x" gives "X", and null or whitespace gives null, which leaves
         /// LettersView empty.
         /// </summary>
-        public string FirstLetterTwoWords(string str)
+        public string FirstLetterTwoWords(string name)
         {
-            if (!string.IsNullOrEmpty(str) && !string.IsNullOrWhiteSpace(str))
+            if (!string.IsNullOrEmpty(name) && !string.IsNullOrWhiteSpace(name))
             {
                 char[] delimiterChars = { ' ', ',', '.', ':', '\t' };
                 // A name of delimiters alone has no initials.
-                if (str.Trim(delimiterChars).Length == 0)
+                if (name.Trim(delimiterChars).Length == 0)
                     return null;
-                var res = str.Trim(delimiterChars).ToUpper()[0].ToString();
-                var firstTwo = str.Trim(delimiterChars).Split(delimiterChars);
+                var initials = name.Trim(delimiterChars).ToUpper()[0].ToString();
+                var words = name.Trim(delimiterChars).Split(delimiterChars);
                 // The second word is checked because doubled delimiters produce empty pieces.
-                if (firstTwo.Length > 1
-                    && !string.IsNullOrEmpty(firstTwo[1])
-                    && !string.IsNullOrWhiteSpace(firstTwo[1]))
+                if (words.Length > 1
+                    && !string.IsNullOrEmpty(words[1])
+                    && !string.IsNullOrWhiteSpace(words[1]))
                 {
-                    res += firstTwo[1].Trim(delimiterChars).ToUpper()[0].ToString();
+                    initials += words[1].Trim(delimiterChars).ToUpper()[0].ToString();
                 }
-                return res;
+                return initials;
             }
             return null;
         }
