@@ -1,4 +1,4 @@
-// Part of the app's own photo cropper (Ascetic.Plugins.Cropper), written from its callers: shows a photo with a crop mask and crops it.
+// Part of the app's own photo cropper (Ascetic.Plugins.Cropper): shows a photo with a crop mask and crops it.
 using System;
 using System.ComponentModel;
 using System.IO;

@@ -1,4 +1,4 @@
-// Part of the app's own photo cropper (Ascetic.Plugins.Cropper), written from its callers: the base of the crop masks.
+// Part of the app's own photo cropper (Ascetic.Plugins.Cropper): the base of the crop masks.
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;

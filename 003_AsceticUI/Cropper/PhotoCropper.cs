@@ -1,4 +1,4 @@
-// Part of the app's own photo cropper (Ascetic.Plugins.Cropper), written from its callers: the SkiaSharp work behind ImageCropperView.
+// Part of the app's own photo cropper (Ascetic.Plugins.Cropper): the SkiaSharp work behind ImageCropperView.
 using System;
 using System.IO;
 using SkiaSharp;

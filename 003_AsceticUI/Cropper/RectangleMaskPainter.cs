@@ -1,4 +1,4 @@
-// Part of the app's own photo cropper (Ascetic.Plugins.Cropper), written from its callers: a rectangular crop mask.
+// Part of the app's own photo cropper (Ascetic.Plugins.Cropper): a rectangular crop mask.
 using Xamarin.Forms.Shapes;
 using Rectangle = Xamarin.Forms.Rectangle;
 

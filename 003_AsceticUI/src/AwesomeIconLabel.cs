@@ -23,9 +23,9 @@ namespace Ascetic.UI
                     AwesomeIconLabel label = (AwesomeIconLabel)bindable;
                     // The prefix before the first hyphen picks the font, e.g.
                     // "fas-question-circle" gives "fas". The key itself is still looked up whole.
-                    string type = (newValue as string).Split('-')[0];
+                    string prefix = (newValue as string).Split('-')[0];
                     string family = null;
-                    switch (type)
+                    switch (prefix)
                     {
                         case "icon":
                             family = "Fontello";

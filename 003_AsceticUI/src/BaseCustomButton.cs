@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the base of the app's grid-shaped buttons.
+// Part of the app's own control library (UILibrary): the base of the app's grid-shaped buttons.
 using System.Windows.Input;
 using Xamarin.Forms;
 

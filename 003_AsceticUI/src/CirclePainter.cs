@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: draws a CustomControl as a circle.
+// Part of the app's own control library (UILibrary): draws a CustomControl as a circle.
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the corners a RoundedCornerPainter rounds.
+// Part of the app's own control library (UILibrary): the corners a RoundedCornerPainter rounds.
 using System;
 
 namespace Ascetic.UI

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the base of TextCheckBox.
+// Part of the app's own control library (UILibrary): the base of TextCheckBox.
 using Xamarin.Forms;
 
 namespace Ascetic.UI

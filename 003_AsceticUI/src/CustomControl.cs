@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: a content view drawn as a shape with a fill and a border.
+// Part of the app's own control library (UILibrary): a content view drawn as a shape with a fill and a border.
 using System;
 using System.ComponentModel;
 using Xamarin.Forms;

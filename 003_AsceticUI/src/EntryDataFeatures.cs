@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the input features of an entry.
+// Part of the app's own control library (UILibrary): the input features of an entry.
 using System;
 
 namespace Ascetic.UI

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: runs a command when a view raises an event.
+// Part of the app's own control library (UILibrary): runs a command when a view raises an event.
 using System;
 using System.Reflection;
 using System.Windows.Input;

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the shared resources App.xaml merges as <ui:Resources/>.
+// Part of the app's own control library (UILibrary): the shared resources App.xaml merges as <ui:Resources/>.
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 

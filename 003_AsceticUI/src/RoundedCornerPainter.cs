@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: draws a CustomControl as a rectangle with some corners rounded.
+// Part of the app's own control library (UILibrary): draws a CustomControl as a rectangle with some corners rounded.
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the base of the shapes a CustomControl is drawn as.
+// Part of the app's own control library (UILibrary): the base of the shapes a CustomControl is drawn as.
 using Xamarin.Forms;
 using Xamarin.Forms.Shapes;
 using Rectangle = Xamarin.Forms.Rectangle;

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the "FirstLetterTwoWords" converter of Ascetic.UI.Resources.
+// Part of the app's own control library (UILibrary): the "FirstLetterTwoWords" converter of Ascetic.UI.Resources.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

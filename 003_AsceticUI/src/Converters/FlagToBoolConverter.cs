@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the "FlagToBool" converter of Ascetic.UI.Resources.
+// Part of the app's own control library (UILibrary): the "FlagToBool" converter of Ascetic.UI.Resources.
 using System;
 using System.Globalization;
 using Xamarin.Forms;
@@ -24,7 +24,7 @@ namespace Ascetic.UI
             {
                 parameter = value is Enum
                     ? Enum.Parse(value.GetType(), name, true)
-                    : (object)long.Parse(name, CultureInfo.InvariantCulture);
+                    : long.Parse(name, CultureInfo.InvariantCulture);
             }
 
             var flags = System.Convert.ToInt64(value, CultureInfo.InvariantCulture);

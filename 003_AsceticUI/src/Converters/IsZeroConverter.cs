@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the "IsZero" and "IsNotZero" converters of Ascetic.UI.Resources.
+// Part of the app's own control library (UILibrary): the "IsZero" and "IsNotZero" converters of Ascetic.UI.Resources.
 using System;
 using System.Globalization;
 using Xamarin.Forms;

@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: one check that a ValidatableObject runs.
+// Part of the app's own control library (UILibrary): one check that a ValidatableObject runs.
 namespace Ascetic.Validations
 {
     /// <summary>

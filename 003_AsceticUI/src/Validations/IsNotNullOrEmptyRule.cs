@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: a required value.
+// Part of the app's own control library (UILibrary): a required value.
 namespace Ascetic.Validations
 {
     /// <summary>

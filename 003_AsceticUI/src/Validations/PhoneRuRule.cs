@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: the Russian phone number rule and pattern.
+// Part of the app's own control library (UILibrary): the Russian phone number rule and pattern.
 using System.Text.RegularExpressions;
 
 namespace Ascetic.Validations

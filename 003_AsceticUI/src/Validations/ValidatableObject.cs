@@ -1,4 +1,4 @@
-// Part of the app's own control library (UILibrary), written from its callers: a value with a validation state for entries.
+// Part of the app's own control library (UILibrary): a value with a validation state for entries.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
