@@ -131,15 +131,15 @@ namespace bravirix.Views
         public static ReactiveCommand<ValidatableObject<string>, Unit> CapitalizeCommand { get; } =
             ReactiveCommand.Create<ValidatableObject<string>>(Capitalize);
 
-        private static void Capitalize(ValidatableObject<string> validateble)
+        private static void Capitalize(ValidatableObject<string> validatable)
         {
             // Null, empty and all-whitespace values are skipped; a leading space is kept, since
             // ToUpper leaves it as it is.
-            if(!string.IsNullOrWhiteSpace(validateble.Value))
+            if(!string.IsNullOrWhiteSpace(validatable.Value))
             {
                 // Culture-sensitive upper-casing of the first character only, e.g. "moscow"
                 // becomes "Moscow".
-                validateble.Value = validateble.Value.Substring(0, 1).ToUpper() + validateble.Value.Substring(1);
+                validatable.Value = validatable.Value.Substring(0, 1).ToUpper() + validatable.Value.Substring(1);
             }
         }
 
@@ -152,16 +152,16 @@ namespace bravirix.Views
         public static ReactiveCommand<ValidatableObject<string>, Unit> PatternizePhoneCommand { get; } =
             ReactiveCommand.Create<ValidatableObject<string>>(PatternizePhone);
 
-        private static void PatternizePhone(ValidatableObject<string> validateble)
+        private static void PatternizePhone(ValidatableObject<string> validatable)
         {
             // IsValid is null until validation runs, and null counts as invalid, so only a value
             // that has passed validation is reformatted.
-            if( (validateble.IsValid ?? false) && validateble.Value != null)
+            if( (validatable.IsValid ?? false) && validatable.Value != null)
             {
                 // Anchored to the whole value, so a value that does not fully match the pattern is
                 // left unchanged; groups 2 to 11 fill the "+7(...)...-..-.." layout.
-                validateble.Value = Regex.Replace(
-                    validateble.Value, 
+                validatable.Value = Regex.Replace(
+                    validatable.Value, 
                     $"^{PhoneRuRule<string>.PhonePattern}$", @"+7($2$3$4)$5$6$7-$8$9-$10$11");
             }
         }

@@ -66,16 +66,16 @@ namespace bravirix.Views
 		/// </summary>
 		private static void IsCheckedPropertyChanged(BindableObject bindable, object oldValue, object newValue)
 		{
-			var checkBoxButton = bindable as BorderedRadioBoxButton;
-			if (checkBoxButton is not null)
+			var radioBoxButton = bindable as BorderedRadioBoxButton;
+			if (radioBoxButton is not null)
 			{
 				if ((bool)newValue)
 				{
-					checkBoxButton.CheckBoxButton.BackgroundColor = checkBoxButton.CheckedBackgroundColor;
+					radioBoxButton.CheckBoxButton.BackgroundColor = radioBoxButton.CheckedBackgroundColor;
 				}
 				else
 				{
-					checkBoxButton.CheckBoxButton.BackgroundColor = checkBoxButton.UnCheckedBackgroundColor;
+					radioBoxButton.CheckBoxButton.BackgroundColor = radioBoxButton.UnCheckedBackgroundColor;
 				}
 			}
 		}

@@ -26,11 +26,11 @@ namespace bravirix.Views
 
         protected override DataTemplate OnSelectTemplate(object item, BindableObject container)
         {
-            var gitem = item as CoursesGroup;
-            if (gitem != null)
+            var group = item as CoursesGroup;
+            if (group != null)
             {
                 // Visible is compared with false, so any other value gets the normal header.
-                return gitem.Visible == false ? GroupeHeaderEmptyType : GroupeHeaderType;
+                return group.Visible == false ? GroupeHeaderEmptyType : GroupeHeaderType;
             }
             // Items that are not a CoursesGroup get null here, and CourseCellType is never
             // returned.

@@ -20,18 +20,18 @@ namespace bravirix.Views
 
             // The drop recognizer sits on the outer StackLayout, not the inner grid, so the row
             // and both spacers all accept the drop. A shown spacer stays a drop target.
-            var ItemDropped = new DropGestureRecognizer { AllowDrop = true };
+            var dropGesture = new DropGestureRecognizer { AllowDrop = true };
             // The commands live on the popup's view model, but each row's BindingContext is its
             // answer item. So the source is the page and the path goes through BindingContext. The
             // parameter "." passes the row's own item.
-            ItemDropped.SetBinding(DropGestureRecognizer.DragOverCommandProperty,
+            dropGesture.SetBinding(DropGestureRecognizer.DragOverCommandProperty,
                                        new Binding { Source = this, Path = "BindingContext.ItemDraggedOverCommand" });
-            ItemDropped.SetBinding(DropGestureRecognizer.DragOverCommandParameterProperty,
+            dropGesture.SetBinding(DropGestureRecognizer.DragOverCommandParameterProperty,
                                        new Binding("."));
 
-            ItemDropped.SetBinding(DropGestureRecognizer.DropCommandProperty,
+            dropGesture.SetBinding(DropGestureRecognizer.DropCommandProperty,
                                    new Binding { Source = this, Path = "BindingContext.ItemDroppedCommand" });
-            ItemDropped.SetBinding(DropGestureRecognizer.DropCommandParameterProperty,
+            dropGesture.SetBinding(DropGestureRecognizer.DropCommandParameterProperty,
                                                new Binding("."));
 
             // The spacer is 47 high, which is the 46 row plus the 1 separator, so it opens a gap
@@ -45,10 +45,10 @@ namespace bravirix.Views
 
             // Dragging starts from the inner row grid. The move icon is input-transparent, so a
             // press on it reaches this recognizer.
-            var ItemDragged = new DragGestureRecognizer { CanDrag = true };
-            ItemDragged.SetBinding(DragGestureRecognizer.DragStartingCommandProperty,
+            var dragGesture = new DragGestureRecognizer { CanDrag = true };
+            dragGesture.SetBinding(DragGestureRecognizer.DragStartingCommandProperty,
                                    new Binding { Source = this, Path = "BindingContext.ItemDraggedCommand" });
-            ItemDragged.SetBinding(DragGestureRecognizer.DragStartingCommandParameterProperty,
+            dragGesture.SetBinding(DragGestureRecognizer.DragStartingCommandParameterProperty,
                                    new Binding("."));
 
             // The tap is handled by the 20x46 grid wrapping the radio box, not by the box itself.
@@ -149,11 +149,11 @@ namespace bravirix.Views
             };
             draggedDownSpacer.SetBinding(VisualElement.IsVisibleProperty, new Binding("IsBeingDraggedDown"));
 
-            var controlTemplate = new StackLayout
+            var layout = new StackLayout
             {
                 GestureRecognizers =
                 {
-                    ItemDropped
+                    dropGesture
                 },
                 Children =
                     {
@@ -175,7 +175,7 @@ namespace bravirix.Views
                             ColumnSpacing = 11,
                             GestureRecognizers =
                             {
-                                ItemDragged
+                                dragGesture
                             },
                             Children =
                             {
@@ -210,7 +210,7 @@ namespace bravirix.Views
             ((Grid)radioBox.Parent).SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "right_{0}"));
 
             // Each call builds fresh views and recognizers, so no two rows share one instance.
-            return controlTemplate;
+            return layout;
         }
     }
 }

@@ -45,7 +45,7 @@ namespace bravirix.Views
 
             public object LoadDataTemplate()
             {
-                return root.LoadDataTemplate().CreateContent();
+                return root.CreateSwipeNotificationItemTemplate().CreateContent();
             }
         }
 

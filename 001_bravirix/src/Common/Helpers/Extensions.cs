@@ -79,7 +79,7 @@ namespace bravirix.Common.Helpers
                 // stream must stay open until the JPEG encode finishes; that is why the encode
                 // sits inside this using block. DownSample(1500) sets the target width and the
                 // height follows the aspect ratio.
-                var aspectRatio = ImageService.Instance
+                var imageTask = ImageService.Instance
                         .LoadStream((c) =>
                         {
                             return Task.FromResult(srcStream);
@@ -96,13 +96,13 @@ namespace bravirix.Common.Helpers
                         case Plugin.DeviceOrientation.Abstractions.DeviceOrientations.Unknown:
                             break;
                         case Plugin.DeviceOrientation.Abstractions.DeviceOrientations.Portrait:
-                            aspectRatio.Transform(new RotateTransformation(180, false, true));
+                            imageTask.Transform(new RotateTransformation(180, false, true));
                             break;
                         case Plugin.DeviceOrientation.Abstractions.DeviceOrientations.Landscape:
-                            aspectRatio.Transform(new RotateTransformation(90, false, true));
+                            imageTask.Transform(new RotateTransformation(90, false, true));
                             break;
                         case Plugin.DeviceOrientation.Abstractions.DeviceOrientations.LandscapeRight:
-                            aspectRatio.Transform(new RotateTransformation(90, false, true));
+                            imageTask.Transform(new RotateTransformation(90, false, true));
                             break;
                         case Plugin.DeviceOrientation.Abstractions.DeviceOrientations.PortraitUpsideDown:
                             break;
@@ -111,7 +111,7 @@ namespace bravirix.Common.Helpers
                     }
                 };
 
-                using (var jpgStream = await aspectRatio.AsJPGStreamAsync(60))
+                using (var jpgStream = await imageTask.AsJPGStreamAsync(60))
                 {
                     // The file name is built from the local clock, to the millisecond.
                     imageFullPath = System.IO.Path.Combine(FileSystem.CacheDirectory, "bravirix_" + DateTime.Now.ToString("yyyyMMddHHmmssfff") + ".jpg");
@@ -235,18 +235,18 @@ namespace bravirix.Common.Helpers
         {
             var epochStart = new System.DateTime(1970, 1, 1, 0, 0, 0, 0, System.DateTimeKind.Utc);
             // Seconds to ticks at 10,000,000 ticks per second; 86400 gives 1970-01-02 00:00 UTC.
-            Int64 begin = unixTime * 10000000;
-            return new DateTime(epochStart.Ticks + begin, System.DateTimeKind.Utc);
+            Int64 ticks = unixTime * TimeSpan.TicksPerSecond;
+            return new DateTime(epochStart.Ticks + ticks, System.DateTimeKind.Utc);
         }
 
         public static Color RemoveAlphaChannel(this Color color)
         {
-            double Alpha = 1 - color.A;
+            double inverseAlpha = 1 - color.A;
             // Composites the colour over white: each channel becomes c·A + (1 − A). With A = 0.3,
             // black becomes 0.7 per channel, a light grey.
-            var newR = color.R * color.A + Alpha;
-            var newG = color.G * color.A + Alpha;
-            var newB = color.B * color.A + Alpha;
+            var newR = color.R * color.A + inverseAlpha;
+            var newG = color.G * color.A + inverseAlpha;
+            var newB = color.B * color.A + inverseAlpha;
 
             return Color.FromRgb(newR, newG, newB);
         }
@@ -269,14 +269,14 @@ namespace bravirix.Common.Helpers
 
         public static string ToRGBHex(this Color color)
         {
-            var color_with_a = color.ToHex();
-            if (color_with_a.Length == 9)
+            var hexWithAlpha = color.ToHex();
+            if (hexWithAlpha.Length == 9)
             {
                 // Color.ToHex gives "#AARRGGBB"; removing the two alpha digits yields "#RRGGBB",
                 // so "#FF336699" becomes "#336699".
-                return color_with_a.Remove(1, 2);
+                return hexWithAlpha.Remove(1, 2);
             }
-            else return color_with_a;
+            else return hexWithAlpha;
         }
 
         /// <summary>
@@ -313,11 +313,11 @@ namespace bravirix.Common.Helpers
         {
             // The explicit "." separator keeps the Contains check below independent of the current
             // culture.
-            var chislo = number.ToString(new NumberFormatInfo() { NumberDecimalSeparator = "." });
+            var numberText = number.ToString(new NumberFormatInfo() { NumberDecimalSeparator = "." });
             // Counts fractional digits in the decimal's own text, so trailing zeros count. For
             // 12.345m the text is "12.345"; removing "12" and the dot leaves "345", which is 3
             // digits, so it returns true. 1.50m leaves "50" (false), while 1.500m returns true.
-            var length = chislo.Contains(".") ? chislo.Remove(0, Math.Truncate(number).ToString().Length + 1).Length : 0;
+            var length = numberText.Contains(".") ? numberText.Remove(0, Math.Truncate(number).ToString().Length + 1).Length : 0;
             if (length > 2)
                 return true;
             else

@@ -167,18 +167,18 @@ namespace bravirix.Views.Cells
 
             // The -1 top margin lines the first text line up with the 18-high status row it
             // shares. The 25 right margin keeps wrapped text off the cell edge.
-            var lessonTitleLayout = new Label
+            var lessonTitleLabel = new Label
             {
                 FontSize = 16,
                 LineBreakMode = LineBreakMode.WordWrap,
                 Margin = new Thickness(0, -1, 25, 0)
             };
-            Grid.SetRow(lessonTitleLayout, 1);
+            Grid.SetRow(lessonTitleLabel, 1);
             // The title spans rows 1 and 2, so a long wrapped title grows Auto row 2, and the
             // connector's height follows it.
-            Grid.SetRowSpan(lessonTitleLayout, 2);
-            Grid.SetColumn(lessonTitleLayout, 1);
-            lessonTitleLayout.SetBinding(Label.TextProperty, new Binding("Title"));
+            Grid.SetRowSpan(lessonTitleLabel, 2);
+            Grid.SetColumn(lessonTitleLabel, 1);
+            lessonTitleLabel.SetBinding(Label.TextProperty, new Binding("Title"));
             // Only the not-completed case sets a color; a completed lesson keeps the label's
             // default text color.
             var notCompletedTrigger = new DataTrigger(typeof(Label))
@@ -191,8 +191,8 @@ namespace bravirix.Views.Cells
                 Property = Label.TextColorProperty,
                 Value = new Xamarin.Forms.Internals.DynamicResource("FifthColor")
             });
-            lessonTitleLayout.Triggers.Add(notCompletedTrigger);
-            root.Children.Add(lessonTitleLayout);
+            lessonTitleLabel.Triggers.Add(notCompletedTrigger);
+            root.Children.Add(lessonTitleLabel);
 
             // X 28 is the center of the 56-wide column, so the line runs straight down from under
             // the status marks.
@@ -212,7 +212,7 @@ namespace bravirix.Views.Cells
             connectorLine.SetBinding(Xamarin.Forms.Shapes.Line.Y2Property,
                 new Binding("Height",
                     converter: (IValueConverter)GetStaticResource("MainNavigationLessonLineLength"),
-                    source: lessonTitleLayout));
+                    source: lessonTitleLabel));
             connectorLine.SetDynamicResource(Xamarin.Forms.Shapes.Shape.StrokeProperty, "SecondColorBrush");
 
             // The line is hidden by default and shown only when both conditions hold: the lesson

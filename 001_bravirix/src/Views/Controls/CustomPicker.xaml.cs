@@ -150,24 +150,24 @@ namespace bravirix.Views.Controls
 
         private static void TitleTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var obj = (CustomPicker)bindable;
-            obj.Title.Text = (string)newValue;
+            var picker = (CustomPicker)bindable;
+            picker.Title.Text = (string)newValue;
         }
 
         private static void SelectionOptionTextChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var obj = (CustomPicker)bindable;
+            var picker = (CustomPicker)bindable;
             // This sets only the label and does not change SelectionOption.
-            obj.SelectionOptionLabel.Text = (string)newValue;
+            picker.SelectionOptionLabel.Text = (string)newValue;
         }
 
         private static void DropdownMenuColorChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var obj = bindable as CustomPicker;
+            var picker = bindable as CustomPicker;
 
-            if (obj != null)
+            if (picker != null)
             {
-                obj.PickerList.BackgroundColor = (Color)newValue;
+                picker.PickerList.BackgroundColor = (Color)newValue;
             }
         }
 
@@ -177,9 +177,9 @@ namespace bravirix.Views.Controls
         /// </summary>
         private static void OptionsCollectionChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var obj = (CustomPicker)bindable;
-            var colleciton = (ObservableCollection<Option>)newValue;
-            BindableLayout.SetItemsSource(obj.List, colleciton);
+            var picker = (CustomPicker)bindable;
+            var collection = (ObservableCollection<Option>)newValue;
+            BindableLayout.SetItemsSource(picker.List, collection);
         }
     }
 }

@@ -18,7 +18,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
 {
     public class WidgetItemViewModel: ReactiveObject
     {
-        public WidgetItemViewModel(Widget model, bool iseditpage)
+        public WidgetItemViewModel(Widget model, bool isEditPage)
         {
             // This default stays only when model is null. Otherwise it is overwritten with the
             // widget's points.
@@ -40,24 +40,24 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                     try
                     {
 
-                        var dd = JsonSerializer.Deserialize<string[][]>(_model.WidgetContent.ToString());
+                        var rows = JsonSerializer.Deserialize<string[][]>(_model.WidgetContent.ToString());
                         // The table keeps the jagged shape of the JSON, so rows may differ in
                         // length.
-                        TableArray = new TableItem[dd.Length][];
-                        for (int i = 0; i < dd.Length; i++)
+                        TableArray = new TableItem[rows.Length][];
+                        for (int i = 0; i < rows.Length; i++)
                         {
-                            TableArray[i] = new TableItem[dd[i].Length];
-                            for (int k = 0; k < dd[i].Length; k++)
+                            TableArray[i] = new TableItem[rows[i].Length];
+                            for (int k = 0; k < rows[i].Length; k++)
                             {
                                 TableArray[i][k] = new TableItem()
                                 {
-                                    Cell = dd[i][k]
+                                    Cell = rows[i][k]
                                 };
                             }
                         }
 
                     }
-                    catch(Exception exs)
+                    catch(Exception ex)
                     {
 
                     }
@@ -69,25 +69,25 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                 }
                 else if (_model.WidgetType == "test")
                 {
-                    var typetest = JsonSerializer.Deserialize<TypeTest>(_model.WidgetContent.ToString());
-                    if (typetest.Type == "open")
+                    var testType = JsonSerializer.Deserialize<TypeTest>(_model.WidgetContent.ToString());
+                    if (testType.Type == "open")
                     {
                         WidgetType = TypeOfWidget.WidgetOpen;
-                        var openwidget = JsonSerializer.Deserialize<OpenTestWidget>(_model.WidgetContent.ToString());
-                        Question = openwidget.Question;
-                        OpenTestAnswer = openwidget.Answers;
-                        UserOpenTestAnswer = openwidget.UserAnswer;
+                        var openTest = JsonSerializer.Deserialize<OpenTestWidget>(_model.WidgetContent.ToString());
+                        Question = openTest.Question;
+                        OpenTestAnswer = openTest.Answers;
+                        UserOpenTestAnswer = openTest.UserAnswer;
                         UserPoints = _model.WidgetPoints;
                         // The open answer is matched without regard to case. UserAnswer must not
                         // be null, or ToLower throws. An empty string counts as no answer only
                         // when it does not match the expected answer.
-                        if (openwidget.Answers?.ToLower() == openwidget.UserAnswer.ToLower())
+                        if (openTest.Answers?.ToLower() == openTest.UserAnswer.ToLower())
                         {
                             CorrectAnswer = true;
                         }
                         else
                         {
-                            if (openwidget.UserAnswer == string.Empty)
+                            if (openTest.UserAnswer == string.Empty)
                             {
                                 NoAnswer = true;
                             }
@@ -99,7 +99,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                     }
                     else
                     {
-                        if (typetest.Type == "checkbox")
+                        if (testType.Type == "checkbox")
                         {
                             WidgetType = TypeOfWidget.WidgetCheckbox;
                         }
@@ -108,31 +108,31 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                             WidgetType = TypeOfWidget.WidgetRadiobox;
                         }
 
-                        var anotherwidget = JsonSerializer.Deserialize<OtherTestWidget>(_model.WidgetContent.ToString());
+                        var choiceTest = JsonSerializer.Deserialize<OtherTestWidget>(_model.WidgetContent.ToString());
                         // The user's selected ids and the right ids are compared as whole ids,
                         // so with ten or more answers a selected "10" does not mark "1".
-                        var checkusransw = anotherwidget.UserAnswer ?? new string[0];
-                        var rightansw = (anotherwidget.RightAnswers ?? string.Empty).Split(',').Select(x => x.Trim()).ToArray();
-                        string truere = string.Empty;
+                        var userAnswers = choiceTest.UserAnswer ?? new string[0];
+                        var rightAnswers = (choiceTest.RightAnswers ?? string.Empty).Split(',').Select(x => x.Trim()).ToArray();
+                        string checkedIds = string.Empty;
 
                         // Answers are looked up by the keys "1".."n" in order. A gap in the keys
                         // makes the indexer throw.
-                        for (int i = 0; i < anotherwidget.Answers.Count; i++)
+                        for (int i = 0; i < choiceTest.Answers.Count; i++)
                         {
                             // On the edit page, IsChecked shows the right answers. Otherwise it
                             // shows the user's own picks, and IsRightAnswer carries the key.
-                            if (iseditpage)
+                            if (isEditPage)
                             {
                                 OtherTestAnswer.Add(new AnswerItem() {
                                     Id = $"{i + 1}",
-                                    Answer = anotherwidget.Answers?[$"{i + 1}"],
-                                    IsChecked = rightansw.Contains($"{i + 1}"),
+                                    Answer = choiceTest.Answers?[$"{i + 1}"],
+                                    IsChecked = rightAnswers.Contains($"{i + 1}"),
                                     Sort = i
                                 });
 
                                 if(OtherTestAnswer[i].IsChecked)
                                 {
-                                    truere += (truere == string.Empty ? string.Empty : ",") + OtherTestAnswer[i].Id;
+                                    checkedIds += (checkedIds == string.Empty ? string.Empty : ",") + OtherTestAnswer[i].Id;
                                 }
                             }
                             else
@@ -140,26 +140,26 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                                 OtherTestAnswer.Add(new AnswerItem()
                                 {
                                     Id = $"{i + 1}",
-                                    Answer = anotherwidget.Answers?[$"{i + 1}"],
-                                    IsRightAnswer = rightansw.Contains($"{i + 1}"),
-                                    IsChecked = checkusransw.Contains($"{i + 1}"),
+                                    Answer = choiceTest.Answers?[$"{i + 1}"],
+                                    IsRightAnswer = rightAnswers.Contains($"{i + 1}"),
+                                    IsChecked = userAnswers.Contains($"{i + 1}"),
                                     Sort = i
                                 });
 
                                 if (OtherTestAnswer[i].IsChecked)
                                 {
-                                    truere += (truere == string.Empty ? string.Empty : ",") + OtherTestAnswer[i].Id;
+                                    checkedIds += (checkedIds == string.Empty ? string.Empty : ",") + OtherTestAnswer[i].Id;
                                 }
                             }
                         }
 
                         // No boxes are checked, so the block reports no answer whatever the key
                         // is.
-                        if(truere == string.Empty)
+                        if(checkedIds == string.Empty)
                         {
                             NoAnswer = true;                            
                         }
-                        else if(string.Join(",", rightansw) == truere)
+                        else if(string.Join(",", rightAnswers) == checkedIds)
                         {
                             CorrectAnswer = true;
                         }
@@ -170,7 +170,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
 
                        
 
-                        Question = anotherwidget.Question;
+                        Question = choiceTest.Question;
                         UserPoints = _model.WidgetPoints;
                        
                     }
@@ -181,18 +181,18 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                 // Text, image, video and audio blocks share one parse. A "file" block is parsed a
                 // second time as FileWidget. The table and test blocks have already returned
                 // before this point.
-                var textwidget = JsonSerializer.Deserialize<WidgetParse>(_model.WidgetContent.ToString());
+                var content = JsonSerializer.Deserialize<WidgetParse>(_model.WidgetContent.ToString());
                 if (_model.WidgetType == "text")
                 {
-                    if (textwidget.Align == "left")
+                    if (content.Align == "left")
                     {
                         Align = TextAlignment.Start;
                     }
-                    else if (textwidget.Align == "center")
+                    else if (content.Align == "center")
                     {
                         Align = TextAlignment.Center;
                     }
-                    else if (textwidget.Align == "right")
+                    else if (content.Align == "right")
                     {
                         Align = TextAlignment.End;
                     }
@@ -204,11 +204,11 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         IsJustify = true;
                     }
 
-                    if (textwidget.Style == "header")
+                    if (content.Style == "header")
                     {
                         WidgetType = TypeOfWidget.WidgetHeader;
                     }
-                    else if (textwidget.Style == "text")
+                    else if (content.Style == "text")
                     {
                         WidgetType = TypeOfWidget.WidgetText;
                     }
@@ -218,39 +218,39 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         WidgetType = TypeOfWidget.WidgetQoute;
                     }
 
-                    Text = textwidget.Text;
+                    Text = content.Text;
                 }
                 else if (_model.WidgetType == "image")
                 {
-                    SetHeightImage(textwidget.Link);
-                    Image = textwidget.Link;
+                    SetHeightImage(content.Link);
+                    Image = content.Link;
                     WidgetType = TypeOfWidget.WidgetImage;
                 }
                 else if (_model.WidgetType == "onlinevideo")
                 {
                     try
                     {
-                        var uri = new Uri(textwidget.Link ?? "");
+                        var uri = new Uri(content.Link ?? "");
                         var query = HttpUtility.ParseQueryString(uri.Query);
 
-                        var video_id = string.Empty;
+                        var videoId = string.Empty;
                         // A link with a "v" query key takes its id from that key. Otherwise the
                         // last path segment is used, as in a short link whose path is only the id.
                         if (query.AllKeys.Contains("v"))
                         {
-                            video_id = query["v"];
+                            videoId = query["v"];
                         }
                         else
                         {
-                            video_id = uri.Segments.Last();
+                            videoId = uri.Segments.Last();
                         }
                         YoutubeLink = new HtmlWebViewSource();
-                        YoutubeLink.BaseUrl = textwidget.Link;
+                        YoutubeLink.BaseUrl = content.Link;
                         YoutubeLink.Html = @"<html><body>  " +
-                $"<iframe style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;'  src='{string.Format("https://www.youtube.com/embed/{0}", Uri.EscapeDataString(video_id ?? string.Empty))}?autoplay=0&mute=0&controls=1&playsinline=1&showinfo=0&rel=0&iv_load_policy=3&modestbranding=1' frameborder='0' allow='accelerometer; autoplay; clipboard - write; encrypted - media; gyroscope; picture -in-picture' allowfullscreen='0'></iframe></div> " +
+                $"<iframe style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;'  src='{string.Format("https://www.youtube.com/embed/{0}", Uri.EscapeDataString(videoId ?? string.Empty))}?autoplay=0&mute=0&controls=1&playsinline=1&showinfo=0&rel=0&iv_load_policy=3&modestbranding=1' frameborder='0' allow='accelerometer; autoplay; clipboard - write; encrypted - media; gyroscope; picture -in-picture' allowfullscreen='0'></iframe></div> " +
                         @"</body></html>";
                     }
-                    catch (Exception examp)
+                    catch (Exception ex)
                     {
 
                     }
@@ -268,17 +268,17 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         // This is a blocking network call made on the constructor's thread. A
                         // failure leaves SoundCloudLink null, but the widget is still typed as
                         // audio.
-                        string str = SC(textwidget.Link);
+                        string embedHtml = GetSoundCloudEmbedHtml(content.Link);
                         // This assumes the oEmbed snippet starts with "<iframe " (8 characters),
                         // so the style attribute lands right after the tag name. Every "400" in
                         // the snippet becomes "100%", not only the size attribute.
-                        var str2 = str.Replace("400", "100%").Insert(8, "style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;' ");
+                        var html = embedHtml.Replace("400", "100%").Insert(8, "style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;' ");
                         SoundCloudLink = new HtmlWebViewSource();
-                        SoundCloudLink.BaseUrl = textwidget.Link;
-                        SoundCloudLink.Html = @"<html><body> " + $"{str2}" + @"</div></body></html>";
+                        SoundCloudLink.BaseUrl = content.Link;
+                        SoundCloudLink.Html = @"<html><body> " + $"{html}" + @"</div></body></html>";
 
                     }
-                    catch (Exception examp)
+                    catch (Exception ex)
                     {
 
                     }
@@ -386,11 +386,11 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
 
         public ReactiveCommand<AnswerItem, Unit> PressRadioBoxCommand { get; }
 
-        private void PressRadioBox(AnswerItem model)
+        private void PressRadioBox(AnswerItem answer)
         {
             // Tapping the option that is already selected changes nothing, so a radio group cannot
             // be emptied by tapping.
-            if (model.IsChecked)
+            if (answer.IsChecked)
             {
                 return;
             }
@@ -398,7 +398,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
             
             // Clearing all the options before setting this one keeps exactly one option selected.
             OtherTestAnswer.Select(x => x).ForEach(x => x.IsChecked = false);
-            model.IsChecked = true;
+            answer.IsChecked = true;
 
             // This cannot hold once an option has been set, so these resets only matter for the
             // checkbox path.
@@ -412,11 +412,11 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
 
 
         }
-        private void PressCheckBox(AnswerItem model)
+        private void PressCheckBox(AnswerItem answer)
         {
             // Unchecking the last box resets the result flags and zeroes UserPoints. Checking
             // boxes never recomputes correctness.
-            model.IsChecked = !model.IsChecked;
+            answer.IsChecked = !answer.IsChecked;
 
             if (OtherTestAnswer.Where(x => !x.IsChecked).Count() == OtherTestAnswer.Count)
             {
@@ -428,7 +428,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
         }
 
 
-        private string SC(string url)
+        private string GetSoundCloudEmbedHtml(string url)
         {
 
             // The oEmbed endpoint returns JSON whose HTML field holds the embed iframe. The URL is
@@ -438,9 +438,9 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                 var json = 
                     client.DownloadString($"{bravirix.Common.Helpers.Settings.OEmbedBaseAddress}/oembed?format=json&url={Uri.EscapeDataString(url ?? string.Empty)}");
 
-                var str = JsonSerializer.Deserialize<SoundCloudJson>(json);
+                var soundCloud = JsonSerializer.Deserialize<SoundCloudJson>(json);
 
-                return str.HtmlCode;
+                return soundCloud.HtmlCode;
             }
 
         }

@@ -77,12 +77,12 @@ namespace bravirix.ViewModels.ItemsViewModels.Messenger
         /// Header row carrying only a label and date. No record is assigned, so MessageId must only
         /// be read on message items.
         /// </summary>
-        public MessageItemViewModel(string model, DateTime date)
+        public MessageItemViewModel(string label, DateTime date)
         {
             userManager = Locator.Current.GetService<UserManager>();
             Attachments = new List<Attach>();
             DateMessage = date;
-            Message = model;
+            Message = label;
             MessagesItemType = MessageItemType.Header;
         }
         

@@ -23,7 +23,7 @@ namespace bravirix.Views.Cells.LessonWidget
         /// </summary>
         static void TableSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var array = (TableItem[][])newValue;
+            var items = (TableItem[][])newValue;
             if (bindable is TableWidgetAdmin tableWidget)
             {
                 // The cells of a previous source are dropped before the new ones are added.
@@ -32,9 +32,9 @@ namespace bravirix.Views.Cells.LessonWidget
                 var columns = new ColumnDefinitionCollection();
 
                 // A null source leaves the grid's existing rows and columns as they are.
-                if (array != null)
+                if (items != null)
                 {
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < items.Length; i++)
                     {
                         // Auto rows grow with wrapped text (up to 8 lines); star columns share the
                         // width equally.
@@ -42,15 +42,15 @@ namespace bravirix.Views.Cells.LessonWidget
                     }
                     // Column count comes from the first row only, so the array needs at least one
                     // row and rows are expected to share its length.
-                    for (int y = 0; y < array[0].Length; y++)
+                    for (int j = 0; j < items[0].Length; j++)
                     {
                         columns.Add(new ColumnDefinition { Width = GridLength.Star });
                     }
                     tableWidget.tableGrid.RowDefinitions = rows;
                     tableWidget.tableGrid.ColumnDefinitions = columns;
-                    for (int i = 0; i < array.Length; i++)
+                    for (int i = 0; i < items.Length; i++)
                     {
-                        for (int y = 0; y < array[i].Length; y++)
+                        for (int j = 0; j < items[i].Length; j++)
                         {
                             var cellGrid = new Grid
                             {
@@ -70,7 +70,7 @@ namespace bravirix.Views.Cells.LessonWidget
                             }
                             // The last column gets no right-hand divider; every other cell draws a
                             // 1-unit vertical line at its right edge.
-                            if (y == array[i].Length - 1)
+                            if (j == items[i].Length - 1)
                             {
                                 cellGrid.Children.Add(new DashedLineView()
                                 {
@@ -103,11 +103,11 @@ namespace bravirix.Views.Cells.LessonWidget
                                 HorizontalTextAlignment = TextAlignment.Center,
                                 LineBreakMode = LineBreakMode.WordWrap,
                                 MaxLines = 8,
-                                Text = array[i][y].Cell
+                                Text = items[i][j].Cell
                             });
-                            // Grid.Children.Add takes the column before the row: y is the column
+                            // Grid.Children.Add takes the column before the row: j is the column
                             // index, i is the row index.
-                            tableWidget.tableGrid.Children.Add(cellGrid, y, i);
+                            tableWidget.tableGrid.Children.Add(cellGrid, j, i);
                         }
                     }
                 }

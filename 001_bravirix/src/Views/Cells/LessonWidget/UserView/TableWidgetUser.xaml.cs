@@ -8,7 +8,7 @@ namespace bravirix.Views.Cells.LessonWidget.UserView
     public partial class TableWidgetUser : ContentView
     {
         public static readonly BindableProperty TableSourceProperty =
-            BindableProperty.Create(nameof(TableSource), typeof(TableItem[][]), typeof(TableWidgetUser), null, BindingMode.TwoWay, propertyChanging: TableSourcePropertyChanged);
+            BindableProperty.Create(nameof(TableSource), typeof(TableItem[][]), typeof(TableWidgetUser), null, BindingMode.TwoWay, propertyChanging: TableSourcePropertyChanging);
 
         public TableItem[][] TableSource
         {
@@ -20,7 +20,7 @@ namespace bravirix.Views.Cells.LessonWidget.UserView
         /// This runs as the property is changing, so the grid is built from newValue before
         /// TableSource holds it.
         /// </summary>
-        static void TableSourcePropertyChanged(BindableObject bindable, object oldValue, object newValue)
+        static void TableSourcePropertyChanging(BindableObject bindable, object oldValue, object newValue)
         {
             TableItem[][] items = (TableItem[][])newValue;
 
