@@ -40,9 +40,7 @@ namespace bravirix.Views
             {
                 // Query values arrive URL-escaped, so they are unescaped before reaching the view
                 // model.
-                var result = Uri.UnescapeDataString(value);
-          
-                ViewModel.CurrentCourseId = result;
+                ViewModel.CurrentCourseId = Uri.UnescapeDataString(value);
             }
         }
     }

@@ -102,9 +102,8 @@ namespace bravirix.Views
         {
             set
             {
-                string s = Uri.UnescapeDataString(value);
                 // int.Parse throws if the unescaped value is not a whole number.
-                ViewModel.CourseId = int.Parse(s);
+                ViewModel.CourseId = int.Parse(Uri.UnescapeDataString(value));
             }
         }
 
@@ -112,8 +111,7 @@ namespace bravirix.Views
         {
             set
             {
-                string s = Uri.UnescapeDataString(value);
-                ViewModel.Role = s;
+                ViewModel.Role = Uri.UnescapeDataString(value);
             }
         }
 
@@ -121,9 +119,8 @@ namespace bravirix.Views
         {
             set
             {
-                string s = Uri.UnescapeDataString(value);
                 // Only the exact string "1" means opened from a push; any other value is false.
-                ViewModel.IsPush = s == "1";
+                ViewModel.IsPush = Uri.UnescapeDataString(value) == "1";
             }
         }
 

@@ -7,9 +7,6 @@ namespace bravirix.Views
 {
 	public partial class CoursesStartPage : BaseContentPage<CoursesStartPageViewModel>
 	{
-		#region lyfecircle
-		#endregion lyfecircle
-
 		private DataTemplate CreateRecommendedHeaderTemplate()
 		{
 			// The factory runs once per realized header, so each use gets its own fresh views

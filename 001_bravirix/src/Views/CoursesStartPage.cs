@@ -19,7 +19,7 @@ namespace bravirix.Views
         {
             InitializeComponent ();
             if (DeviceInfo.Idiom == DeviceIdiom.Tablet) {
-                (CoursesCollection as CollectionView).ItemsLayout = new GridItemsLayout (2, ItemsLayoutOrientation.Vertical) {
+                CoursesCollection.ItemsLayout = new GridItemsLayout (2, ItemsLayoutOrientation.Vertical) {
                 HorizontalItemSpacing = 25,
             };
             }
@@ -45,14 +45,14 @@ namespace bravirix.Views
                                 // The group is captured before dispatching, because Throttle
                                 // delivers off the UI thread and ScrollTo must run on the main
                                 // thread.
-                                var res = ViewModel.CoursesCollection [0];
+                                var group = ViewModel.CoursesCollection [0];
                                 Device.BeginInvokeOnMainThread (() => {
-                                    CoursesCollection.ScrollTo (res [0], null, ScrollToPosition.Start, false);
+                                    CoursesCollection.ScrollTo (group [0], null, ScrollToPosition.Start, false);
                                 });
                             } else if (ViewModel.CoursesCollection [1].Count != 0) {
-                                var res = ViewModel.CoursesCollection [1];
+                                var group = ViewModel.CoursesCollection [1];
                                 Device.BeginInvokeOnMainThread (() => {
-                                    CoursesCollection.ScrollTo (res [0], null, ScrollToPosition.Start, false);
+                                    CoursesCollection.ScrollTo (group [0], null, ScrollToPosition.Start, false);
                                 });
                             }
                             ViewModel.ScrollToStart = false;
@@ -82,10 +82,10 @@ namespace bravirix.Views
                 if (DeviceInfo.Idiom == DeviceIdiom.Tablet) {
                     // Each card gets half the width. For example, a width of 1024 gives (512 -
                     // 37.5) / 2.2887 ≈ 207.3.
-                    ViewModel.CourseFrameHeight = ((width / 2) - 37.5) / 2.2887;
+                    ViewModel.CourseFrameHeight = ((width / 2) - 37.5) / CreateCoursePageViewModel.CoverRatio;
                 } else {
                     // For example, a width of 375 gives (375 - 50) / 2.2887 ≈ 142.0.
-                    ViewModel.CourseFrameHeight = ((width) - 50) / 2.2887;
+                    ViewModel.CourseFrameHeight = ((width) - 50) / CreateCoursePageViewModel.CoverRatio;
                 }
             }
         }

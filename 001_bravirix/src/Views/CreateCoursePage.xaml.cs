@@ -38,7 +38,7 @@ namespace bravirix.Views
             CoverFrame.WidthRequest = width - 40;
             // Cover keeps a 2.2887:1 width-to-height ratio across the page width minus the 20-unit
             // margins on each side; e.g. a 400-wide page gives 360 by about 157.
-            CoverFrame.HeightRequest = (width - 40) / 2.2887;
+            CoverFrame.HeightRequest = (width - 40) / CreateCoursePageViewModel.CoverRatio;
 
             Cover.WidthRequest = width - 40;
             Cover.HeightRequest = (width - 40) / 2.2887;

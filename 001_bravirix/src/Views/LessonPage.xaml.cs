@@ -30,7 +30,7 @@ namespace bravirix.Views
             if (width > 0)
             {
                 // The lesson image frame has the course cards' proportions.
-                ViewModel.CourseFrameHeight = (width - 50) / 2.2887;
+                ViewModel.CourseFrameHeight = (width - 50) / CreateCoursePageViewModel.CoverRatio;
             }
         }
     }

@@ -12,7 +12,7 @@ namespace bravirix.Views
         {
             InitializeComponent();
 
-            DataTemplate loadDataTemplate = new DataTemplate(() =>
+            DataTemplate checkBoxAnswerTemplate = new DataTemplate(() =>
             {
                 StackLayout stackLayout = new StackLayout();
 
@@ -39,11 +39,9 @@ namespace bravirix.Views
                     CanDrag = true
                 };
 
-                Binding itemDraggedBinding = new Binding(source: this, path: "BindingContext.ItemDraggedCommand");
-                dragGestureRecognizer.SetBinding(DragGestureRecognizer.DragStartingCommandProperty, itemDraggedBinding);
+                dragGestureRecognizer.SetBinding(DragGestureRecognizer.DragStartingCommandProperty, new Binding(source: this, path: "BindingContext.ItemDraggedCommand"));
 
-                Binding itemDraggedParameterBinding = new Binding(".");
-                dragGestureRecognizer.SetBinding(DragGestureRecognizer.DragStartingCommandParameterProperty, itemDraggedParameterBinding);
+                dragGestureRecognizer.SetBinding(DragGestureRecognizer.DragStartingCommandParameterProperty, new Binding("."));
 
                 // Checkbox
 
@@ -167,38 +165,38 @@ namespace bravirix.Views
 
                 // Top drop placeholder
 
-                Grid topDividerGrid = new Grid
+                Grid topSpacer = new Grid
                 {
                     BackgroundColor = Color.Transparent,
                     HeightRequest = 47
                 };
                 // This gap is 47 high, the 46 row plus the 1 divider, so it takes up the same
                 // space as one row while a drag hovers over this item.
-                topDividerGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding(path: "IsBeingDraggedOver"));
+                topSpacer.SetBinding(VisualElement.IsVisibleProperty, new Binding(path: "IsBeingDraggedOver"));
 
                 // Inserted at index 0 so this gap sits above the row, while the bottom gap is
                 // appended below it.
-                stackLayout.Children.Insert(0, topDividerGrid);
+                stackLayout.Children.Insert(0, topSpacer);
 
                 // Bottom drop placeholder
 
-                Grid bottomDividerGrid = new Grid
+                Grid bottomSpacer = new Grid
                 {
                     BackgroundColor = Color.Transparent,
                     HeightRequest = 47
                 };
                 // This gap shows on a different flag from the top one, so the gap can open below
                 // this item rather than above it.
-                bottomDividerGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding(path: "IsBeingDraggedDown"));
+                bottomSpacer.SetBinding(VisualElement.IsVisibleProperty, new Binding(path: "IsBeingDraggedDown"));
 
-                stackLayout.Children.Add(bottomDividerGrid);
+                stackLayout.Children.Add(bottomSpacer);
 
                 return stackLayout;
             });
 
             // The named collection view only exists after InitializeComponent, so the template is
             // assigned last.
-            LessonWidgetsCollectionViewGrid.ItemTemplate = loadDataTemplate;
+            LessonWidgetsCollectionViewGrid.ItemTemplate = checkBoxAnswerTemplate;
             LessonWidgetsRadioCollectionViewGrid.ItemTemplate = new DataTemplate(LoadDataTemplate);
             LessonWidgetsKindsListView.ItemTemplate = CreateRowItemTemplate();
         }

@@ -38,19 +38,19 @@ namespace bravirix.Views
             // This gap sits above the row and is visible only while IsBeingDraggedOver is true.
             // Its height of 47 matches one row: the 46-high content row plus the 1-high border
             // row.
-            var borderTpopView = new Grid
+            var spacer = new Grid
             {
                 HeightRequest = 47,
                 BackgroundColor = Color.Transparent
             };
 
-            borderTpopView.SetBinding(Grid.IsVisibleProperty, new Binding { Path = "IsBeingDraggedOver" });
+            spacer.SetBinding(Grid.IsVisibleProperty, new Binding { Path = "IsBeingDraggedOver" });
 
             // The drop recognizer sits on the outer container, so drag-over and drop fire anywhere
             // in the row, gaps included. Dragging starts only from mainContainer.
             dragDropContainer.GestureRecognizers.Add(dropGestureRecognizer);
 
-            dragDropContainer.Children.Add(borderTpopView);
+            dragDropContainer.Children.Add(spacer);
 
             var mainContainer = new Grid
             {
@@ -70,10 +70,10 @@ namespace bravirix.Views
             // Taps are taken on the whole 20x46 cell rather than on the checkbox, which is
             // input-transparent. The command toggles the item, and the checkbox only reflects
             // IsChecked.
-            var tapGestureButton = new TapGestureRecognizer();
-            tapGestureButton.SetBinding(TapGestureRecognizer.CommandProperty, new Binding { Source = this, Path = "BindingContext.PressCheckBoxCommand" });
-            tapGestureButton.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding{ Path="." });
-            checkboxContainer.GestureRecognizers.Add(tapGestureButton);
+            var checkBoxTap = new TapGestureRecognizer();
+            checkBoxTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding { Source = this, Path = "BindingContext.PressCheckBoxCommand" });
+            checkBoxTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding{ Path="." });
+            checkboxContainer.GestureRecognizers.Add(checkBoxTap);
             checkboxContainer.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "right_{0}"));
 
             var checkBoxButton = new BorderedCheckBoxButton() { InputTransparent = true, VerticalOptions = LayoutOptions.Center };
@@ -84,20 +84,20 @@ namespace bravirix.Views
 
             mainContainer.Children.Add(checkboxContainer);
 
-            var answerEntery = new Entry()
+            var answerEntry = new Entry()
             {
                 VerticalOptions = LayoutOptions.Center,
                 HorizontalOptions = LayoutOptions.FillAndExpand
             };
             // TwoWay writes typed text back into the item's Answer.
-            answerEntery.SetBinding(Entry.TextProperty, new Binding { Path = "Answer", Mode=BindingMode.TwoWay });
-            answerEntery.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "answer_{0}"));
-            mainContainer.Children.Add(answerEntery);
-            Grid.SetColumn(answerEntery, 1);
+            answerEntry.SetBinding(Entry.TextProperty, new Binding { Path = "Answer", Mode=BindingMode.TwoWay });
+            answerEntry.SetBinding(Element.AutomationIdProperty, new Binding("Id", stringFormat: "answer_{0}"));
+            mainContainer.Children.Add(answerEntry);
+            Grid.SetColumn(answerEntry, 1);
 
             // Add, delete and move buttons all share column 2 (80 wide). HorizontalOptions Start,
             // Center and End place them side by side rather than stacked.
-            var addButtonContainer = new ImageButton
+            var addButton = new ImageButton
             {
                 VerticalOptions = LayoutOptions.Center,
                 Source = "add_large_icon.png",
@@ -106,13 +106,13 @@ namespace bravirix.Views
                 BackgroundColor = Color.Transparent,
                 HorizontalOptions = LayoutOptions.Start,
             };
-            addButtonContainer.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
-            addButtonContainer.SetBinding(ImageButton.CommandProperty, new Binding { Source = this, Path = "BindingContext.AddAnswerCommand" });
-            addButtonContainer.SetBinding(ImageButton.CommandParameterProperty, new Binding { Path = "." });
-            mainContainer.Children.Add(addButtonContainer);
-            Grid.SetColumn(addButtonContainer, 2);
+            addButton.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
+            addButton.SetBinding(ImageButton.CommandProperty, new Binding { Source = this, Path = "BindingContext.AddAnswerCommand" });
+            addButton.SetBinding(ImageButton.CommandParameterProperty, new Binding { Path = "." });
+            mainContainer.Children.Add(addButton);
+            Grid.SetColumn(addButton, 2);
 
-            var removeButtonContainer = new ImageButton
+            var removeButton = new ImageButton
             {
                 VerticalOptions = LayoutOptions.Center,
                 Source = "trash_icon.png",
@@ -121,15 +121,15 @@ namespace bravirix.Views
                 WidthRequest = 20,
                 BackgroundColor = Color.Transparent,
             };
-            removeButtonContainer.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
-            removeButtonContainer.SetBinding(ImageButton.CommandProperty, new Binding { Source = this, Path = "BindingContext.DeleteAnswerCommand" });
-            removeButtonContainer.SetBinding(ImageButton.CommandParameterProperty, new Binding { Path = "." });
-            mainContainer.Children.Add(removeButtonContainer);
-            Grid.SetColumn(removeButtonContainer, 2);
+            removeButton.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
+            removeButton.SetBinding(ImageButton.CommandProperty, new Binding { Source = this, Path = "BindingContext.DeleteAnswerCommand" });
+            removeButton.SetBinding(ImageButton.CommandParameterProperty, new Binding { Path = "." });
+            mainContainer.Children.Add(removeButton);
+            Grid.SetColumn(removeButton, 2);
 
             // The move icon is input-transparent, so a press passes through to mainContainer's
             // drag recognizer. That makes the icon act as the drag handle.
-            var moveButtonContainer = new ImageButton
+            var moveButton = new ImageButton
             {
                 InputTransparent = true,
                 BackgroundColor = Color.Transparent,
@@ -139,40 +139,40 @@ namespace bravirix.Views
                 HorizontalOptions = LayoutOptions.End,
                 VerticalOptions = LayoutOptions.Center,
             };
-            moveButtonContainer.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
+            moveButton.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
 
-            mainContainer.Children.Add(moveButtonContainer);
-            Grid.SetColumn(moveButtonContainer, 2);
+            mainContainer.Children.Add(moveButton);
+            Grid.SetColumn(moveButton, 2);
 
             // The divider spans all three columns in row 1. It draws the 1-unit line under the
             // 46-unit content row.
-            var buttomBorder = new BoxView
+            var bottomBorder = new BoxView
             {
                 HeightRequest = 1,
                 VerticalOptions = LayoutOptions.Start,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 Margin = new Thickness(0),
             };
-            buttomBorder.SetDynamicResource(VisualElement.BackgroundColorProperty, "FirstColor");
+            bottomBorder.SetDynamicResource(VisualElement.BackgroundColorProperty, "FirstColor");
 
-            mainContainer.Children.Add(buttomBorder);
-            Grid.SetColumnSpan(buttomBorder, 3);
-            Grid.SetRow(buttomBorder, 1);
+            mainContainer.Children.Add(bottomBorder);
+            Grid.SetColumnSpan(bottomBorder, 3);
+            Grid.SetRow(bottomBorder, 1);
 
             dragDropContainer.Children.Add(mainContainer);
 
             // The variable is reused for a second, separate gap below the row, which is visible
             // while IsBeingDraggedDown is true. The first gap stays in the container because it
             // was added before this reassignment.
-            borderTpopView = new Grid
+            spacer = new Grid
             {
                 HeightRequest = 47,
                 BackgroundColor = Color.Transparent
             };
 
-            borderTpopView.SetBinding(Grid.IsVisibleProperty, new Binding { Path = "IsBeingDraggedDown" });
+            spacer.SetBinding(Grid.IsVisibleProperty, new Binding { Path = "IsBeingDraggedDown" });
 
-            dragDropContainer.Children.Add(borderTpopView);
+            dragDropContainer.Children.Add(spacer);
 
             return dragDropContainer;
         });

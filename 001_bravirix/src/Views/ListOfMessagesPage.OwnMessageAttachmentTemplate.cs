@@ -26,7 +26,7 @@ namespace bravirix.Views
             // Each item gets two stacked views, an image preview and a file row; exactly one is
             // visible, decided by the "IsImage" converter on the item's Name.
             {
-                Frame AttachesReceiverFrame = new Frame
+                Frame imageFrame = new Frame
                 {
                     BackgroundColor = Color.White,
                     HeightRequest = 95,
@@ -42,7 +42,7 @@ namespace bravirix.Views
 
                 // The converter's result is compared as the string "False", so a non-image name
                 // hides the image frame.
-                AttachesReceiverFrame.Triggers.Add(new DataTrigger(typeof(Frame))
+                imageFrame.Triggers.Add(new DataTrigger(typeof(Frame))
                 {
                     Binding = new Binding() { Converter = (IValueConverter)Resources["IsImage"], Path = "Name" }, 
                     Value = "False",
@@ -51,7 +51,7 @@ namespace bravirix.Views
                     }
                 });
 
-                Image AttachesReceiverImage = new Image
+                Image image = new Image
                 {
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.FillAndExpand,
@@ -59,19 +59,19 @@ namespace bravirix.Views
                 };
 
                 // The item's Link is the image source, so only image attachments load a picture.
-                AttachesReceiverImage.SetBinding(Image.SourceProperty, new Binding("Link"));
+                image.SetBinding(Image.SourceProperty, new Binding("Link"));
 
-                TapGestureRecognizer AttachesReceiverImageTap = new TapGestureRecognizer();
+                TapGestureRecognizer imageTap = new TapGestureRecognizer();
                
                 // Items have their own binding context, so the command is found on the page's view
                 // model by walking up to the ListOfMessagesPage ancestor.
-                AttachesReceiverImageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ListOfMessagesPage))));
+                imageTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("BindingContext.OpenFileCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ListOfMessagesPage))));
                 // Path "." passes the whole attachment item to OpenFileCommand, not just its name
                 // or link.
-                AttachesReceiverImageTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding() { Path = "."  });
-                AttachesReceiverImage.GestureRecognizers.Add(AttachesReceiverImageTap);
+                imageTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding() { Path = "."  });
+                image.GestureRecognizers.Add(imageTap);
 
-                AttachesReceiverFrame.Content = AttachesReceiverImage;
+                imageFrame.Content = image;
 
 
                 Frame fileFrame = new Frame
@@ -108,7 +108,7 @@ namespace bravirix.Views
                 fileFrameTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding() { Path = "." });
 
 
-                StackLayout AttachesReceiverStackLayout = new StackLayout
+                StackLayout fileRow = new StackLayout
                 {
                     Margin = new Thickness(0),
                     Spacing = 10,
@@ -151,15 +151,15 @@ namespace bravirix.Views
 
                 // Children.First() is the icon frame and Children.Last() the label; reordering the
                 // children breaks these lookups and casts.
-                AttachesReceiverStackLayout.Children.First().SetDynamicResource(VisualElement.BackgroundColorProperty, "ThirdColor");
-                ((Frame)AttachesReceiverStackLayout.Children.First()).Content.SetDynamicResource(IconTintColorEffect.TintColorProperty, "FourthColor");
+                fileRow.Children.First().SetDynamicResource(VisualElement.BackgroundColorProperty, "ThirdColor");
+                ((Frame)fileRow.Children.First()).Content.SetDynamicResource(IconTintColorEffect.TintColorProperty, "FourthColor");
                 // The file row shows the item's Name, truncated in the middle over at most two
                 // lines so the extension stays visible.
-                AttachesReceiverStackLayout.Children.Last().SetBinding(Label.TextProperty, new Binding("Name"));
+                fileRow.Children.Last().SetBinding(Label.TextProperty, new Binding("Name"));
 
                 Grid fileGrid = new Grid
                 {
-                    Children = { AttachesReceiverStackLayout },
+                    Children = { fileRow },
                 };
 
                 // The tap sits on the grid rather than the frame, so the whole row, icon and label
@@ -170,12 +170,10 @@ namespace bravirix.Views
 
 
                 // Both views share one grid cell and overlap; the triggers keep only one visible.
-                Grid grid = new Grid
+                return new Grid
                 {
-                    Children = { AttachesReceiverFrame, fileFrame },
+                    Children = { imageFrame, fileFrame },
                 };
-
-                return grid;
             }
         }
     }

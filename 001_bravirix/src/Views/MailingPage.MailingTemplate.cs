@@ -2,7 +2,6 @@ using bravirix.ViewModels.PagesViewModels;
 using bravirix.Views.Effects;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
@@ -270,7 +269,7 @@ namespace bravirix.Views
                     Text = text,
                     StringFormat = stringFormat
                 };
-                return ((IMarkupExtension<BindingBase>)extension).ProvideValue(null);
+                return extension.ProvideValue(null);
             }
         }
     }

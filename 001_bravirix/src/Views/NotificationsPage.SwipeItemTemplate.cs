@@ -1,4 +1,3 @@
-using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -16,7 +15,7 @@ namespace bravirix.Views
         /// than one flag is true the badges overlap; if none is, the icon cell stays empty but
         /// keeps its 44 width.
         /// </summary>
-        private DataTemplate LoadDataTemplate()
+        private DataTemplate CreateSwipeNotificationItemTemplate()
         {
             // The factory runs once per realized row, so each row gets its own grid, recognizers
             // and bindings; nothing here may be shared between rows.
@@ -72,69 +71,69 @@ namespace bravirix.Views
                 // A tap anywhere on the row opens what the notification refers to. The command
                 // lives on the page's view model, so the binding climbs to the enclosing
                 // ContentPage, while the parameter is the row's own item.
-                var windowTapGestureRecognizer = new TapGestureRecognizer();
-                windowTapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding
+                var rowTapGestureRecognizer = new TapGestureRecognizer();
+                rowTapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandProperty, new Binding
                 {
                     Source = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage)),
                     Path = "ViewModel.NavigateFromNotificationCommand"
                 });
                 // Path "." passes the whole bound notification, not one of its properties, so the
                 // command knows which row was tapped.
-                windowTapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding
+                rowTapGestureRecognizer.SetBinding(TapGestureRecognizer.CommandParameterProperty, new Binding
                 {
                     Path = "."
                 });
-                grid.GestureRecognizers.Add(windowTapGestureRecognizer);
+                grid.GestureRecognizers.Add(rowTapGestureRecognizer);
 
                 // A left swipe asks the view model to reveal this row's delete button; the view
                 // model is expected to flip HasDeleter, which the deleter container is bound to.
-                var windowLeftSwipeGestureRecognizer = new SwipeGestureRecognizer
+                var rowLeftSwipeGestureRecognizer = new SwipeGestureRecognizer
                 {
                     Direction = SwipeDirection.Left
                 };
-                windowLeftSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandProperty, new Binding
+                rowLeftSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandProperty, new Binding
                 {
                     Source = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage)),
                     Path = "ViewModel.ShowDeleterCommand"
                 });
-                windowLeftSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandParameterProperty, new Binding
+                rowLeftSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandParameterProperty, new Binding
                 {
                     Path = "."
                 });
                 // A threshold of 2 lets even a very short swipe count, so the gesture fires on
                 // small drags inside a scrolling list.
-                windowLeftSwipeGestureRecognizer.Threshold = 2;
-                grid.GestureRecognizers.Add(windowLeftSwipeGestureRecognizer);
+                rowLeftSwipeGestureRecognizer.Threshold = 2;
+                grid.GestureRecognizers.Add(rowLeftSwipeGestureRecognizer);
 
                 // A right swipe is the reverse: it asks the view model to hide the delete button
                 // again.
-                var windowRightSwipeGestureRecognizer = new SwipeGestureRecognizer
+                var rowRightSwipeGestureRecognizer = new SwipeGestureRecognizer
                 {
                     Direction = SwipeDirection.Right
                 };
-                windowRightSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandProperty, new Binding
+                rowRightSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandProperty, new Binding
                 {
                     Source = new RelativeBindingSource(RelativeBindingSourceMode.FindAncestor, typeof(ContentPage)),
                     Path = "ViewModel.HideDeleterCommand"
                 });
-                windowRightSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandParameterProperty, new Binding
+                rowRightSwipeGestureRecognizer.SetBinding(SwipeGestureRecognizer.CommandParameterProperty, new Binding
                 {
                     Path = "."
                 });
-                windowRightSwipeGestureRecognizer.Threshold = 2;
-                grid.GestureRecognizers.Add(windowRightSwipeGestureRecognizer);
+                rowRightSwipeGestureRecognizer.Threshold = 2;
+                grid.GestureRecognizers.Add(rowRightSwipeGestureRecognizer);
 
                 // Course purchase badge. It spans all four rows so it sits at the row's top-left
                 // however tall the text grows, and VerticalOptions Start keeps it from being
                 // centred vertically.
-                var stackLayoutReward = new Grid
+                var buyCourseBadge = new Grid
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     VerticalOptions = LayoutOptions.Start
                 };
-                Grid.SetRowSpan(stackLayoutReward, 4);
-                stackLayoutReward.SetBinding(Grid.IsVisibleProperty, new Binding
+                Grid.SetRowSpan(buyCourseBadge, 4);
+                buyCourseBadge.SetBinding(Grid.IsVisibleProperty, new Binding
                 {
                     Path = "IsBuyCourse"
                 });
@@ -142,26 +141,26 @@ namespace bravirix.Views
                 // The circle is a Frame with radius 22, half of 44, drawn at 0.2 opacity as a pale
                 // backdrop. The icon is a sibling added after it, not a child, so it stays at full
                 // opacity and draws on top.
-                var frameReward = new Frame
+                var buyCourseCircle = new Frame
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     MinimumHeightRequest = 44,
                     MinimumWidthRequest = 44,
-                    CornerRadius = Convert.ToSingle(22),
+                    CornerRadius = 22,
                     Padding = new Thickness(0),
                     HasShadow = false,
-                    Opacity = Convert.ToDouble(0.2),
+                    Opacity = 0.2,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
                 // Dynamic resources follow theme changes at runtime; a plain lookup would freeze
                 // the colour at creation.
-                frameReward.SetDynamicResource(VisualElement.BackgroundColorProperty, "EighthColor");
+                buyCourseCircle.SetDynamicResource(VisualElement.BackgroundColorProperty, "EighthColor");
 
-                stackLayoutReward.Children.Add(frameReward);
+                buyCourseBadge.Children.Add(buyCourseCircle);
 
-                var imageStack = new Image
+                var buyCourseIcon = new Image
                 {
                     Source = "dollar_large_icon.png",
                     HeightRequest = 22,
@@ -171,44 +170,44 @@ namespace bravirix.Views
                 };
                 // The icon is tinted with the same resource as its backdrop, so the badge reads as
                 // one colour at two strengths.
-                imageStack.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "EighthColor");
+                buyCourseIcon.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "EighthColor");
 
-                stackLayoutReward.Children.Add(imageStack);
+                buyCourseBadge.Children.Add(buyCourseIcon);
 
-                grid.Children.Add(stackLayoutReward);
+                grid.Children.Add(buyCourseBadge);
 
                 // New-student badge, same layout as the course badge but with its own flag, icon
                 // and colour.
-                var stackLayoutLesson = new Grid
+                var newStudentBadge = new Grid
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     VerticalOptions = LayoutOptions.Start
                 };
-                Grid.SetRowSpan(stackLayoutLesson, 4);
-                stackLayoutLesson.SetBinding(Grid.IsVisibleProperty, new Binding
+                Grid.SetRowSpan(newStudentBadge, 4);
+                newStudentBadge.SetBinding(Grid.IsVisibleProperty, new Binding
                 {
                     Path = "IsNewStudent"
                 });
 
-                var frameLesson = new Frame
+                var newStudentCircle = new Frame
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     MinimumHeightRequest = 44,
                     MinimumWidthRequest = 44,
-                    CornerRadius = Convert.ToSingle(22),
+                    CornerRadius = 22,
                     Padding = new Thickness(0),
                     HasShadow = false,
-                    Opacity = Convert.ToDouble(0.2),
+                    Opacity = 0.2,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                frameLesson.SetDynamicResource(VisualElement.BackgroundColorProperty, "ThirdColor");
+                newStudentCircle.SetDynamicResource(VisualElement.BackgroundColorProperty, "ThirdColor");
 
-                stackLayoutLesson.Children.Add(frameLesson);
+                newStudentBadge.Children.Add(newStudentCircle);
 
-                var imageLesson = new Image
+                var newStudentIcon = new Image
                 {
                     Source = "users_icon.png",
                     HeightRequest = 22,
@@ -216,44 +215,44 @@ namespace bravirix.Views
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                imageLesson.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "ThirdColor");
+                newStudentIcon.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "ThirdColor");
 
-                stackLayoutLesson.Children.Add(imageLesson);
+                newStudentBadge.Children.Add(newStudentIcon);
 
-                grid.Children.Add(stackLayoutLesson);
+                grid.Children.Add(newStudentBadge);
 
                 // Lesson purchase badge. It reuses the dollar icon of the course badge and differs
                 // only by colour, so the two kinds are told apart by colour alone.
-                var stackLayoutNotification = new Grid
+                var buyLessonBadge = new Grid
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     VerticalOptions = LayoutOptions.Start
                 };
-                Grid.SetRowSpan(stackLayoutNotification, 4);
-                stackLayoutNotification.SetBinding(Grid.IsVisibleProperty, new Binding
+                Grid.SetRowSpan(buyLessonBadge, 4);
+                buyLessonBadge.SetBinding(Grid.IsVisibleProperty, new Binding
                 {
                     Path = "IsBuyLesson"
                 });
 
-                var frameNotification = new Frame
+                var buyLessonCircle = new Frame
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     MinimumHeightRequest = 44,
                     MinimumWidthRequest = 44,
-                    CornerRadius = Convert.ToSingle(22),
+                    CornerRadius = 22,
                     Padding = new Thickness(0),
                     HasShadow = false,
-                    Opacity = Convert.ToDouble(0.2),
+                    Opacity = 0.2,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                frameNotification.SetDynamicResource(VisualElement.BackgroundColorProperty, "SeventhColor");
+                buyLessonCircle.SetDynamicResource(VisualElement.BackgroundColorProperty, "SeventhColor");
 
-                stackLayoutNotification.Children.Add(frameNotification);
+                buyLessonBadge.Children.Add(buyLessonCircle);
 
-                var imageNotification = new Image
+                var buyLessonIcon = new Image
                 {
                     Source = "dollar_large_icon.png",
                     HeightRequest = 22,
@@ -261,43 +260,43 @@ namespace bravirix.Views
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                imageNotification.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SeventhColor");
+                buyLessonIcon.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SeventhColor");
 
-                stackLayoutNotification.Children.Add(imageNotification);
+                buyLessonBadge.Children.Add(buyLessonIcon);
 
-                grid.Children.Add(stackLayoutNotification);
+                grid.Children.Add(buyLessonBadge);
 
                 // Mailing badge, same layout with its own flag, icon and colour.
-                var stackLayoutMailing = new Grid
+                var mailingBadge = new Grid
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     VerticalOptions = LayoutOptions.Start
                 };
-                Grid.SetRowSpan(stackLayoutMailing, 4);
-                stackLayoutMailing.SetBinding(Grid.IsVisibleProperty, new Binding
+                Grid.SetRowSpan(mailingBadge, 4);
+                mailingBadge.SetBinding(Grid.IsVisibleProperty, new Binding
                 {
                     Path = "IsMailing"
                 });
 
-                var frameMailing = new Frame
+                var mailingCircle = new Frame
                 {
                     HeightRequest = 44,
                     WidthRequest = 44,
                     MinimumHeightRequest = 44,
                     MinimumWidthRequest = 44,
-                    CornerRadius = Convert.ToSingle(22),
+                    CornerRadius = 22,
                     Padding = new Thickness(0),
                     HasShadow = false,
-                    Opacity = Convert.ToDouble(0.2),
+                    Opacity = 0.2,
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                frameMailing.SetDynamicResource(VisualElement.BackgroundColorProperty, "SixthColor");
+                mailingCircle.SetDynamicResource(VisualElement.BackgroundColorProperty, "SixthColor");
 
-                stackLayoutMailing.Children.Add(frameMailing);
+                mailingBadge.Children.Add(mailingCircle);
 
-                var imageMailing = new Image
+                var mailingIcon = new Image
                 {
                     Source = "messenger_icon.png",
                     HeightRequest = 22,
@@ -305,11 +304,11 @@ namespace bravirix.Views
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.Center
                 };
-                imageMailing.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SixthColor");
+                mailingIcon.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SixthColor");
 
-                stackLayoutMailing.Children.Add(imageMailing);
+                mailingBadge.Children.Add(mailingIcon);
 
-                grid.Children.Add(stackLayoutMailing);
+                grid.Children.Add(mailingBadge);
 
                 var labelTitle = new Label
                 {
@@ -378,7 +377,7 @@ namespace bravirix.Views
                 });
                 deleterContainer.GestureRecognizers.Add(deleterTapGestureRecognizer);
 
-                var image = new Image
+                var deleteIcon = new Image
                 {
                     VerticalOptions = LayoutOptions.Center,
                     HorizontalOptions = LayoutOptions.End,
@@ -389,26 +388,26 @@ namespace bravirix.Views
                 };
                 // Margin 2 on the right and End alignment pin the 15x15 cross to the outer edge
                 // inside the 25-wide cell.
-                image.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
+                deleteIcon.SetDynamicResource(Xamarin.CommunityToolkit.Effects.IconTintColorEffect.TintColorProperty, "SecondColor");
 
-                deleterContainer.Children.Add(image);
+                deleterContainer.Children.Add(deleteIcon);
 
                 grid.Children.Add(deleterContainer);
 
                 // One-pixel separator across all three columns in the last row, pushed to the
                 // bottom by VerticalOptions End.
-                var boxView = new BoxView
+                var separator = new BoxView
                 {
                     HeightRequest = 1,
                     HorizontalOptions = LayoutOptions.FillAndExpand,
                     VerticalOptions = LayoutOptions.End,
                     Margin = new Thickness(0),
                 };
-                Grid.SetRow(boxView, 3);
-                Grid.SetColumnSpan(boxView, 3);
-                boxView.SetDynamicResource(VisualElement.BackgroundColorProperty, "FirstColor");
+                Grid.SetRow(separator, 3);
+                Grid.SetColumnSpan(separator, 3);
+                separator.SetDynamicResource(VisualElement.BackgroundColorProperty, "FirstColor");
 
-                grid.Children.Add(boxView);
+                grid.Children.Add(separator);
 
                 return grid;
             });

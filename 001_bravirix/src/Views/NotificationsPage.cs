@@ -1,6 +1,4 @@
 namespace bravirix.Views {
-    using System.CodeDom.Compiler;
-
     using Xamarin.CommunityToolkit.Extensions;
     using Xamarin.Forms;
     using Xamarin.Forms.Internals;
@@ -8,14 +6,12 @@ namespace bravirix.Views {
 
     using bravirix.ViewModels.PagesViewModels;
 
-    [Xamarin.Forms.Xaml.XamlFilePathAttribute("Views/Pages/Notifications/NotificationsPage.xaml")]
     public partial class NotificationsPage : bravirix.Views.BaseContentPage<bravirix.ViewModels.PagesViewModels.NotificationsPageViewModel> {
 
         /// <summary>
         /// Builds the page in code: the item template selector must be registered before the
         /// collection reads it, and the list frame sits above the empty label in row 2.
         /// </summary>
-        [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Xamarin.Forms.Build.Tasks.XamlG", "2.0.0.0")]
         private void InitializeComponent() {
             var resources = new ResourceDictionary();
             this.Resources = resources;
@@ -59,7 +55,7 @@ namespace bravirix.Views {
 
             var titleLabel = new Label();
             Grid.SetColumn(titleLabel, 1);
-            titleLabel.SetBinding(Label.TextProperty, ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = "Notifications_Title" }).ProvideValue(null));
+            titleLabel.SetBinding(Label.TextProperty, new TranslateExtension { Text = "Notifications_Title" }.ProvideValue(null));
             titleLabel.Style = (Style)Application.Current.Resources["Subheader"];
             titleLabel.HorizontalOptions = LayoutOptions.Center;
             titleLabel.VerticalOptions = LayoutOptions.Center;
@@ -77,7 +73,7 @@ namespace bravirix.Views {
 
             var emptyLabel = new Label();
             Grid.SetRow(emptyLabel, 2);
-            emptyLabel.SetBinding(Label.TextProperty, ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = "Notifications_Empty" }).ProvideValue(null));
+            emptyLabel.SetBinding(Label.TextProperty, new TranslateExtension { Text = "Notifications_Empty" }.ProvideValue(null));
             emptyLabel.HorizontalOptions = LayoutOptions.Center;
             emptyLabel.VerticalOptions = LayoutOptions.Center;
             emptyLabel.SetDynamicResource(Label.TextColorProperty, "FifthColor");

@@ -4,7 +4,6 @@ using bravirix.ViewModels.PagesViewModels;
 using bravirix.Views.Cells;
 using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
-using Xamarin.Forms.Xaml;
 
 namespace bravirix.Views
 {
@@ -129,7 +128,7 @@ namespace bravirix.Views
 
         private static BindingBase Translate(string key)
         {
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+            return new TranslateExtension { Text = key }.ProvideValue(null);
         }
     }
 }

@@ -280,7 +280,7 @@ namespace bravirix.Views
         /// is a binding rather than a fixed string.
         /// </summary>
         private static BindingBase Translate(string key) =>
-            ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+            new TranslateExtension { Text = key }.ProvideValue(null);
 
         /// <summary>
         /// The cast throws if the key is missing from the application resources or maps to

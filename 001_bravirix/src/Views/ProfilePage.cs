@@ -407,7 +407,7 @@ namespace bravirix.Views
         /// </summary>
         private static BindingBase Translate(string key)
         {
-            return ((IMarkupExtension<BindingBase>)new TranslateExtension { Text = key }).ProvideValue(null);
+            return new TranslateExtension { Text = key }.ProvideValue(null);
         }
 
         private object FindStaticResource(string key)

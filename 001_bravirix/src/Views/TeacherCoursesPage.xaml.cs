@@ -43,7 +43,7 @@ namespace bravirix.Views
             // The cards keep the start page's cover ratio across the list's width.
             if (width > 0 && height > 0)
             {
-                ViewModel.CourseFrameHeight = (width - 50) / 2.2887;
+                ViewModel.CourseFrameHeight = (width - 50) / CreateCoursePageViewModel.CoverRatio;
             }
         }
     }

@@ -85,14 +85,14 @@ namespace bravirix.ViewModels.PagesViewModels
 
 		private async Task ResetSettings()
 		{
-			var popupVm = new ConfirmArgs(
+			var confirmArgs = new ConfirmArgs(
 				body: Extensions.TryTranslate("Edits_ClearColors") ?? "",
 				title: string.Empty,
 				okText: Extensions.TryTranslate("Profile_Yes") ?? "",
 				cancelText: Extensions.TryTranslate("Edits_No") ?? ""
 			);
 
-			if (await Interactions.Confirms.Handle(popupVm))
+			if (await Interactions.Confirms.Handle(confirmArgs))
 			{
 				// Builds new items so later edits change these copies and leave
 				// DefaultColorCodeList as it was.
@@ -113,12 +113,12 @@ namespace bravirix.ViewModels.PagesViewModels
 			_isAppearing.OnNext(false);
 		}
 
-		private IObservable<Unit> SetColorHandle(ItemColor pair)
+		private IObservable<Unit> SetColorHandle(ItemColor itemColor)
 		{
 			return Interactions.Popup<SetColorPageViewModel>.Interaction.Handle(vm =>
 			{
-				vm.Color = Color.FromHex(pair.ColorCode);
-				vm.ColorHex = pair.ColorCode;
+				vm.Color = Color.FromHex(itemColor.ColorCode);
+				vm.ColorHex = itemColor.ColorCode;
 
 				// Only the first close is handled, and a null result means the popup closed
 				// without a choice, so the list stays as it was.
@@ -128,9 +128,8 @@ namespace bravirix.ViewModels.PagesViewModels
 					.Select(x => (Color) x)
 					.Subscribe(color =>
 					{
-						var colorCode = color.ToRGBHex();
 						// The tapped entry takes the colour, even where another shares its code.
-						pair.ColorCode = colorCode;
+						itemColor.ColorCode = color.ToRGBHex();
 					});
 			});
 		}

@@ -73,9 +73,8 @@ namespace bravirix.Views.Cells
                 background.SetValue(CustomControl.BorderColorProperty, Color.Transparent);
                 var painter = new RoundedCornerPainter();
                 painter.SetValue(RoundedCornerPainter.CornerRadiusProperty, 10d);
-                // The corner set comes from a numeric cast of CornersEnum; only the corners it
-                // selects are rounded to 10.
-                painter.SetValue(RoundedCornerPainter.CornersProperty, (CornersEnum)6);
+                // Only the top-right and bottom-right corners are rounded to 10.
+                painter.SetValue(RoundedCornerPainter.CornersProperty, CornersEnum.TopRight | CornersEnum.BottomRight);
                 background.SetValue(CustomControl.CustomPainterProperty, painter);
                 root.Children.Add(background);
 

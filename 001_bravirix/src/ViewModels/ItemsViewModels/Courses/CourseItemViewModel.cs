@@ -265,7 +265,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                                 Color = SKColor.Parse(((Color) Application.Current.Resources["ThirdColor"]).ToRGBHex())
                             });
                         }
-                        LineChart statisticsLineChart = new LineChart
+                        StatisticsLineChart = new LineChart
                         {
                             Entries = entriesLine,
                             BackgroundColor = SKColor.Empty,
@@ -274,7 +274,6 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                             LineAreaAlpha = 0,
                             Margin = 0
                         };
-                        StatisticsLineChart = statisticsLineChart;
                         // For example, Points 200 and UserPoints 50 give 100 * 50 / 200f = 25.
                         // UserPoints at or above Points gives 100, and no Points gives 0.
                         if (_model.Points > 0 && _model.Points > _model.UserPoints)
@@ -301,14 +300,13 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                             }
                         };
                         // A HoleRadius of 0.8 leaves a thin ring around a large empty centre.
-                        DonutChart statisticsRoundChart = new DonutChart
+                        StatisticsRoundChart = new DonutChart
                         {
                             Entries = entriesRound,
                             BackgroundColor = SKColor.Empty,
                             HoleRadius = 0.8f,
                             Margin = 0
                         };
-                        StatisticsRoundChart = statisticsRoundChart;
                     }
                 }
             }

@@ -1,3 +1,4 @@
+using bravirix.Common.Enums;
 using bravirix.Models.RestResponse;
 using ReactiveUI.Fody.Helpers;
 
@@ -21,8 +22,8 @@ namespace bravirix.ViewModels.ItemsViewModels.Messenger
             Title = _model.Title;
             Image = _model.Image;
             CourseId = _model.Id;
-            // Only role values 4 and 5 mark the user as a student in this course.
-            IsStudent = _model.Role == 4 || _model.Role == 5;
+            // Only the Student and Request roles mark the user as a student in this course.
+            IsStudent = _model.Role == (int)UserInCourseRole.Student || _model.Role == (int)UserInCourseRole.Request;
             UnseenMessages = _model.UnseenMessages;
             // The badge flag is only ever switched on here. A zero or negative count leaves it
             // false.
@@ -31,8 +32,8 @@ namespace bravirix.ViewModels.ItemsViewModels.Messenger
                 UnseenMessagesState = true;
             }
 
-            // Confirmation arrives as an integer, and only exactly 1 counts as confirmed.
-            IsConfirmed = _model.IsConfirmed == 1;
+            // Confirmation arrives as an integer, and only Allowed counts as confirmed.
+            IsConfirmed = _model.IsConfirmed == (int)AdmissionModel.Allowed;
         }
 
         [Reactive]

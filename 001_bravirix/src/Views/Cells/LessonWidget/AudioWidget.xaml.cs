@@ -8,7 +8,6 @@ namespace bravirix.Views.Cells.LessonWidget
     {
         /// <summary>
         /// The web view swallows taps, so the edit tap sits on its row (the move icon's column).
-        /// AudioWidget.xaml.cs holds FileWidget, the code-behind of FileWidget.xaml.
         /// </summary>
         public AudioWidget()
         {
