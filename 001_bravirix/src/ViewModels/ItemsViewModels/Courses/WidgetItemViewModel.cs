@@ -289,10 +289,10 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                 }
                 else if (_model.WidgetType == "file")
                 {
-                    var filewidget = JsonSerializer.Deserialize<FileWidget>(_model.WidgetContent.ToString());
-                    Text = filewidget.Name;
-                    FileLink = filewidget.Link;
-                    FileSize = filewidget.FileSize;
+                    var fileWidget = JsonSerializer.Deserialize<FileWidget>(_model.WidgetContent.ToString());
+                    Text = fileWidget.Name;
+                    FileLink = fileWidget.Link;
+                    FileSize = fileWidget.FileSize;
                     WidgetType = TypeOfWidget.WidgetFile;
                 }
                 else
