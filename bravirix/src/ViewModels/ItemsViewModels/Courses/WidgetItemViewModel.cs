@@ -275,7 +275,7 @@ namespace bravirix.ViewModels.ItemsViewModels.Courses
                         var html = embedHtml.Replace("400", "100%").Insert(8, "style='position: absolute; top: 0; left: 0; width: 100%; height: 100%;' ");
                         SoundCloudLink = new HtmlWebViewSource();
                         SoundCloudLink.BaseUrl = content.Link;
-                        SoundCloudLink.Html = @"<html><body> " + $"{html}" + @"</div></body></html>";
+                        SoundCloudLink.Html = @"<html><body> " + html + @"</div></body></html>";
 
                     }
                     catch (Exception ex)

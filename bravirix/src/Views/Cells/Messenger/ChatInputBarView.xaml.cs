@@ -40,14 +40,14 @@ namespace bravirix.Views.Cells.Messenger
             if (Device.RuntimePlatform == Device.iOS)
             {
                 State = true;
-                if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
+                if (this.Parent.Parent.BindingContext is ListOfMessagesPageViewModel viewModel)
                 {
                     // Refocus before sending so the keyboard stays open.
-                    if (ViewModel.FocusState && ViewModel.ActivateSendButton)
+                    if (viewModel.FocusState && viewModel.ActivateSendButton)
                         chatTextInput.Focus();
                     else
-                        ViewModel.FocusState = false;
-                    ViewModel.SendMessageCommand.Execute().Subscribe();
+                        viewModel.FocusState = false;
+                    viewModel.SendMessageCommand.Execute().Subscribe();
                 }
             }
             else
@@ -61,8 +61,8 @@ namespace bravirix.Views.Cells.Messenger
         {
             if (Device.RuntimePlatform == Device.iOS)
             {
-                if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
-                    ViewModel.FocusState = true;
+                if (this.Parent.Parent.BindingContext is ListOfMessagesPageViewModel viewModel)
+                    viewModel.FocusState = true;
 
             }
         }
@@ -75,8 +75,8 @@ namespace bravirix.Views.Cells.Messenger
                 await Task.Delay(120);
                 if (!State)
                 {
-                    if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
-                        ViewModel.FocusState = false;
+                    if (this.Parent.Parent.BindingContext is ListOfMessagesPageViewModel viewModel)
+                        viewModel.FocusState = false;
                 }
                 // Reset so the next Completed is judged on its own.
                 State = false;
@@ -88,10 +88,10 @@ namespace bravirix.Views.Cells.Messenger
             if (Device.RuntimePlatform == Device.iOS)
             {
                 State = true;
-                if ((this.Parent.Parent.BindingContext as ListOfMessagesPageViewModel) is ListOfMessagesPageViewModel ViewModel)
+                if (this.Parent.Parent.BindingContext is ListOfMessagesPageViewModel viewModel)
                 {                   
                      // The media dialog follows, so the keyboard is not kept open.
-                     ViewModel.FocusState = false;                  
+                     viewModel.FocusState = false;                  
                 }
             }
         }
